@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ItemFiller : ItemData
+{
+    public string _link;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class OfferDataList : ScriptableObject
+{
+    public Offer[] _items;
+
+    public Offer[] Items
+    {
+        get { return _items; }
+    }
+}

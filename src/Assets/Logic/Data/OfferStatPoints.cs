@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class OfferStatPoints : Offer
+{
+    public int _statPoints;
+
+    public int StatPoints
+    {
+        get { return _statPoints; }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public abstract class CameraShake : ICameraBehaviour {
+
+	public abstract void Update (CameraTransform localTransform, CameraTransform globalTransform);
+
+	public abstract void StopBehaviour ();
+}

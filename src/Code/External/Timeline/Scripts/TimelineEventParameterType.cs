@@ -1,0 +1,7 @@
+public enum TimelineEventParameterType
+{ 
+	Int, 
+	Float, 
+	String, 
+	Object
+};

@@ -1,0 +1,5 @@
+public interface Interpolation
+{
+	void Reset ();
+	float Current();
+}

@@ -1,0 +1,9 @@
+public enum SaveValueType
+{
+	Invalid,
+	Object,
+	Array,
+	String,
+	Number,
+	Bool
+}

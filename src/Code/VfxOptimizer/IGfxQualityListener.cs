@@ -1,0 +1,4 @@
+public interface IGfxQualityListener
+{
+	void ChangeGfxQuality(GfxQualitySettings.GfxQuality quality);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface CameraShake 
+{
+	void Shake();	
+	void Update(CameraTransform localTransform, CameraTransform globalTransform);
+	void StopBehaviour();
+}

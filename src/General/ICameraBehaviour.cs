@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface ICameraBehaviour {
+	
+	void Update(CameraTransform localTransform, CameraTransform globalTransform); 
+	
+	
+}

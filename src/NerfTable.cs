@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class NerfTable : ScriptableObject
+{
+	public Nerf[] 		_table;
+	
+	public Nerf[] Table
+	{
+		get { return _table; }
+	}
+}
