@@ -1,0 +1,162 @@
+// The host's part: loads the data assets in src/Data (JSON with the classes' own serialized field names) and registers them by name.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class DataAssets
+{
+	static readonly JsonSerializer _serializer = JsonSerializer.Create(new JsonSerializerSettings
+	{
+		ContractResolver = new UnityFields(),
+		Converters = { new AssetReference() },
+		Culture = CultureInfo.InvariantCulture
+	});
+
+	// Every *.json under the folder (but Server/) holds one asset or an array of them: {"$type": class, "name": ..., fields...}.
+	// Every other file is a TextAsset named after the file. Assets are created first, then filled, so they may name each other.
+	public static void Load(string folder)
+	{
+		Resources.ClearRegistered();
+		List<KeyValuePair<Object, JObject>> pending = new List<KeyValuePair<Object, JObject>>();
+		foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+		{
+			string relative = Path.GetRelativePath(folder, file);
+			if (relative.StartsWith("Server"))
+				continue;
+			string fileName = Path.GetFileNameWithoutExtension(file);
+			if (Path.GetExtension(file) != ".json")
+			{
+				TextAsset text = new TextAsset();
+				text.name = fileName;
+				text.text = File.ReadAllText(file);
+				Resources.Register(fileName, text);
+				continue;
+			}
+			JToken root = JToken.Parse(File.ReadAllText(file));
+			foreach (JObject json in root is JArray ? (IEnumerable<JObject>)root.Children<JObject>() : new JObject[] { (JObject)root })
+			{
+				Type type = FindType((string)json["$type"]);
+				if (type == null)
+					throw new InvalidDataException(relative + ": unknown $type " + json["$type"]);
+				Object asset = type == typeof(AnimationClip) || type == typeof(AudioClip) || !typeof(ScriptableObject).IsAssignableFrom(type)
+					? (Object)Activator.CreateInstance(type, true)
+					: ScriptableObject.CreateInstance(type);
+				asset.name = (string)json["name"] ?? fileName;
+				Resources.Register(asset.name, asset);
+				pending.Add(new KeyValuePair<Object, JObject>(asset, json));
+			}
+		}
+		foreach (KeyValuePair<Object, JObject> p in pending)
+			Fill(p.Key, p.Value);
+	}
+
+	static void Fill(object target, JObject json)
+	{
+		foreach (JProperty property in json.Properties())
+		{
+			if (property.Name == "$type" || property.Name == "name")
+				continue;
+			FieldInfo field = UnityFields.Find(target.GetType(), property.Name);
+			if (field == null)
+				throw new InvalidDataException(target.GetType().Name + " has no serialized field " + property.Name);
+			field.SetValue(target, property.Value.ToObject(field.FieldType, _serializer));
+		}
+	}
+
+	public static Type FindType(string name)
+	{
+		if (name == null)
+			return null;
+		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+		{
+			Type t = a.GetType(name, false);
+			if (t != null)
+				return t;
+		}
+		return null;
+	}
+
+	// Unity's serialized fields: public or [SerializeField], instance, not readonly or [NonSerialized]; engine structs keep all theirs.
+	class UnityFields : DefaultContractResolver
+	{
+		public static FieldInfo Find(Type type, string name)
+		{
+			foreach (FieldInfo f in Serialized(type))
+				if (f.Name == name)
+					return f;
+			return null;
+		}
+
+		static IEnumerable<FieldInfo> Serialized(Type type)
+		{
+			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+			{
+				bool engine = t.Assembly == typeof(Object).Assembly;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsInitOnly && !f.IsNotSerialized && (engine || f.IsPublic || f.GetCustomAttribute(typeof(SerializeField)) != null))
+						yield return f;
+			}
+		}
+
+		protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+		{
+			return new List<MemberInfo>(Serialized(objectType));
+		}
+
+		protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+		{
+			JsonProperty p = base.CreateProperty(member, memberSerialization);
+			p.Readable = true;
+			p.Writable = true;
+			return p;
+		}
+	}
+
+	// A field that holds an asset names it; an unknown clip, sound, texture or material becomes a blank placeholder of that name.
+	class AssetReference : JsonConverter
+	{
+		public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+
+		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
+			string name = (string)reader.Value;
+			if (string.IsNullOrEmpty(name))
+				return null;
+			Object found = Resources.Load(name, objectType);
+			if (found != null)
+				return found;
+			Object placeholder = Placeholder(name, objectType);
+			if (placeholder == null)
+				throw new InvalidDataException("no asset named " + name + " of type " + objectType.Name);
+			Resources.Register(name, placeholder);
+			return placeholder;
+		}
+
+		static Object Placeholder(string name, Type type)
+		{
+			Object o = null;
+			if (type == typeof(AnimationClip))
+				o = new AnimationClip { length = 1f };
+			else if (type == typeof(AudioClip))
+				o = new AudioClip { length = 1f };
+			else if (type == typeof(Texture2D) || type == typeof(Texture))
+				o = new Texture2D(4, 4);
+			else if (type == typeof(Material))
+				o = new Material((Shader)null);
+			if (o != null)
+				o.name = name;
+			return o;
+		}
+
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { writer.WriteValue(((Object)value).name); }
+	}
+}

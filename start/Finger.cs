@@ -1,0 +1,85 @@
+// The host's part: a finger on the screen, as the typed commands tap, hold, release, swipe and touch.
+using System;
+using UnityEngine;
+
+public static class Finger
+{
+	public static void Tap(string path)
+	{
+		Vector2? p = PointOf(path);
+		if (!p.HasValue)
+			return;
+		Input.FingerDown(p.Value);
+		Frame();
+		Input.FingerUp();
+		Frame();
+		Frame();
+	}
+
+	public static void Hold(string path)
+	{
+		Vector2? p = PointOf(path);
+		if (!p.HasValue)
+			return;
+		Input.FingerDown(p.Value);
+		Frame();
+		Frame();
+	}
+
+	public static void Release(string path)
+	{
+		Input.FingerUp();
+		Frame();
+		Frame();
+	}
+
+	public static void TouchScreen()
+	{
+		Input.FingerDown(new Vector2(2f, 2f));
+		Frame();
+		Input.FingerUp();
+		Frame();
+		Frame();
+	}
+
+	public static void Swipe(string direction)
+	{
+		Vector2 d;
+		switch (direction.ToLowerInvariant())
+		{
+			case "up": d = new Vector2(0f, 1f); break;
+			case "down": d = new Vector2(0f, -1f); break;
+			case "left": d = new Vector2(-1f, 0f); break;
+			case "right": d = new Vector2(1f, 0f); break;
+			case "upleft": d = new Vector2(-0.7071f, 0.7071f); break;
+			case "upright": d = new Vector2(0.7071f, 0.7071f); break;
+			case "downleft": d = new Vector2(-0.7071f, -0.7071f); break;
+			case "downright": d = new Vector2(0.7071f, -0.7071f); break;
+			default: Console.WriteLine("unknown swipe direction: " + direction); return;
+		}
+		Vector2 start = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f) - d * 100f;
+		Input.FingerDown(start);
+		Frame();
+		for (int i = 1; i <= 4; i++)
+		{
+			Input.FingerMove(start + d * (50f * i));
+			Frame();
+		}
+		Input.FingerUp();
+		Frame();
+		Frame();
+	}
+
+	static void Frame() { EngineHost.Step(EngineHost.FrameTime); }
+
+	// The screen point where a finger hits the object at this scene path, through the camera that shows it.
+	static Vector2? PointOf(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		Vector2 point;
+		if (go != null && UIManager.FindScreenPoint(go, out point))
+			return point;
+		Console.WriteLine(go == null ? "nothing at " + path : "not on screen: " + path);
+		return null;
+	}
+}

@@ -1,0 +1,203 @@
+// Stand-in for the Unity engine: particle systems and legacy particle emitters as state holders; a system "plays" for its duration with the frame loop (nothing is drawn).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class ParticleSystem : Component
+	{
+		// The systems made, so the frame loop can start (playOnAwake) and run them.
+		static readonly List<ParticleSystem> _all = new List<ParticleSystem>();
+
+		[SerializeField] float m_Duration = 5f;
+		[SerializeField] float m_StartDelay;
+		[SerializeField] float m_PlaybackSpeed = 1f;
+		[SerializeField] bool m_Loop = true;
+		[SerializeField] bool m_PlayOnAwake = true;
+		[SerializeField] float m_EmissionRate = 10f;
+		[SerializeField] bool m_EnableEmission = true;
+		[SerializeField] float m_StartLifetime = 5f;
+		[SerializeField] float m_StartSpeed = 5f;
+		[SerializeField] float m_StartSize = 1f;
+		[SerializeField] Color m_StartColor = Color.white;
+		[SerializeField] int m_MaxParticles = 1000;
+		[NonSerialized] bool _playing;
+		[NonSerialized] bool _paused;
+		[NonSerialized] bool _started;
+		[NonSerialized] float _elapsed;
+		[NonSerialized] int _particleCount;
+
+		public ParticleSystem()
+		{
+			_all.Add(this);
+		}
+
+		public float duration { get { return m_Duration; } set { m_Duration = Math.Max(0f, value); } }
+		public float startDelay { get { return m_StartDelay; } set { m_StartDelay = Math.Max(0f, value); } }
+		public float playbackSpeed { get { return m_PlaybackSpeed; } set { m_PlaybackSpeed = value; } }
+		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
+		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
+		public float emissionRate { get { return m_EmissionRate; } set { m_EmissionRate = value; } }
+		public bool enableEmission { get { return m_EnableEmission; } set { m_EnableEmission = value; } }
+		public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
+		public float startSpeed { get { return m_StartSpeed; } set { m_StartSpeed = value; } }
+		public float startSize { get { return m_StartSize; } set { m_StartSize = value; } }
+		public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
+		public int maxParticles { get { return m_MaxParticles; } set { m_MaxParticles = value; } }
+
+		public bool isPlaying { get { return _playing && !_paused; } }
+		public bool isPaused { get { return _paused; } }
+		public bool isStopped { get { return !_playing; } }
+		public bool IsAlive() { return _playing; }
+		public bool IsAlive(bool withChildren) { return _playing; }
+		public int particleCount { get { return _particleCount; } }
+
+		// Time into the current cycle (after the start delay).
+		public float time
+		{
+			get
+			{
+				float t = Math.Max(0f, _elapsed - m_StartDelay);
+				return m_Loop && m_Duration > 0f ? t % m_Duration : Math.Min(t, m_Duration);
+			}
+			set { _elapsed = m_StartDelay + Math.Max(0f, value); }
+		}
+
+		ParticleSystem[] Family(bool withChildren)
+		{
+			return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new ParticleSystem[] { this };
+		}
+
+		public void Play() { Play(true); }
+		public void Play(bool withChildren)
+		{
+			foreach (ParticleSystem p in Family(withChildren))
+			{
+				p._started = true;
+				if (p._paused)
+					p._paused = false;
+				else if (!p._playing)
+				{
+					p._playing = true;
+					p._elapsed = 0f;
+				}
+			}
+		}
+
+		public void Stop() { Stop(true); }
+		public void Stop(bool withChildren)
+		{
+			foreach (ParticleSystem p in Family(withChildren))
+			{
+				p._started = true;
+				p._playing = false;
+				p._paused = false;
+			}
+		}
+
+		public void Pause() { Pause(true); }
+		public void Pause(bool withChildren)
+		{
+			foreach (ParticleSystem p in Family(withChildren))
+				if (p._playing)
+					p._paused = true;
+		}
+
+		public void Clear() { Clear(true); }
+		public void Clear(bool withChildren)
+		{
+			foreach (ParticleSystem p in Family(withChildren))
+				p._particleCount = 0;
+		}
+
+		public void Emit(int count)
+		{
+			_particleCount = Math.Min(m_MaxParticles, _particleCount + Math.Max(0, count));
+		}
+
+		public void Simulate(float t) { Simulate(t, true); }
+		public void Simulate(float t, bool withChildren)
+		{
+			foreach (ParticleSystem p in Family(withChildren))
+			{
+				p._playing = true;
+				p._paused = true;
+				p._elapsed = t;
+			}
+		}
+
+		bool Live { get { return !_destroyed && _gameObject != null && !_gameObject._destroyed && !_gameObject._isAsset; } }
+
+		// Called by the frame loop once per frame: a playing system runs at its playback speed; one that doesn't loop stops after startDelay + duration.
+		internal static void TickAll()
+		{
+			float dt = Time.deltaTime;
+			foreach (ParticleSystem p in _all.ToArray())
+			{
+				if (!p.Live)
+				{
+					_all.Remove(p);
+					continue;
+				}
+				if (!p._gameObject.activeInHierarchy)
+				{
+					// Deactivated, a system stops; activated again, it plays on awake again.
+					p._playing = false;
+					p._paused = false;
+					p._started = false;
+					continue;
+				}
+				if (!p._started)
+				{
+					p._started = true;
+					if (p.m_PlayOnAwake)
+					{
+						p._playing = true;
+						p._elapsed = 0f;
+					}
+					continue;
+				}
+				if (!p._playing || p._paused)
+					continue;
+				p._elapsed += dt * p.m_PlaybackSpeed;
+				if (p.m_EnableEmission && p._elapsed > p.m_StartDelay)
+					p._particleCount = Math.Min(p.m_MaxParticles, Math.Max(p._particleCount, (int)((p._elapsed - p.m_StartDelay) * p.m_EmissionRate)));
+				if (!p.m_Loop && p._elapsed >= p.m_StartDelay + p.m_Duration)
+				{
+					p._playing = false;
+					p._particleCount = 0;
+				}
+			}
+		}
+	}
+
+	// The legacy particle emitter.
+	public class ParticleEmitter : Component
+	{
+		[SerializeField] bool m_Enabled = true;
+		[SerializeField] bool m_Emit = true;
+		[SerializeField] float m_MinEmission = 50f;
+		[SerializeField] float m_MaxEmission = 50f;
+		[NonSerialized] int _particleCount;
+
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool emit { get { return m_Emit; } set { m_Emit = value; } }
+		public float minEmission { get { return m_MinEmission; } set { m_MinEmission = value; } }
+		public float maxEmission { get { return m_MaxEmission; } set { m_MaxEmission = value; } }
+		public int particleCount { get { return _particleCount; } }
+
+		// A burst of the mean of min and max emission (the game's Random is left alone).
+		public void Emit()
+		{
+			Emit((int)Math.Round((m_MinEmission + m_MaxEmission) * 0.5f));
+		}
+
+		public void Emit(int count)
+		{
+			if (count > 0)
+				_particleCount += count;
+		}
+
+		public void ClearParticles() { _particleCount = 0; }
+	}
+}

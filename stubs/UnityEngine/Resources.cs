@@ -1,0 +1,67 @@
+// Stand-in for the Unity engine: Resources, answering with the assets the host registered by name (there is no asset folder headless).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone { get { return true; } }
+		public float progress { get { return 1f; } }
+		public bool allowSceneActivation = true;
+		public int priority;
+	}
+
+	public sealed class Resources
+	{
+		static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
+
+		// Host side: an asset under its Resources path (e.g. "Strings/strings_en") or its plain name.
+		public static void Register(string name, Object asset)
+		{
+			if (name == null)
+				throw new ArgumentNullException("name");
+			_assets[Normalize(name)] = asset;
+		}
+
+		public static void ClearRegistered() { _assets.Clear(); }
+
+		static string Normalize(string path)
+		{
+			return path.Replace('\\', '/').Trim('/');
+		}
+
+		static string LastSegment(string path)
+		{
+			int slash = path.LastIndexOf('/');
+			return slash < 0 ? path : path.Substring(slash + 1);
+		}
+
+		// By the whole path, else by the last path segment; null if there is none (of that type).
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (path == null)
+				return null;
+			string key = Normalize(path);
+			Object found;
+			if (_assets.TryGetValue(key, out found) && Fits(found, systemTypeInstance))
+				return found;
+			string last = LastSegment(key);
+			foreach (KeyValuePair<string, Object> pair in _assets)
+				if (LastSegment(pair.Key) == last && Fits(pair.Value, systemTypeInstance))
+					return pair.Value;
+			return null;
+		}
+
+		static bool Fits(Object asset, Type type)
+		{
+			return !Object.IsNull(asset) && (type == null || type.IsInstanceOfType(asset));
+		}
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+		public static void UnloadAsset(Object assetToUnload) { }
+	}
+}
