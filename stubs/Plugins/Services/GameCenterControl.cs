@@ -1,0 +1,42 @@
+// Stand-in for the game's Game Center wrapper GameCenterControl (achievements, leaderboards, friends).
+// No Game Center is reached: reports are recorded in ServiceLog (service "GameCenter") and printed; the
+// player is never signed in, so no friend who plays the game is known.
+using UnityEngine;
+
+public class GameCenterControl : MonoBehaviour
+{
+	private static GameCenterControl _instance;
+
+	public static GameCenterControl Instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = FindObjectOfType(typeof(GameCenterControl)) as GameCenterControl;
+				if (_instance == null)
+				{
+					GameObject controlObject = new GameObject("GameCenterControl");
+					DontDestroyOnLoad(controlObject);
+					_instance = controlObject.AddComponent<GameCenterControl>();
+				}
+			}
+			return _instance;
+		}
+	}
+
+	public int GameFriendsCount
+	{
+		get { return 0; }
+	}
+
+	public void ReportAchievement(string id, float percent)
+	{
+		ServiceLog.Record("GameCenter", "ReportAchievement", id, percent);
+	}
+
+	public void ReportScore(long score, string leaderboardId)
+	{
+		ServiceLog.Record("GameCenter", "ReportScore", score, leaderboardId);
+	}
+}
