@@ -214,7 +214,7 @@ public class EventInfoUI : MonoBehaviour
         if (_eventView != null && _eventView.EventData != null)
         {
             if (_eventView.State == WorldMapEventData.WorldMapEventState.Closed
-               || _eventView.State == WorldMapEventData.WorldMapEventState.Initializing)
+               || _eventView.State == WorldMapEventData.WorldMapEventState.Disabled)
             {
                 if (_buttonFight != null)
                 {
@@ -324,7 +324,7 @@ public class EventInfoUI : MonoBehaviour
         if (_eventView != null && _eventView.EventData != null)
         {
             if (_eventView.State == WorldMapEventData.WorldMapEventState.Closed
-               || _eventView.State == WorldMapEventData.WorldMapEventState.Initializing)
+               || _eventView.State == WorldMapEventData.WorldMapEventState.Disabled)
             {
                 if (_eventView.EventData.EventType == WorldMapEventData.WorldMapEventType.Caravan)
                 {

@@ -1966,7 +1966,7 @@ public class FlurryCaller
 			dict.Add("Player Level", _flurryManager.GameManager.PlayerProfile.CurrentLevel.ToString());
 			dict.Add("Battle Number", GetBattleNumber());
 			
-			if(cardData.EnumType == RewardCardData.RewardCardType.Quest)
+			if(cardData.EnumType == (int)QuestData.QuestType.Story)
 			{
 				FlurryManager.Instance.Logger.LogQuestProgression(dict);
 			}

@@ -1188,7 +1188,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
                                         ((State)_fsm.CurrentState).PerfectlyBreak(EnemyController.PossiblePerfectBreakDirectionSlash);
 
                                         // apply the turnings here.
-                                        if (EnemyController.PossiblePerfectBreakDirection == WorldCameraController.TurningDir.Left)
+                                        if (EnemyController.PossiblePerfectBreakDirection == CombatEnums.DodgeDirection.Left)
                                           {
 
                                               _combatCamera.ExecutePerfectBreak(_perfectBreakConfig.PerfectBreakTurningAngle, PerfectBreakCameraBehaviour.PerfectBreakConfig.MOVE_LEFT);
@@ -1243,7 +1243,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
                                     ((State)_fsm.CurrentState).PerfectlyBreak(EnemyController.PossiblePerfectBreakDirectionSlash);
                                     RaiseEventStartPerfectBreak();
                                     // apply the turnings here.
-                                    if (EnemyController.PossiblePerfectBreakDirection == WorldCameraController.TurningDir.Left)
+                                    if (EnemyController.PossiblePerfectBreakDirection == CombatEnums.DodgeDirection.Left)
                                     {
 
                                         _combatCamera.ExecutePerfectBreak(_perfectBreakConfig.PerfectBreakTurningAngle, PerfectBreakCameraBehaviour.PerfectBreakConfig.MOVE_LEFT);

@@ -133,7 +133,7 @@ public class ModelSpawner : MonoBehaviour
 
                 // Add box colliders for collision detection with other enemies' weapons and the player's weapons only at the highest graphics setting,
 				// since this is expensive and we can save a huge amount of time on the devices which don't support bumped diffuse graphics
-				if (GfxQualitySettings.Quality >= GfxQualitySettings.GfxQualityLevel.High)
+				if (GfxQualitySettings.Quality >= GfxQualitySettings.GfxQuality.High)
 				{
 					_modelBodyInstance.AddComponent<BoxCollider>();
 					Vector3 size = _modelBodyInstance.GetComponent<BoxCollider>().size;
@@ -175,7 +175,7 @@ public class ModelSpawner : MonoBehaviour
 			
 			// Add box colliders for collision detection with other enemies' weapons and the player's weapons only at the highest graphics setting,
 			// since this is expensive and we can save a huge amount of time on the devices which don't support bumped diffuse graphics
-			if (GfxQualitySettings.Quality >= GfxQualitySettings.GfxQualityLevel.High)
+			if (GfxQualitySettings.Quality >= GfxQualitySettings.GfxQuality.High)
 			{
 				_modelHeadInstance.AddComponent<BoxCollider>();
 				Vector3 size = _modelHeadInstance.GetComponent<BoxCollider>().size;
@@ -234,7 +234,7 @@ public class ModelSpawner : MonoBehaviour
 		}
 		
 		// Don't set the blob shadows for low graphics levels
-		if (GfxQualitySettings.Quality < GfxQualitySettings.GfxQualityLevel.Poor &&
+		if (GfxQualitySettings.Quality > GfxQualitySettings.GfxQuality.Fallback &&
 			_modelLeftBlobShadow !=  null && _modelRightBlobShadow != null)
 		{
 			_modelLeftBlobShadowInstance = Instantiate(_modelLeftBlobShadow) as GameObject;

@@ -252,7 +252,7 @@ public class CombatController : MonoBehaviour {
 	public void SaveLifeInAcordanceWithProfile(WorldMapActData.CombatData.EventMasteryLevel data, bool victory)
 	{
 		if (_playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndFixedLifeIfDied
-			|| _playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButton)
+			|| _playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndRestoreLastIfDied)
 		{
 			if(_playerProfile.PlayerConfig.Stats.CurrentHp > 0 && !_guiController.IsPotionTutorial)
 			{

@@ -208,7 +208,7 @@ public class PlayHavenManagerWrapper : MonoBehaviour
 
                 foreach (ItemData setItemData in itemSet.Elements)
                 {
-                    if (ItemData.GetItemType(setItemData) == ItemData.ItemType.Equipment)
+                    if (ItemData.GetItemType(setItemData) == ItemData.ItemType.Equippable)
                     {
                         hasEquipmentInSet = true;
 
@@ -226,7 +226,7 @@ public class PlayHavenManagerWrapper : MonoBehaviour
                 }
             }
 
-            if (ItemData.GetItemType(itemData) == ItemData.ItemType.Equipment && GameManager.Instance.PlayerProfile.PlayerInventory.GetItemAmount(itemData.Id) <= 0)
+            if (ItemData.GetItemType(itemData) == ItemData.ItemType.Equippable && GameManager.Instance.PlayerProfile.PlayerInventory.GetItemAmount(itemData.Id) <= 0)
             {
                 bought = false;
             }
@@ -519,7 +519,7 @@ public class PlayHavenManagerWrapper : MonoBehaviour
 
         foreach (ItemInventory itemInventoryData in GameManager.Instance.PlayerProfile.PlayerInventory)
         {
-            if (ItemData.GetItemType(itemInventoryData.ItemData) == ItemData.ItemType.Equipment)
+            if (ItemData.GetItemType(itemInventoryData.ItemData) == ItemData.ItemType.Equippable)
             {
                 loadedInventory.Add(itemInventoryData.ItemData.Id);
                 inventoryCount++;

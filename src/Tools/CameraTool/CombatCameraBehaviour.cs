@@ -169,7 +169,7 @@ public class AttackCameraBehaviour : ICameraBehaviour
             }
         }
 
-        if (config.BackShake != ShakeCameraBehaviour.ShakeConfig.NO_SHAKE)
+        if (config.BackShake != ShakeCameraBehaviour.ShakeConfig.NONE)
         {
             _blockShake = true;
             _blockShakeStartTime = Time.time + _moveBackTime + _moveTime;
@@ -389,7 +389,7 @@ public class CombatCameraConfig : ScriptableObject, ICombatCameraConfig
         _damageCamera.StopBehaviour();
         _attackCamera.StopBehaviour();
 
-        if (id == PerfectBreakCameraBehaviour.PerfectBreakConfig.LEFT)
+        if (id == PerfectBreakCameraBehaviour.PerfectBreakConfig.MOVE_LEFT)
         {
             _perfectBreakCamera.SetConfig(_perfectBreakCamera.PerfectBreakLeft);
         }

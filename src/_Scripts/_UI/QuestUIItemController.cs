@@ -95,7 +95,7 @@ public class QuestUIItemController : MonoBehaviour
 			}
 			
 			// update currency control
-			if(quest.QuestData.QuestMode == QuestType.Daily)
+			if(quest.QuestData.QuestMode == QuestData.QuestType.Random)
 			{
 				// update reward description
 				if(quest.QuestData.Reward.SoftCurrency > 0)
@@ -159,7 +159,7 @@ public class QuestUIItemController : MonoBehaviour
 				}
 				else
 				{
-					if(quest.QuestData.QuestMode == QuestType.Daily)
+					if(quest.QuestData.QuestMode == QuestData.QuestType.Random)
 					{
 						questDescription = questDescription + " - " + rewardCurrency;
 					}

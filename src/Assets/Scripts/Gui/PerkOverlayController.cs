@@ -824,7 +824,7 @@ public class PerkOverlayController : MonoBehaviour {
 	// This gets called when the Buy Perks Offer gets any result
 	private void BuyUnlockAllPerksResult(StoreData storeData, BuyHelper.BuyResult result) {
 		switch(result) {
-			case BuyHelper.BuyResult.Successful:
+			case BuyHelper.BuyResult.Success:
 				UnlockAllPerks();
 				break;
 			default:
@@ -836,7 +836,7 @@ public class PerkOverlayController : MonoBehaviour {
 	// This gets called when the Buy Slot Offer gets any result
 	private void BuySlotResult(StoreData storeData, BuyHelper.BuyResult result) {
 		switch(result) {
-			case BuyHelper.BuyResult.Successful:
+			case BuyHelper.BuyResult.Success:
 				// Make empty the bought slot
 				int i;
 				if(storeData.Id == _unlockSlot1Offer.StoreDataInfo.Id) {
@@ -858,7 +858,7 @@ public class PerkOverlayController : MonoBehaviour {
 	// When the buy perk rank process ends
 	private void BuyUnlockRankResult(StoreData storeData, BuyHelper.BuyResult result) {
 		switch(result) {
-			case BuyHelper.BuyResult.Successful:
+			case BuyHelper.BuyResult.Success:
 				UnlockRank(_cardControllerToBuy.Perk, _cardControllerToBuy.Rank);
 				break;
 			default:

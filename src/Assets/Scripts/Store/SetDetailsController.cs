@@ -113,7 +113,7 @@ public class SetDetailsController : MonoBehaviour
 
 	void HandleBuyResult (StoreData storeData, BuyHelper.BuyResult result)
 	{
-		if ( result == BuyHelper.BuyResult.SUCCESS ) {
+		if ( result == BuyHelper.BuyResult.Success ) {
 			EventCloseSetDetails();
 			PopupManager.Instance.ShowSimplePopup(LocaleManager.GetString(_storeRemotePurchaseSuccessfulTitleId), LocaleManager.GetString(_storeRemotePurchaseSuccessfulId), PopupManager.PopupType.Small);
 		}

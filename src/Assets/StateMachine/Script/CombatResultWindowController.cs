@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TinyBestiary;
 using System.Collections.Generic;
 
 public class ResultVictoryData

@@ -199,7 +199,7 @@ public class QuestsManager : MonoBehaviour
                         }
                         else
                         {
-                            if (quest.State != QuestData.QuestState.Inactive
+                            if (quest.State != QuestData.QuestState.Disabled
                             && quest.State != QuestData.QuestState.Active
                             && quest.State != QuestData.QuestState.Failed)
                             {
@@ -300,7 +300,7 @@ public class QuestsManager : MonoBehaviour
                 continue;
             }
 
-            if (questData.QuestMode == QuestData.QuestMode.Main)
+            if (questData.QuestMode == QuestData.QuestType.Story)
             {
                 int state;
                 if (_savedStoryDatabase != null && _savedStoryDatabase.TryGetValue(questData.Id, out state))

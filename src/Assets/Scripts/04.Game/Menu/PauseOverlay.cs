@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using HUD;
 using System.Collections.Generic;
 
 public class PauseOverlay : MonoBehaviour
@@ -240,7 +239,7 @@ public class PauseOverlay : MonoBehaviour
                 _boughtStoreData = storeData;
 
                 ItemConsumablePack pack = (storeData.ItemData as ItemConsumablePack);
-                if (pack != null && pack.Type == ItemConsumablePack.PackType.Consumable)
+                if (pack != null && pack.Type == ItemConsumablePack.ConsumableType.Potion)
                 {
                     PopupManager.Instance.ShowSingleButtonPopup(
                         _remotePurchaseSuccessfulTitleTextId,
@@ -402,7 +401,7 @@ public class PauseOverlay : MonoBehaviour
     {
         if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP)
         {
-            var popup = PopupManager.Instance.ShowTwoButtonPopup(_warningTextId, _restartWarningTextId, PopupManager.PopupType.Small,
+            PopupManager.Instance.ShowTwoButtonPopup(_warningTextId, _restartWarningTextId, PopupManager.PopupType.Small,
                 _okTextId, "EventRestartPopUp", this, _cancelTextId);
         }
     }
@@ -419,12 +418,12 @@ public class PauseOverlay : MonoBehaviour
                 if (combatController.FirstPlay)
                 {
                     WindowManager.Instance.CloseAllWindows();
-                    var popup = PopupManager.Instance.ShowTwoButtonPopup("Quit", "QuitConfirm", PopupManager.PopupType.Small,
+                    PopupManager.Instance.ShowTwoButtonPopup("Quit", "QuitConfirm", PopupManager.PopupType.Small,
                         "buttonYes", "QuitConfirmed", GameManager.Instance, "buttonNo");
                     return;
                 }
             }
-            var popup2 = PopupManager.Instance.ShowTwoButtonPopup(_warningTextId, _surrenderWarningTextId, PopupManager.PopupType.Small,
+            PopupManager.Instance.ShowTwoButtonPopup(_warningTextId, _surrenderWarningTextId, PopupManager.PopupType.Small,
                 _okTextId, "EventSurrenderPopUp", this, _cancelTextId);
         }
     }

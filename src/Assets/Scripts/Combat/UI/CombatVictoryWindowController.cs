@@ -446,7 +446,7 @@ public class CombatVictoryWindowController : CombatWindowController
     
     private void HandleBuyResult(StoreData storeData, BuyHelper.BuyResult result)
     {
-        if (result == BuyHelper.BuyResult.Successful)
+        if (result == BuyHelper.BuyResult.Success)
         {
             _ready = true;
             if (storeData.BuyCost.HardCurrency <= 0 && storeData.BuyCost.SoftCurrency > 0)

@@ -74,4 +74,32 @@ public class PlayerPerks
 
         saveObject[SAVE_TAG_PERK_LEVEL_UNLOCK] = saveArray;
     }
+
+    public void Load (SaveObject saveObject, SaveDocument document)
+    {
+        if (saveObject == null)
+        {
+            return;
+        }
+
+        SaveArray saveArray = (SaveArray)saveObject[SAVE_TAG_PERK_SLOTS];
+
+        if (saveArray != null)
+        {
+            for (int i = 0; i < saveArray.Count && i < _perkSlot.Length; i++)
+            {
+                _perkSlot[i] = (PerkSlotType)(int)saveArray[i];
+            }
+        }
+
+        saveArray = (SaveArray)saveObject[SAVE_TAG_PERK_LEVEL_UNLOCK];
+
+        if (saveArray != null)
+        {
+            for (int i = 0; i < saveArray.Count && i < _perkLevelForcedUnlock.Length; i++)
+            {
+                _perkLevelForcedUnlock[i] = (int)saveArray[i];
+            }
+        }
+    }
 }

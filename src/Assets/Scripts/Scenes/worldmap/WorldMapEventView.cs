@@ -313,7 +313,7 @@ public class WorldMapEventView
 							}
 							else
 							{
-								if(_event.MasteryLevel == WorldMapActData.CombatData.EventMasteryLevel.LevelZero)
+								if(_event.MasteryLevel == WorldMapActData.CombatData.EventMasteryLevel.None)
 								{
 									_sprite.DoAnim(1);
 								}

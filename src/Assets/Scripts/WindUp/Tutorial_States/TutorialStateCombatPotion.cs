@@ -140,7 +140,7 @@ public class TutorialStateCombatPotion : TutorialManager.TutorialState
     /// <param name="state" cref="PotionMenuController.PotionMenuState">Current state of the Potion menu.</param>
     public void GuiPotionMenuAction(PotionMenuController.PotionMenuState state)
     {
-        if (state == PotionMenuController.PotionMenuState.Idle)
+        if (state == PotionMenuController.PotionMenuState.RaisingPanel)
         {
             if (this._waitPlayerOpenPotionMenu)
             {

@@ -10,7 +10,7 @@ public class CameraOscilate : CameraShake {
 	private float _oscilationStartTime = 0.0f;
 	private bool _active = false;
 
-	public void Shake()
+	public override void Shake()
 	{
 		_oscilationStartTime = Time.time;
 		_active = true;

@@ -13,7 +13,7 @@ public class CameraVibrate : CameraShake {
 	public float _maxForce = 0.5f;
 	public float _density = 0.5f;
 
-	public void Shake()
+	public override void Shake()
 	{
 		// Instancia curvas de animação
 		_shakeAnimX = new AnimationCurve();

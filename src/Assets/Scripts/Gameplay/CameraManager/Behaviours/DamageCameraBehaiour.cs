@@ -31,7 +31,7 @@ public class DamageCameraBehaiour : ICameraBehaviour {
 			_config = config;
 			CreateAnimationCurve();
 			
-			if (_config.Shake != ShakeCameraBehaviour.ShakeConfig.CONFIG_NONE)
+			if (_config.Shake != ShakeCameraBehaviour.ShakeConfig.NONE)
 			{
 				DamageStartedDelegate(_config.Shake);
 			}
