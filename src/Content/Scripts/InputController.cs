@@ -350,6 +350,9 @@ public class InputController : MonoBehaviour, IInputInterface
             }
         }
 
+        if ( Input.touches.Length > 0 && Input.GetTouch( 0 ).phase == TouchPhase.Moved && _inputDown && !_swipeHappened && Gesture.Recognize( _touchStartPosition, Input.GetTouch( 0 ).position, _minimumGestureAmplitude, out _gestureData ) )
+            setGestureData( _gestureData );
+
         if ( Input.touches.Length > 0 )
         {
             if ( Input.GetTouch( 0 ).phase == TouchPhase.Ended || Input.GetTouch( 0 ).phase == TouchPhase.Canceled )
