@@ -48,8 +48,8 @@ public class TutorialManager : MonoBehaviour
 
 	public TutorialData				_tutorialData;
 	
-	private bool					_firstPlay;
-	private bool					_secondTutorialFirstTime;
+	private bool					_firstPlay = true;
+	private bool					_secondTutorialFirstTime = true;
 	private bool					_finishedCombatBeforeStoreTutorial = false;
 	private bool					_finishedStoreTutorial			= false;
 	private bool					_finishedFirstTimeOnPotionTutorial = false;
