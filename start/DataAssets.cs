@@ -19,12 +19,22 @@ public static class DataAssets
 		Culture = CultureInfo.InvariantCulture
 	});
 
-	// Every *.json under the folder (but Server/) holds one asset or an array of them: {"$type": class, "name": ..., fields...}.
-	// Every other file is a TextAsset named after the file. Assets are created first, then filled, so they may name each other.
+	static readonly List<KeyValuePair<Object, JObject>> _pending = new List<KeyValuePair<Object, JObject>>();
+
+	// Create, then Fill: the whole load when no prefab stands between them.
 	public static void Load(string folder)
 	{
+		Create(folder);
+		Fill();
+	}
+
+	// Every *.json under the folder (but Server/) holds one asset or an array of them: {"$type": class, "name": ..., fields...}.
+	// Every other file is a TextAsset named after the file. The assets are created and registered here, unfilled, so that
+	// prefabs built next may hold them; Fill then fills them, when the prefabs they name are registered too.
+	public static void Create(string folder)
+	{
 		Resources.ClearRegistered();
-		List<KeyValuePair<Object, JObject>> pending = new List<KeyValuePair<Object, JObject>>();
+		_pending.Clear();
 		foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
 		{
 			string relative = Path.GetRelativePath(folder, file);
@@ -50,11 +60,26 @@ public static class DataAssets
 					: ScriptableObject.CreateInstance(type);
 				asset.name = (string)json["name"] ?? fileName;
 				Resources.Register(asset.name, asset);
-				pending.Add(new KeyValuePair<Object, JObject>(asset, json));
+				_pending.Add(new KeyValuePair<Object, JObject>(asset, json));
 			}
 		}
-		foreach (KeyValuePair<Object, JObject> p in pending)
-			Fill(p.Key, p.Value);
+	}
+
+	// Fills the created assets with their fields; a field naming an asset or a prefab gets the registered one.
+	public static void Fill()
+	{
+		foreach (KeyValuePair<Object, JObject> p in _pending)
+		{
+			try
+			{
+				Fill(p.Key, p.Value);
+			}
+			catch (Exception e)
+			{
+				throw new InvalidDataException(p.Key.name + ": " + e.Message, e);
+			}
+		}
+		_pending.Clear();
 	}
 
 	static void Fill(object target, JObject json)
@@ -74,7 +99,10 @@ public static class DataAssets
 	{
 		if (name == null)
 			return null;
-		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+		// the game's, the engine's, the plug-ins' and the start's own, loaded or not yet, then any other loaded one
+		List<Assembly> assemblies = new List<Assembly> { typeof(GameManager).Assembly, typeof(Object).Assembly, typeof(UIManager).Assembly, typeof(DataAssets).Assembly };
+		assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+		foreach (Assembly a in assemblies)
 		{
 			Type t = a.GetType(name, false);
 			if (t != null)
@@ -134,6 +162,10 @@ public static class DataAssets
 			Object found = Resources.Load(name, objectType);
 			if (found != null)
 				return found;
+			// a component (a Transform...) is named by its prefab
+			GameObject prefab = typeof(Component).IsAssignableFrom(objectType) ? Resources.Load(name, typeof(GameObject)) as GameObject : null;
+			if (prefab != null && prefab.GetComponent(objectType) != null)
+				return prefab.GetComponent(objectType);
 			Object placeholder = Placeholder(name, objectType);
 			if (placeholder == null)
 				throw new InvalidDataException("no asset named " + name + " of type " + objectType.Name);

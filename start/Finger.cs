@@ -1,5 +1,6 @@
 // The host's part: a finger on the screen, as the typed commands tap, hold, release, swipe and touch.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Finger
@@ -75,11 +76,47 @@ public static class Finger
 	// The screen point where a finger hits the object at this scene path, through the camera that shows it.
 	static Vector2? PointOf(string path)
 	{
-		GameObject go = GameObject.Find(path);
+		GameObject go = Find(path);
 		Vector2 point;
 		if (go != null && UIManager.FindScreenPoint(go, out point))
 			return point;
 		Console.WriteLine(go == null ? "nothing at " + path : "not on screen: " + path);
+		return null;
+	}
+
+	// The object at a scene path ("root/child/child"): the first shown one. Where shown objects share a path (a flag of the map, a row of
+	// a list), a label's text in brackets after the path picks the one that shows it: "UICamera/FlagBattle(Clone)[Battle2]".
+	public static GameObject Find(string path)
+	{
+		string text = null;
+		int open = path.LastIndexOf('[');
+		if (open > 0 && path.EndsWith("]"))
+		{
+			text = path.Substring(open + 1, path.Length - open - 2);
+			path = path.Substring(0, open);
+		}
+		string[] names = path.Trim('/').Split('/');
+		List<Transform> found = new List<Transform>();
+		foreach (GameObject root in EngineHost.RootObjects())
+			if (root.name == names[0] && root.activeInHierarchy)
+				found.Add(root.transform);
+		for (int i = 1; i < names.Length; i++)
+		{
+			List<Transform> next = new List<Transform>();
+			foreach (Transform t in found)
+				foreach (Transform child in t)
+					if (child.name == names[i] && child.gameObject.activeInHierarchy)
+						next.Add(child);
+			found = next;
+		}
+		foreach (Transform t in found)
+		{
+			if (text == null)
+				return t.gameObject;
+			foreach (SpriteText label in t.GetComponentsInChildren<SpriteText>())
+				if (label.PlainText == text)
+					return t.gameObject;
+		}
 		return null;
 	}
 }

@@ -2,10 +2,14 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 public class GameRunner : IDisposable
 {
+	// the game server's address the user set (GAME_UPDATE_URL), read once: without one, each runner points the game at its own server
+	static readonly string UserUpdateUrl = Environment.GetEnvironmentVariable("GAME_UPDATE_URL");
+
 	readonly UpdateServer _server;
 
 	public GameRunner()
@@ -15,15 +19,18 @@ public class GameRunner : IDisposable
 		UnityEngine.Random.seed = string.IsNullOrEmpty(seed) ? 1 : int.Parse(seed, CultureInfo.InvariantCulture);
 		_server = new UpdateServer();
 		_server.Start(Path.Combine(DataFolder, "Server"));
-		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_UPDATE_URL")))
+		if (string.IsNullOrEmpty(UserUpdateUrl))
 			Environment.SetEnvironmentVariable("GAME_UPDATE_URL", _server.BaseUrl);
-		DataAssets.Load(DataFolder);
+		// assets first (unfilled), then the prefabs that may hold them, then the assets' fields, which may name the prefabs
+		DataAssets.Create(DataFolder);
+		Prefabs.Build();
+		DataAssets.Fill();
 		Scenes.Register();
 		Application.LoadLevel(Scenes.First);
 		EngineHost.Step(EngineHost.FrameTime);
 	}
 
-	// src/Data, found upwards from the program's folder or the current one.
+	// src/Data, found upwards from the program's folder or the current one, else where the program was built from.
 	public static string DataFolder
 	{
 		get
@@ -32,6 +39,9 @@ public class GameRunner : IDisposable
 				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
 					if (Directory.Exists(Path.Combine(d.FullName, "src", "Data")))
 						return Path.Combine(d.FullName, "src", "Data");
+			foreach (AssemblyMetadataAttribute a in typeof(GameRunner).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
+				if (a.Key == "DataFolder" && Directory.Exists(a.Value))
+					return Path.GetFullPath(a.Value);
 			throw new DirectoryNotFoundException("src/Data");
 		}
 	}

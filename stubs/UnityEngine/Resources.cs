@@ -58,6 +58,16 @@ namespace UnityEngine
 			return !Object.IsNull(asset) && (type == null || type.IsInstanceOfType(asset));
 		}
 
+		// The loaded assets of a type (each once), in the order they were registered.
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			List<Object> found = new List<Object>();
+			foreach (Object asset in _assets.Values)
+				if (Fits(asset, type) && !found.Contains(asset))
+					found.Add(asset);
+			return found.ToArray();
+		}
+
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 

@@ -21,6 +21,9 @@ namespace UnityEngine
 	{
 		static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
+		// requests not answered yet: a frame waits for them (the servers are on this machine), so that runs repeat
+		static int _inFlight;
+
 		readonly string _url;
 		readonly System.Threading.CancellationTokenSource _cancel = new System.Threading.CancellationTokenSource();
 		volatile bool _done;
@@ -33,6 +36,7 @@ namespace UnityEngine
 		{
 			_url = url;
 			threadPriority = ThreadPriority.Normal;
+			System.Threading.Interlocked.Increment(ref _inFlight);
 			Task.Run(() => Fetch());
 		}
 
@@ -75,7 +79,16 @@ namespace UnityEngine
 			finally
 			{
 				_done = true;
+				System.Threading.Interlocked.Decrement(ref _inFlight);
 			}
+		}
+
+		// Waits (at most the timeout) until every request made so far is answered.
+		internal static void WaitForInFlight(TimeSpan timeout)
+		{
+			DateTime end = DateTime.UtcNow + timeout;
+			while (System.Threading.Volatile.Read(ref _inFlight) > 0 && DateTime.UtcNow < end)
+				System.Threading.Thread.Sleep(1);
 		}
 
 		bool IAsyncWait.IsDone { get { return _done; } }

@@ -150,6 +150,7 @@ public class UIManager : MonoBehaviour
 		_pressed = null;
 		RaycastHit hit;
 		Component control = ControlAt(pos, out hit);
+		UIBistateInteractivePanel.FingerDownOn(hit.collider != null ? hit.collider.gameObject : null);
 		if (control != null && TakesInput(control))
 		{
 			_pressed = control;

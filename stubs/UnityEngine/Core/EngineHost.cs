@@ -111,6 +111,7 @@ namespace UnityEngine
 
 		public static void Step(float dt)
 		{
+			WWW.WaitForInFlight(TimeSpan.FromSeconds(10));
 			Input.BeginFrame();
 			Time._unscaledDelta = dt;
 			Time._delta = dt * Time.timeScale;

@@ -434,20 +434,18 @@ public class GameManager : MonoBehaviour
 
 		if (_tutorialManager != null && _tutorialManager.FirstPlay)
 		{
-			// the first fight comes before the map
+			// a new player's map opens on the first fight (the flag tutorial leads there)
 			WorldMapManager.Instance.SetInitialEvent();
-			ChangeState(State.COMBAT);
 		}
-		else
-		{
-			ChangeState(State.WORLD_MAP);
-		}
+		ChangeState(State.WORLD_MAP);
 	}
 
 	private void NewProfile()
 	{
 		_newProfile = true;
 		_playerProfile.Reset();
+		// the potions' states start as a save without them gives
+		_playerProfile.PotionsState.Load(null, null);
 		_playerProfile.AddSoftCurrency(_initialSoftCurrency);
 		_playerProfile.AddHardCurrency(_initialHardCurrency);
 		_playerProfile.transfer(true);

@@ -207,6 +207,8 @@ public class WorldMapEventView
 	
 	private void UpdateState()
 	{
+		UpdateView();
+
 		switch(State)
 		{
 			case WorldMapEventData.WorldMapEventState.Enabled:
@@ -230,8 +232,6 @@ public class WorldMapEventView
 				break;
 			}
 		}
-
-		UpdateView();
 	}
 
 	private void UpdateView()
@@ -283,7 +283,7 @@ public class WorldMapEventView
 							if(_event.EventData.EventType == WorldMapEventData.WorldMapEventType.Cinematic)
 							{
 								_text.Hide(false);							
-								_text.text = _event.EventData.MapTitle;
+								_text.text = LocaleManager.GetString(_event.EventData.MapTitle);
 							}
 							else if(_event.EventData.EventType != WorldMapEventData.WorldMapEventType.Caravan)
 							{

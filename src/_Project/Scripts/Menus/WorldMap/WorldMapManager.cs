@@ -23,7 +23,7 @@ public class WorldMapManager : MonoBehaviour
 	private bool _focusOnLastBattle;
 
 	private bool _isCaravanVisible;
-	private string _lastWonBattleEventId;
+	private string _lastWonBattleEventId = string.Empty;
 	private DateTime _caravanTimerLastEvent = DateTime.MinValue;
 
 	//data
@@ -403,7 +403,7 @@ public class WorldMapManager : MonoBehaviour
 					{
 						foundCine = true;
 					}
-					else if ( dependency.State != WorldMapEventData.WorldMapEventState.Completed && dependency.State != WorldMapEventData.WorldMapEventState.Closed)
+					else if ( _eventsList[dependency.Id].State != WorldMapEventData.WorldMapEventState.Completed && _eventsList[dependency.Id].State != WorldMapEventData.WorldMapEventState.Closed)
 					{
 						complete = false;
                         break;

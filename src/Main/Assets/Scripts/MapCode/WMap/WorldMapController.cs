@@ -800,7 +800,7 @@ public class WorldMapController : MonoBehaviour
 						WorldMapBattleEventData data = enventView.EventData as WorldMapBattleEventData;
 						if (data != null)
 						{
-							allThreeStars = allThreeStars && (data.CombatData.MasteryLevel == WorldMapActData.CombatData.EventMasteryLevel.LevelThree);
+							allThreeStars = allThreeStars && (enventView.SceneEvent.MasteryLevel == WorldMapActData.CombatData.EventMasteryLevel.LevelThree);
 						}
                     }
                 }
@@ -1143,7 +1143,7 @@ public class WorldMapController : MonoBehaviour
     
     void OnEventInfoHit(ref POINTER_INFO inf)
     {
-        if (inf.evt == POINTER_INFO.INPUT_EVENT.RELEASE)
+        if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP)
         {
             OnEventHit(_currentEventView);
         }
@@ -1152,7 +1152,7 @@ public class WorldMapController : MonoBehaviour
     void OnBannerInfoHit(ref POINTER_INFO inf)
     {
 		
-        if (inf.evt == POINTER_INFO.INPUT_EVENT.RELEASE)
+        if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP)
         {
             OnBannerHit(_currentEventView);
         }

@@ -1,0 +1,100 @@
+// The host's part: the Boot scene (GameManager.SCENE_BOOT). The game's managers, which live on (DontDestroyOnLoad) into every screen:
+// the root "GameManager" with GameManager first and the managers beside it, the popup and window managers, the ads wrapper, and
+// "AppManager", whose version check starts the game (GameManager.StartGame).
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static void Boot()
+	{
+		UICamera();
+		UIManager();
+
+		// the root is built inactive and activated last, when its fields are set and AppManager is live
+		GameObject root = new GameObject("GameManager");
+		root.SetActive(false);
+		GameManager game = root.AddComponent<GameManager>();
+		game._playerDataBase = Asset<PlayerDataBase>("PlayerDataBase");
+		List<ItemDataList> items = new List<ItemDataList>();
+		List<ItemDataList> subscriptions = new List<ItemDataList>();
+		foreach (ItemDataList list in Assets<ItemDataList>())
+			(IsSubscriptionList(list) ? subscriptions : items).Add(list);
+		game._itemDataLists = items.ToArray();
+		game._subscriptionDataLists = subscriptions.ToArray();
+		game._offerDataLists = Assets<OfferDataList>();
+		RatemeData[] rateme = Assets<RatemeData>();
+		game._ratemeData = rateme.Length > 0 ? rateme[0] : null;
+		game._GGNCollection = Collection(root.transform, "GGNCollection", "ButtonVIP");
+		game._ALVEVELCollection = Collection(root.transform, "ALVEVELCollection", "ButtonALVEVEL");
+		game._initialSoftCurrency = 500;
+		game._initialHardCurrency = 10;
+		game._softCurrencyValueToRestore = 0;
+		game._hardCurrencyValueToRestore = 0;
+		game._enableAutoStoreBoss = true;
+		game._enableAutoStoreFrequency = true;
+		game._storeOpeningFrequency = 5;
+
+		root.AddComponent<FlurryManager>();
+		WorldMapManager worldMap = root.AddComponent<WorldMapManager>();
+		worldMap._worldMapActGroupData = Asset<WorldMapActGroupData>("WorldMap");
+		worldMap._caravanMinutesInterval = 60;
+		QuestsManager quests = root.AddComponent<QuestsManager>();
+		quests._quests = Asset<QuestsDataList>("Quests");
+		quests._maxStoryQuests = 3;
+		quests._maxRandomQuests = 3;
+		quests._randomQuestMinutesDuration = 1440;
+		// an inspector's lists start empty (the achievements' own data fills them)
+		AchievementsManager achievements = root.AddComponent<AchievementsManager>();
+		achievements._achievSpecialAttackData = new AchievementNonRegularAttackData[0];
+		achievements._achievLastAttackData = new AchievementNonRegularAttackData[0];
+		achievements._achievFightStyleVictoryData = new AchievementFightStyleVictoryData[0];
+		achievements._achievDefeatEnemyData = new AchievementDefeatEnemyData[0];
+		achievements._achievLevelUpData = new AchievementLevelUpData[0];
+		achievements._leaderboardTable = new LeaderboardData[0];
+		root.AddComponent<TutorialManager>();
+		BuyHelperFactory buy = root.AddComponent<BuyHelperFactory>();
+		buy._yes = "buttonYes";
+		buy._no = "buttonNo";
+		buy._remotePurchaseSuccessfulTitleTextId = "storeRemotePurchaseSuccessfulTitle";
+		buy._remotePurchaseSuccessfulTextId = "storeRemotePurchaseSuccessful";
+		buy._remotePurchaseFailTitleTextId = "storeRemotePurchaseFailTitle";
+		buy._remotePurchaseFailTextId = "storeRemotePurchaseFail";
+		root.AddComponent<RemotePurchase>();
+		root.AddComponent<WelcomeBackManager>()._dailyBonusDatabase = Asset<DailyBonusDatabase>("DailyBonus");
+		root.AddComponent<EtceteraManagerWrapper>();
+		root.AddComponent<Etcetera2ManagerWrapper>();
+
+		new GameObject("PlayHavenManagerWrapper").AddComponent<PlayHavenManagerWrapper>();
+		PopupManager popups = new GameObject("PopupManager").AddComponent<PopupManager>();
+		popups._ok = "buttonOk";
+		popups._cancel = "buttonNo";
+		popups._popupPrefabs = new PopupManager.Popups[(int)PopupManager.PopupType.NumberOfPopupTypes];
+		for (int i = 0; i < popups._popupPrefabs.Length; i++)
+		{
+			popups._popupPrefabs[i] = new PopupManager.Popups();
+			popups._popupPrefabs[i]._comment = ((PopupManager.PopupType)i).ToString();
+			popups._popupPrefabs[i]._popupWindow = Asset<GameObject>(Prefabs.Popup);
+		}
+		Child(null, "WindowManager", Vector3.zero).AddComponent<WindowManager>();
+		new GameObject("AppManager").AddComponent<AppManager>();
+
+		root.SetActive(true);
+	}
+
+	// A list holds subscriptions when its items are ItemSubscription.
+	static bool IsSubscriptionList(ItemDataList list)
+	{
+		return list.Items != null && list.Items.Length > 0 && list.Items[0] is ItemSubscription;
+	}
+
+	// A hidden holder of a template button that a screen clones by its name.
+	static GameObject Collection(Transform parent, string name, string buttonName)
+	{
+		GameObject collection = Child(parent, name, Vector3.zero);
+		collection.layer = UILayer;
+		Button(collection.transform, buttonName, Vector3.zero, null, null);
+		collection.SetActive(false);
+		return collection;
+	}
+}

@@ -1,0 +1,143 @@
+// Issue 9: the start reaches the world map; its flags, comics, caravan and buttons (shared/jobs-meta.md A1-A4).
+using System;
+using UnityEngine;
+using Xunit;
+
+public class WorldMapTests
+{
+	// From the start to the map, with the first battle's panel (shown by the map itself) closed by a tap on empty screen.
+	static TestGame StartOnMap()
+	{
+		TestGame game = new TestGame();
+		game.Run("wait 3", "touch", "wait 1");
+		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+		return game;
+	}
+
+	[Fact]
+	public void StartShowsTheMapWithItsActsFlagsAndCounters()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.Run("wait 3");
+			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+			Assert.Equal(2, WorldMapManager.Instance.Acts.Length);
+			string screen = game.Screen();
+			Assert.Contains("scene: WorldMap", screen);
+			Assert.Contains("UICamera/FlagActTitle(Clone)/Label: \"Act I: The Ludus\"", screen);
+			Assert.Contains("UICamera/FlagActTitle(Clone)/Label: \"Act II: The Colosseum\"", screen);
+			Assert.Contains("UICamera/FlagBattle(Clone)/Label: \"Battle1\"", screen);
+			Assert.Contains("UICamera/FlagBoss(Clone)/Label: \"Boss1\"", screen);
+			Assert.Contains("UICamera/FlagComic(Clone)/Label: \"Comic I\"", screen);
+			Assert.Contains("WorldMapUIController/Counters/LblBattles: \"00/7\"", screen);
+			Assert.Contains("WorldMapUIController/Top/LblSoftCurrency: \"500\"", screen);
+			// the first battle is open, the next one waits for it
+			Assert.Equal(WorldMapEventData.WorldMapEventState.Enabled, WorldMapManager.Instance.EventsList["Battle1"].State);
+			Assert.Equal(WorldMapEventData.WorldMapEventState.Disabled, WorldMapManager.Instance.EventsList["Battle2"].State);
+		}
+	}
+
+	[Fact]
+	public void TappingAFlagShowsItsEnemyAndFightEntersTheFight()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			Assert.DoesNotContain("Varro", game.Screen());
+			game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1");
+			string screen = game.Screen();
+			Assert.Contains("WorldMapController/InfoBattle(Clone)/LblEnemyName: \"Varro\"", screen);
+			Assert.Contains("WorldMapController/InfoBattle(Clone)/LblEnemyRank: \"Tiro\"", screen);
+			Assert.Contains("WorldMapController/InfoBattle(Clone)/LblEnemyThreat: \"Even\"", screen);
+			game.Run("tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
+			Assert.Equal(GameManager.State.COMBAT, game.State);
+			Assert.Equal("Battle1", WorldMapManager.Instance.CurrentEventData.Id);
+		}
+	}
+
+	[Fact]
+	public void TappingALockedFlagDoesNothing()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			game.Run("tap UICamera/FlagBattle(Clone)[Battle2]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
+			Assert.DoesNotContain("Crixus", game.Screen());
+			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+			Assert.NotEqual("Battle2", WorldMapManager.Instance.CurrentEventData.Id);
+		}
+	}
+
+	[Fact]
+	public void AComicPlaysAndIsMarkedWatched()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			// the two battles before the comic won, as the fight's end records them
+			foreach (string battle in new string[] { "Battle1", "Battle2" })
+			{
+				WorldMapManager.Instance.SetCurrentEvent(battle);
+				WorldMapManager.Instance.PlayerVictory(WorldMapActData.CombatData.EventMasteryLevel.LevelTwo);
+			}
+			GameManager.Instance.ReloadState();
+			game.Run("wait 2", "touch", "wait 1", "tap UICamera/FlagComic(Clone)[Comic I]", "wait 1");
+			Assert.Contains("WorldMapController/InfoComics(Clone)/LblTitle: \"The Slave Revolt\"", game.Screen());
+			game.Run("tap WorldMapController/InfoComics(Clone)/ButtonFight", "wait 0.5");
+			Assert.Equal(GameManager.State.CINEMATIC, game.State);
+			Assert.Contains("ComicStripController/LblText: \"Captured in Thrace, you are sold to a ludus.\"", game.Screen());
+			game.Run("wait 2");
+			Assert.Contains("The lanista hands you a sword", game.Screen());
+			game.Run("wait 2.5");
+			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+			Assert.Equal(WorldMapEventData.WorldMapEventState.Completed, WorldMapManager.Instance.EventsList["Comic1"].State);
+			Assert.Equal(WorldMapEventData.WorldMapEventState.Enabled, WorldMapManager.Instance.EventsList["Boss1"].State);
+		}
+	}
+
+	[Fact]
+	public void TheCaravanGivesItsRewardAndRestartsItsTimer()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			Assert.True(WorldMapManager.Instance.IsCaravanAvailable);
+			PlayerInventory inventory = GameManager.Instance.PlayerProfile.PlayerInventory;
+			Assert.Equal(0, inventory.GetItemAmount("PotionHealth"));
+			game.Run("tap UICamera/FlagCaravan(Clone)", "wait 1", "tap WorldMapController/InfoCaravan(Clone)/ButtonFight", "wait 1");
+			Assert.Equal(1, inventory.GetItemAmount("PotionHealth"));
+			Assert.False(WorldMapManager.Instance.IsCaravanAvailable);
+			Assert.InRange(WorldMapManager.Instance.GetSecondsUntilCaravanAvailable(), 59 * 60, 60 * 60);
+			Assert.Contains("Popup(Clone)/Message: \"The merchants leave you a gift: Health Potion.\"", game.Screen());
+		}
+	}
+
+	[Theory]
+	[InlineData("AnchorRight/ButtonStore", GameManager.State.STORE)]
+	[InlineData("AnchorRight/ButtonAddHC", GameManager.State.STORE)]
+	[InlineData("AnchorLeft/ButtonStats", GameManager.State.PLAYER_STATS)]
+	public void AMapButtonReachesItsScreen(string button, GameManager.State state)
+	{
+		using (TestGame game = StartOnMap())
+		{
+			game.Run("tap WorldMapUIController/" + button, "wait 0.5");
+			Assert.Equal(state, game.State);
+		}
+	}
+
+	[Fact]
+	public void TheOptionsDailyBonusAndAchievementsButtonsOpenTheirScreens()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			game.Run("tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5");
+			Assert.Contains("Options/TabSettings", game.Screen());
+			game.Run("tap Options/ButtonOk", "wait 0.5");
+			Assert.DoesNotContain("Options/TabSettings", game.Screen());
+
+			// their screens come with their own issues: the map asks for them
+			WorldMapUIController hud = GameObject.Find("WorldMapUIController").GetComponent<WorldMapUIController>();
+			int asked = 0;
+			hud.EventGoToDailyBonus += delegate { asked++; };
+			hud.EventGoToAchievements += delegate { asked++; };
+			game.Run("tap WorldMapUIController/AnchorLeft/ButtonDailyBonus", "tap WorldMapUIController/AnchorLeft/ButtonAchievements");
+			Assert.Equal(2, asked);
+		}
+	}
+}
