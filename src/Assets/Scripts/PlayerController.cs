@@ -566,7 +566,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
         StateDamage.ReEvalDamageTexture();
         StateAttack.ClearDamageTexture();
         ChangeNode("AttachRightHand");
-        ChangeNode("AttackLeftHand");
+        ChangeNode("AttachLeftHand");
 
         if (EventPlayerInitialized != null)
         {
@@ -596,7 +596,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
         this.ModelBody = this.Model.transform.Find("body");
         this.ModelHead = this.ModelSpawner.ModelHeadInstance.transform;
         this.ModelSword = this.ModelSpawner.ModelRightHandInstance.transform;
-        this.ModelShield = this.ModelSpawner.ModelRightHandInstance.transform;
+        this.ModelShield = this.ModelSpawner.ModelLeftHandInstance.transform;
         this.ModelLeftHandNode = this.ModelSpawner.GetLeftHandNode();
         this.ModelRightHandNode = this.ModelSpawner.GetRightHandNode();
 
@@ -1180,7 +1180,6 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
                                         _fsm.SetState(StatePerfectBreak);
                                         EnemyController.IsOpenForPerfectBreak = false;
                                         EnemyController.PlayerMissedPerfectBreak();
-                                        RaiseEventPerfectBreakFailed();
                                     }
                                     if (_fsm.CurrentState == StatePerfectBreak)
                                     {
@@ -1208,6 +1207,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
                                     if(!EnemyController.PerfectBreakTutorial)
                                     {
                                         EnemyController.PlayerMissedPerfectBreak();
+                                        RaiseEventPerfectBreakFailed();
                                         if (CanAttack())
                                         {
                                             if (_fsm.CurrentState != StateAttack)

@@ -293,6 +293,7 @@ public class CombatController : MonoBehaviour {
 
         _cameraController.GlobalOffset = _combatPosition;
         _combatCameraController.SetCameraConfig(_enemyData.CameraConfig);
+        _combatCameraController.Init(_combatTime);
 
         _questWonDuringCombat = new List<Quest>();
 
@@ -309,7 +310,6 @@ public class CombatController : MonoBehaviour {
 		_playerController.EventLost += PlayerLost;
 		_playerController.EventPlayerCountDownFinished += PlayerDied;
 		
-		_enemyController.EventStartCinematics += StartCinematics;
 
 		SecondChanceWindowController scw = GameObject.Find("ResultWindows").GetComponent<SecondChanceWindowController>();
 		scw.EventPlayerDied += HideSecondChanceScreen;

@@ -558,7 +558,7 @@ public class EnemyStateAttack : EnemyController.EnemyState
                     CombatEnums.AttackedResult result = CombatEnums.AttackedResult.None;
                     result = _owner.PlayerController.Attacked(attack);
 
-                    if (result == CombatEnums.AttackedResult.Hit)
+                    if (result == CombatEnums.AttackedResult.Damage)
                     {
                         if (attack.AttackType == CombatEnums.AttackType.Strong || _owner.PlayerController.GetHitPointsFactor() <= 0.5f)
                         {

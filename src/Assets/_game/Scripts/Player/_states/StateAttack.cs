@@ -394,7 +394,7 @@ public class PlayerStateAttack : PlayerController.State
 					_owner.EventLastAttackParrySuccessful();
 			}
 
-			_owner.SpecialAttackPoints += _owner.PlayerCombatData.SpecialAttacks[_owner.CurrentEnemyFightStyleIndex].Points.PlayerSuccessfulAttack;
+			_owner.SpecialAttackPoints += _owner.PlayerCombatData.SpecialAttacks[_owner.CurrentEnemyFightStyleIndex].Points.PlayerSuccessfulParry;
 		}
 
 		if(result == CombatEnums.AttackedResult.ParryFail)

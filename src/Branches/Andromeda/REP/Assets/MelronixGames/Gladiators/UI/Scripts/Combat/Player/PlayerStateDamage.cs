@@ -90,7 +90,7 @@ public class PlayerStateDamage : PlayerController.State
                 _damageAnimName = damageData.DamageDown;
                 break;
             case CombatEnums.Direction.DownLeft:
-                _damageAnimName = damageData.DamageRight;
+                _damageAnimName = damageData.DamageDownRight;
                 break;
             case CombatEnums.Direction.Left:
                 _damageAnimName = damageData.DamageRight;

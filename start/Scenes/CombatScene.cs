@@ -1,0 +1,486 @@
+// The host's part: the Combat scene (GameManager.SCENE_COMBAT), in its plainest form: the objects, names, tags,
+// components and fields that the fight's code looks up or reads (shared/jobs-combat.md B1-B5), nothing for looks.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static GameObject _playerPrefab;
+	static GameObject _enemyPrefab;
+	static GameObject _perksOverlayPrefab;
+	static GameObject _perkSlotFramePrefab;
+	static GameObject _perkCardPrefab;
+	static GameObject _textPopupPrefab;
+	static GameObject _victoryFeedbackPrefab;
+
+	static void Combat()
+	{
+		BuildFightPrefabs();
+
+		GameObject mainCamera = MainCamera().gameObject;
+		mainCamera.AddComponent<CameraController>();
+		mainCamera.AddComponent<CombatCameraController>()._defaultCameraConfiguration = Resources.Load<CombatCameraConfig>("CombatCamera");
+
+		GameObject combatPosition = new GameObject("CombatPosition");
+
+		GameObject uiCamera = UiCamera();
+		UIManager();
+
+		// the effects the fight spawns, found by name
+		GameObject effects = new GameObject("GeneralEffectsController");
+		GeneralEffectsController general = effects.AddComponent<GeneralEffectsController>();
+		general.EnemySpecialAttackSparkSpawner = new GameObject("EnemySpecialAttackSparkSpawner");
+		effects.GetComponent<ParryEffectController>()._parryParticle = FightPrefab("Effect");
+		SparkEffectController spark = effects.GetComponent<SparkEffectController>();
+		spark._sparkParticle = FightPrefab("Effect");
+		spark._criticalParticle = FightPrefab("Effect");
+		EnemyEffectsController enemyEffects = effects.GetComponent<EnemyEffectsController>();
+		enemyEffects._commonEffect = enemyEffects._blocklessEffect = enemyEffects._dodgelessEffect = FightPrefab("Effect");
+		enemyEffects._giantCommonEffect = enemyEffects._giantBlocklessEffect = enemyEffects._giantDodgelessEffect = FightPrefab("Effect");
+		BloodEffectsController blood = effects.GetComponent<BloodEffectsController>();
+		blood._bloodParticlePlayer = blood._bloodParticleEnemy = blood._bloodFlowHeadEmitterEnemy = blood._bloodFlowNeckEmitterEnemy = FightPrefab("Effect");
+		blood._bloodPoolPlayer = BloodPool(effects, "BloodPoolPlayer");
+		blood._bloodPoolEnemy = BloodPool(effects, "BloodPoolEnemy");
+		blood._spawnPosition = combatPosition.transform;
+		PlayerEffectsController playerEffects = effects.GetComponent<PlayerEffectsController>();
+		playerEffects._scratchEffect = playerEffects._attackEffect = playerEffects._comboEffect = FightPrefab("Effect");
+		playerEffects._criticalAttackEffect = playerEffects._specialAttackEffect = FightPrefab("Effect");
+		playerEffects._spawnPosition = playerEffects._spawnPositionDrain = FightChild(effects, "SpawnPosition").transform;
+		playerEffects._spawnPositionSpecialAttackCenter = FightChild(effects, "SpecialCenter").transform;
+		playerEffects._spawnPositionSpecialAttackLeft = FightChild(effects, "SpecialLeft").transform;
+		playerEffects._spawnPositionSpecialAttackRight = FightChild(effects, "SpecialRight").transform;
+		PowerUpEffectsController powerUp = effects.AddComponent<PowerUpEffectsController>();
+		powerUp._healthPotionEffect = powerUp._attackPowerPotionEffect = powerUp._staminaPotionEffect = powerUp._reviveEffect = FightPrefab("Effect");
+
+		foreach (string trail in new string[] { "EnemyRightWeaponTrail", "EnemyLeftWeaponTrail" })
+			new GameObject(trail).AddComponent<EnemyWeaponTrail>();
+
+		GameObject controller = new GameObject("CombatController");
+		CombatController combat = controller.AddComponent<CombatController>();
+		combat._playerPrefab = _playerPrefab;
+		combat._enemyPrefab = _enemyPrefab;
+		combat._combatPosition = combatPosition.transform;
+		combat._crowdController = new GameObject("Crowd").AddComponent<CrowdController>();
+		combat._cinematicPlayer = new GameObject("CinematicPlayer").AddComponent<CinematicPlayer>();
+		combat._combatPrepareController = CombatPrepare(uiCamera);
+		combat._pauseOverlay = PauseOverlay(uiCamera);
+		Hud(controller, uiCamera);
+		PerkController perks = controller.AddComponent<PerkController>();
+		perks._perksOverlayPrefab = _perksOverlayPrefab;
+		perks._perkCombatSlotFrame = _perkSlotFramePrefab;
+		GameObject prepareSlots = FightChild(combat._combatPrepareController.gameObject, "PerkSlots");
+		perks._perkCombatPrepareSlots = new PerkFrameController[3];
+		for (int i = 0; i < 3; i++)
+			perks._perkCombatPrepareSlots[i] = PerkFrame(FightChild(prepareSlots, "Slot" + i, -2f + 2f * i, -2f, 0f), "Frame");
+
+		ResultWindows(uiCamera);
+	}
+
+	#region The UI camera and its feedback
+
+	static GameObject UiCamera()
+	{
+		GameObject go = UICamera().gameObject;
+
+		TextFeedbackCombatController text = go.AddComponent<TextFeedbackCombatController>();
+		GameObject feedback = FightScreen(go, "Feedback", 10f);
+		text._outOfStamina = FightText(feedback, "OutOfStamina");
+		text._regularBlockSuccessful = FightText(feedback, "RegularBlockSuccessful");
+		text._regularBlockFail = FightText(feedback, "RegularBlockFail");
+		text._lastBlockSuccessful = FightText(feedback, "LastBlockSuccessful");
+		text._lastBlockFail = FightText(feedback, "LastBlockFail");
+		text._dodgeSuccessful = FightText(feedback, "DodgeSuccessful");
+		text._dodgeFail = FightText(feedback, "DodgeFail");
+		text._dodgeLastSuccessful = FightText(feedback, "DodgeLastSuccessful");
+		text._dodgeLastFail = FightText(feedback, "DodgeLastFail");
+		text._parrySuccessful = FightText(feedback, "ParrySuccessful");
+		text._parryFail = FightText(feedback, "ParryFail");
+		text._parryLastSuccessful = FightText(feedback, "ParryLastSuccessful");
+		text._parryLastFail = FightText(feedback, "ParryLastFail");
+		text._scratch = FightText(feedback, "Scratch");
+		text._goodHit = FightText(feedback, "GoodHit");
+		text._hitCounter = FightText(feedback, "HitCounter");
+		text._hit = FightText(feedback, "Hit");
+		text._lastAttack = FightText(feedback, "LastAttack");
+		text._attackMissed = FightText(feedback, "AttackMissed");
+		text._attackBlocked = FightText(feedback, "AttackBlocked");
+		text._lastEnemyAttack = FightText(feedback, "LastEnemyAttack");
+		text._perfectBreak = FightText(feedback, "PerfectBreak");
+		text._perfectBreak2 = FightText(feedback, "PerfectBreak2");
+		text._special = FightText(feedback, "Special");
+		text._victory = FightText(feedback, "Victory");
+		text._lost = FightText(feedback, "Lost");
+		text._healthPotion = FightText(feedback, "HealthPotion");
+		text._attackPowerPotion = FightText(feedback, "AttackPowerPotion");
+		text._staminaPotion = FightText(feedback, "StaminaPotion");
+		text._fullHealth = FightText(feedback, "FullHealth");
+
+		go.AddComponent<PopupFeedbackCombatController>()._popUp = FightText(feedback, "QuestPopup");
+		go.AddComponent<HudFade>()._texture = FightPrefab("ScreenTexture");
+		go.AddComponent<HudFlash>()._texture = FightPrefab("ScreenTexture");
+		HudBlood hudBlood = go.AddComponent<HudBlood>();
+		hudBlood._bloodUp = hudBlood._bloodDown = hudBlood._bloodRight = hudBlood._bloodLeft = FightPrefab("Effect");
+		hudBlood._bloodUpRight = hudBlood._bloodUpLeft = hudBlood._bloodDownLeft = hudBlood._bloodDownRight = FightPrefab("Effect");
+		return go;
+	}
+
+	// A text that pops up over the fight (its show clip plays forwards, then backwards to hide it).
+	static TextFeedback FightText(GameObject parent, string name)
+	{
+		GameObject go = FightChild(parent, name);
+		go.layer = UILayer;
+		go.AddComponent<Animation>().clip = Resources.Load<AnimationClip>("UI_TextFeedback");
+		go.AddComponent<SpriteText>();
+		go.AddComponent<AnimationUtil>();
+		return go.AddComponent<TextFeedback>();
+	}
+
+	#endregion
+
+	#region The HUD (CombatController's object: InputController and GuiController)
+
+	static void Hud(GameObject controller, GameObject uiCamera)
+	{
+		GameObject hud = FightScreen(uiCamera, "HUD", 10f);
+		InputController input = controller.AddComponent<InputController>();
+		GuiController gui = controller.AddComponent<GuiController>();
+
+		input._objectLeftButton = HudButton(hud, "ButtonLeft", -6f, 0f, out gui._objectLeftButton, "Active", "Pressed", "Disabled");
+		input._objectRightButton = HudButton(hud, "ButtonRight", 6f, 0f, out gui._objectRightButton, "Active", "Pressed", "Disabled");
+		input._objectBlockButton = HudButton(hud, "ButtonShield", -6f, -3f, out gui._objectBlockButton, "Pressed", "BlockInProgress", "StaminaOut", "Active", "Disabled");
+		gui._objectBlockButton.gameObject.AddComponent<ShieldButtonController>();
+		input._objectPauseButton = HudButton(hud, "ButtonPause", 6f, 4f, out gui._objectPauseButton, "Over", "Pause");
+		PackedSprite skipSprite;
+		input._objectSkipButton = HudButton(hud, "ButtonSkip", 6f, -4f, out skipSprite);
+		gui._objectSkipButton = FightLabel(input._objectSkipButton.gameObject, "Label", "Skip").gameObject;
+		input._objectPotionMenuButton = HudButton(hud, "ButtonPotions", -4f, -4f, out gui._objectPotionMenuButton, "active", "deactive");
+
+		// the potion panel rises over the potion menu button: health, attack power, stamina
+		GameObject potionPanel = FightChild(hud, "PotionMenu", -4f, -2.5f, 0f);
+		potionPanel.AddComponent<UIPanel>();
+		potionPanel.AddComponent<PotionMenuController>();
+		gui._objectPotionMenuPanel = potionPanel;
+		input._objectPotionButtons = new UIButton[3];
+		gui._objectPotionButtons = new GameObject[3];
+		string[] potions = { "PotionHealth", "PotionAttack", "PotionStamina" };
+		for (int i = 0; i < 3; i++)
+		{
+			PackedSprite sprite;
+			input._objectPotionButtons[i] = HudButton(potionPanel, potions[i], 0f, i * 1.2f, out sprite, "active", "deactive");
+			gui._objectPotionButtons[i] = input._objectPotionButtons[i].gameObject;
+			FightLabel(gui._objectPotionButtons[i], "Amount", "");
+			FightBar(gui._objectPotionButtons[i], "Timer");
+		}
+
+		// the special attack: its button, bar, level number and glows
+		PackedSprite specialSprite;
+		input._objectSpecialAttackButton = HudButton(hud, "ButtonSpecial", 0f, -4f, out specialSprite, "enable", "disable");
+		GameObject special = input._objectSpecialAttackButton.gameObject;
+		SpecialAttackButtonController specialController = special.AddComponent<SpecialAttackButtonController>();
+		specialController._progressBarObject = FightBar(special, "Bar").gameObject;
+		specialController._progressBarNumberObject = FightLabel(special, "Level", "0").gameObject;
+		specialController._focusObject = FightSprite(special, "Focus").gameObject;
+		specialController._blinkObject = FightSprite(special, "Blink").gameObject;
+		specialController._focusInSprite = FightSprite(special, "FocusIn").gameObject;
+		specialController._barLevels = new GameObject[] { FightSprite(special, "Level1").gameObject, FightSprite(special, "Level2").gameObject };
+		specialController._glow = new GameObject[] { FightSprite(special, "Glow1").gameObject, FightSprite(special, "Glow2").gameObject };
+		specialController._TextLevelColors = new Color[] { Color.white, Color.yellow, Color.red };
+		gui._specialAttackGroup = special;
+
+		gui._playerLifeBarGroup = LifeBarGroup(hud, "PlayerLife", -3f, 4f);
+		gui._enemyLifeBarGroup = LifeBarGroup(hud, "EnemyLife", 3f, 4f);
+		gui._staminaLifeBarGroup = LifeBarGroup(hud, "Stamina", -3f, 3.5f);
+		gui._staminaLifeBarGroup.GetComponentInChildren<LifeBar>().gameObject.tag = "Stamina";
+		gui._attackPowerIconObject = FightSprite(hud, "BuffAttackPower").gameObject;
+		gui._attackPowerIconObject.AddComponent<BounceAlpha>();
+		gui._staminaIconObject = FightSprite(hud, "BuffStamina").gameObject;
+		gui._staminaIconObject.AddComponent<BounceAlpha>();
+		gui._perkSlots = new GameObject[] { FightChild(hud, "PerkSlot0"), FightChild(hud, "PerkSlot1"), FightChild(hud, "PerkSlot2") };
+		gui._cinematicsStripTop = FightSprite(hud, "StripTop");
+		gui._cinematicsStripTop.gameObject.AddComponent<UIPanel>();
+		gui._cinematicsStrioBottom = FightSprite(hud, "StripBottom");
+		gui._cinematicsStrioBottom.gameObject.AddComponent<UIPanel>();
+		gui._objectsQteArrow = FightBar(hud, "QteArrow");
+
+		input._inputBlocker = FightChild(hud, "InputBlocker").AddComponent<BoxCollider>();
+		input._inputBlocker.enabled = false;
+	}
+
+	static GameObject LifeBarGroup(GameObject parent, string name, float x, float y)
+	{
+		GameObject group = FightChild(parent, name, x, y, 0f);
+		UIProgressBar bar = FightBar(group, "Bar");
+		LifeBar life = bar.gameObject.AddComponent<LifeBar>();
+		life._yellowBar = FightBar(group, "BackBar").gameObject;
+		life._textFeedBack = FightText(group, "Feedback").gameObject;
+		life._bigTextFeedBack = FightText(group, "BigFeedback").gameObject;
+		life._mainColor = life._currentColor = Color.green;
+		FightLabel(group, "Value", "");
+		return group;
+	}
+
+	#endregion
+
+	#region The prepare screen and the pause overlay
+
+	static CombatPrepareController CombatPrepare(GameObject uiCamera)
+	{
+		GameObject go = FightScreen(uiCamera, "CombatPrepare", 10f);
+		CombatPrepareController prepare = go.AddComponent<CombatPrepareController>();
+		prepare._panel = go.AddComponent<UIPanel>();
+		PackedSprite sprite;
+		prepare._fightButton = HudButton(go, "Fight", 0f, 1f, out sprite);
+		FightLabel(prepare._fightButton.gameObject, "Label", "Fight");
+		prepare._backButton = HudButton(go, "Back", -6f, 4f, out sprite);
+		prepare._getMorePotionsButton = HudButton(go, "GetMorePotions", 2f, 1f, out sprite);
+		prepare._lifeBarsButton = HudButton(go, "LifeBars", 4f, 1f, out sprite);
+		prepare._potionsLabel = FightLabel(go, "Potions", "");
+		prepare._showDelay = 0.5f;
+		return prepare;
+	}
+
+	static PauseOverlay PauseOverlay(GameObject uiCamera)
+	{
+		GameObject go = FightScreen(uiCamera, "PauseOverlay", 9f);
+		PauseOverlay pause = go.AddComponent<PauseOverlay>();
+		PackedSprite sprite;
+		pause._restartObject = HudButton(go, "Restart", -2f, 2f, out sprite).gameObject;
+		pause._surrenderObject = HudButton(go, "Surrender", 0f, 2f, out sprite).gameObject;
+		pause._unpauseObject = HudButton(go, "Resume", 2f, 2f, out sprite).gameObject;
+		pause._settingsObject = HudButton(go, "Settings", 4f, 2f, out sprite).gameObject;
+		pause._optionsObject = FightChild(go, "Options");
+		pause._softCurrencyLabel = FightLabel(go, "SoftCurrency", "").gameObject;
+		pause._hardCurrencyLabel = FightLabel(go, "HardCurrency", "").gameObject;
+		pause._UIList = FightChild(go, "MiniStore").AddComponent<UIPageScrollList>();
+		pause._righArrow = FightSprite(go, "RightArrow").gameObject;
+		pause._leftArrow = FightSprite(go, "LeftArrow").gameObject;
+		pause._questsAnchor = FightChild(go, "Quests");
+		pause._disableQuests = true;
+		go.active = false;
+		return pause;
+	}
+
+	#endregion
+
+	#region The result windows (only what the fight opens on its own; issue 11 does the windows)
+
+	static void ResultWindows(GameObject uiCamera)
+	{
+		GameObject go = FightScreen(uiCamera, "ResultWindows", 8f);
+		go.AddComponent<ResultWindowsController>()._victoryFeedbackPrefab = _victoryFeedbackPrefab;
+		go.AddComponent<SecondChanceWindowController>();
+		CombatVictoryWindowController victory = go.AddComponent<CombatVictoryWindowController>();
+		victory._resultVictoryWindow = FightChild(go, "ResultVictoryWindow");
+		go.AddComponent<CombatDefeatWindowController>();
+	}
+
+	#endregion
+
+	#region Prefabs made once from the data (the player's and enemy's inspector values are data)
+
+	static void BuildFightPrefabs()
+	{
+		if (_playerPrefab != null)
+			return;
+
+		PlayerPrefabData data = Resources.Load<PlayerPrefabData>("PlayerPrefabData");
+		_playerPrefab = EngineHost.BuildPrefab(delegate
+		{
+			GameObject go = new GameObject("Player");
+			PlayerController player = go.AddComponent<PlayerController>();
+			player._playerCombatData = data._playerCombatData;
+			player._perfectBreakConfig = data._perfectBreakConfig;
+			player._lifeLossProfile = data._lifeLossProfile;
+			player._noGrazeEnabled = data._noGrazeEnabled;
+			go.AddComponent<PlayerSoundController>();
+			return go;
+		});
+		_enemyPrefab = EngineHost.BuildPrefab(delegate
+		{
+			GameObject go = new GameObject("Enemy");
+			go.AddComponent<EnemyController>();
+			go.AddComponent<EnemySoundController>();
+			return go;
+		});
+		_victoryFeedbackPrefab = EngineHost.BuildPrefab(delegate
+		{
+			GameObject go = new GameObject("VictoryFeedback");
+			go.layer = UILayer;
+			VictoryFeedbackController feedback = go.AddComponent<VictoryFeedbackController>();
+			feedback._defenceRateLabel = FightLabel(go, "DefenceRate", "");
+			feedback._stars = new PackedSprite[] { FightSprite(go, "Star1"), FightSprite(go, "Star2"), FightSprite(go, "Star3") };
+			return go;
+		});
+		_perkSlotFramePrefab = EngineHost.BuildPrefab(delegate
+		{
+			GameObject go = new GameObject("PerkCombatSlotFrame");
+			go.AddComponent<PackedSprite>();
+			FightChild(go, "Icon");
+			return go;
+		});
+		_perkCardPrefab = EngineHost.BuildPrefab(delegate { return PerkCard(); });
+		_perksOverlayPrefab = EngineHost.BuildPrefab(delegate { return PerksOverlay(); });
+	}
+
+	static GameObject PerksOverlay()
+	{
+		GameObject go = new GameObject("PerksOverlay");
+		go.layer = UILayer;
+		go.transform.position = new Vector3(0f, 0f, 7f);
+		go.transform.localScale = new Vector3(0.2f, 0.2f, 1f);
+		PerkOverlayController overlay = go.AddComponent<PerkOverlayController>();
+		overlay._perksSet = Resources.Load<PerksSet>("PerksSet");
+		overlay._perkCardPrefab = _perkCardPrefab;
+		overlay._perkCardEquipPrefab = _perkCardPrefab;
+		overlay._emptyPerkMiniIcon = FightSprite(go, "EmptyIcon").gameObject;
+		overlay._slotGroup = FightChild(go, "SlotGroup");
+		overlay._slotPanel = overlay._slotGroup.AddComponent<UIPanel>();
+		overlay._overlay = FightChild(go, "Overlay");
+		overlay._perksScrollList = FightChild(overlay._overlay, "PerkList");
+		overlay._scrollList = overlay._perksScrollList.AddComponent<UIScrollList>();
+		PackedSprite sprite;
+		overlay._dismissButton = HudButton(overlay._overlay, "Back", -4f, 4f, out sprite).gameObject;
+		overlay._unlockAllPerksButton = HudButton(overlay._overlay, "UnlockAll", 4f, 4f, out sprite).gameObject;
+		overlay._unlockAllPerksPrice = FightLabel(overlay._unlockAllPerksButton, "Price", "");
+		overlay._titleLabel = FightLabel(overlay._overlay, "Title", "").gameObject;
+		overlay._hcCurrency = FightLabel(overlay._overlay, "HardCurrency", "");
+		overlay._xpDisplay = FightChild(overlay._overlay, "Xp");
+		overlay._indicatingArrow = FightSprite(overlay._overlay, "Arrow").gameObject;
+		overlay._upArrow = FightSprite(overlay._overlay, "UpArrow").gameObject;
+		overlay._downArrow = FightSprite(overlay._overlay, "DownArrow").gameObject;
+		overlay._perkSlotButton = new GameObject[3];
+		overlay._perkSlotEffect = new PackedSprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject slot = FightChild(overlay._slotGroup, "Slot" + i, -2f + 2f * i, 2f, 0f);
+			overlay._perkSlotButton[i] = PerkFrame(slot, "Frame").gameObject;
+			overlay._perkSlotEffect[i] = FightSprite(slot, "Effect");
+		}
+		overlay._unlockAllOffer = Resources.Load<Offer>("PerksUnlockAll");
+		overlay._unlockSlot1Offer = Resources.Load<Offer>("PerksUnlockSlot1");
+		overlay._unlockSlot2Offer = Resources.Load<Offer>("PerksUnlockSlot2");
+		return go;
+	}
+
+	static GameObject PerkCard()
+	{
+		GameObject go = new GameObject("PerkCard");
+		go.layer = UILayer;
+		PerkCardController card = go.AddComponent<PerkCardController>();
+		card._rankDescription = FightLabel(go, "Description", "");
+		card._perkFrame = PerkFrame(go, "Frame").gameObject;
+		PackedSprite sprite;
+		card._unlockButtonObject = HudButton(go, "Unlock", 0f, -1f, out sprite).gameObject;
+		card._unlockButtonObject.AddComponent<UnlockPerkButton>();
+		card._unlockLevelLabel = FightLabel(go, "UnlockLevel", "").gameObject;
+		card._rankStars = new PerkRankController[0];
+		return go;
+	}
+
+	// The pool of blood under a fallen fighter: a mesh that its clips show and fade.
+	static GameObject BloodPool(GameObject parent, string name)
+	{
+		GameObject go = FightChild(parent, name);
+		BloodPoolEffect pool = go.AddComponent<BloodPoolEffect>();
+		pool._bloodPoolMesh = FightChild(go, "Mesh");
+		pool._bloodPoolMesh.AddComponent<MeshRenderer>();
+		Animation animation = pool._bloodPoolMesh.AddComponent<Animation>();
+		pool._bloodPoolAnimation = Resources.Load<AnimationClip>("FX_BloodPool");
+		pool._bloodPoolFadeAnimation = Resources.Load<AnimationClip>("FX_BloodPoolFade");
+		animation.AddClip(pool._bloodPoolAnimation, pool._bloodPoolAnimation.name);
+		animation.AddClip(pool._bloodPoolFadeAnimation, pool._bloodPoolFadeAnimation.name);
+		return go;
+	}
+
+	static PerkFrameController PerkFrame(GameObject parent, string name)
+	{
+		GameObject go = FightChild(parent, name);
+		go.layer = UILayer;
+		PackedSprite sprite;
+		HudButton(go, "Button", 0f, 0f, out sprite);
+		PerkFrameController frame = go.AddComponent<PerkFrameController>();
+		frame._iconPosition = FightChild(go, "Icon");
+		frame._buttonObject = go.transform.Find("Button").gameObject;
+		frame._buttonText = FightLabel(go, "ButtonText", "");
+		frame._priceText = FightLabel(go, "Price", "");
+		frame._nameObject = FightLabel(go, "Name", "").gameObject;
+		frame._frameObject = FightSprite(go, "FrameSprite").gameObject;
+		frame._frame = frame._frameObject.GetComponent<PackedSprite>();
+		frame._frame.animations = new UVAnimation[] { new UVAnimation { name = "Locked" }, new UVAnimation { name = "Active" }, new UVAnimation { name = "Selected" }, new UVAnimation { name = "Normal" } };
+		frame._rankStars = new PerkRankController[0];
+		frame._nextRankStars = new PerkRankController[0];
+		frame._nextRankDescriptionLabel = FightLabel(go, "NextRank", "");
+		frame._masteredLabel = FightLabel(go, "Mastered", "");
+		frame._newLabel = FightLabel(go, "New", "");
+		frame._newFrames = new PackedSprite[0];
+		return frame;
+	}
+
+	#endregion
+
+	#region UI helpers
+
+	// A screen's root before the UI camera, in the HUD's units (a button is one unit wide).
+	static GameObject FightScreen(GameObject uiCamera, string name, float z)
+	{
+		GameObject go = FightChild(uiCamera, name, 0f, 0f, z);
+		go.transform.localScale = new Vector3(0.2f, 0.2f, 1f);
+		return go;
+	}
+
+	static GameObject FightPrefab(string name)
+	{
+		return Resources.Load<GameObject>(name);
+	}
+
+	static GameObject FightChild(GameObject parent, string name, float x = 0f, float y = 0f, float z = 0f)
+	{
+		GameObject go = new GameObject(name);
+		go.layer = parent.layer;
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = new Vector3(x, y, z);
+		return go;
+	}
+
+	// A button of the HUD: the touch area (UIButton with a collider) and its sprite with the states the GUI shows.
+	static UIButton HudButton(GameObject parent, string name, float x, float y, out PackedSprite sprite, params string[] states)
+	{
+		GameObject go = FightChild(parent, name, x, y, 0f);
+		go.layer = UILayer;
+		UIButton button = go.AddComponent<UIButton>();
+		go.AddComponent<BoxCollider>();
+		sprite = FightSprite(go, "Sprite", states);
+		return button;
+	}
+
+	static PackedSprite FightSprite(GameObject parent, string name, params string[] states)
+	{
+		GameObject go = FightChild(parent, name);
+		go.layer = UILayer;
+		PackedSprite sprite = go.AddComponent<PackedSprite>();
+		sprite.animations = new UVAnimation[states.Length];
+		for (int i = 0; i < states.Length; i++)
+			sprite.animations[i] = new UVAnimation { name = states[i] };
+		return sprite;
+	}
+
+	static SpriteText FightLabel(GameObject parent, string name, string text)
+	{
+		GameObject go = FightChild(parent, name);
+		go.layer = UILayer;
+		SpriteText label = go.AddComponent<SpriteText>();
+		label.Text = text;
+		return label;
+	}
+
+	static UIProgressBar FightBar(GameObject parent, string name)
+	{
+		GameObject go = FightChild(parent, name);
+		go.layer = UILayer;
+		UIProgressBar bar = go.AddComponent<UIProgressBar>();
+		bar.filledLayers = new SpriteRoot[] { FightSprite(go, "Filled", "normal", "buffed") };
+		bar.emptyLayers = new SpriteRoot[] { FightSprite(go, "Empty") };
+		return bar;
+	}
+
+	#endregion
+}
