@@ -95,7 +95,7 @@ public class QuestUIItemController : MonoBehaviour
 			}
 			
 			// update currency control
-			if(quest.QuestData.QuestMode == QuestData.QuestType.Random)
+			if(quest.QuestData.QuestMode == QuestData.QuestType.Story)
 			{
 				// update reward description
 				if(quest.QuestData.Reward.SoftCurrency > 0)
@@ -198,7 +198,7 @@ public class QuestUIItemController : MonoBehaviour
 					if(quest.State == QuestData.QuestState.PendingComplete)
 					{
 						StartCoroutine(BringInComplete(quest));
-						quest.State = QuestData.QuestState.Completed;	
+						QuestsManager.Instance.PayQuestsReward();	
 					}
 					else if(quest.State == QuestData.QuestState.Completed)
 					{

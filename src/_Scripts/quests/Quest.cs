@@ -16,7 +16,7 @@ public class Quest
 		_id = questData.Id;
 		_state = questData.State;
 		_rewarded = false;
-		_objectives = new QuestObjective[questData.Objectives.Length];
+		_objectives = new QuestObjective[System.Array.FindAll(questData.Objectives, o => o.State == QuestObjectiveData.QuestObjectiveState.Active).Length];
 	}
 
 	public QuestData QuestData

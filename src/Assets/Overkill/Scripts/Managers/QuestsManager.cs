@@ -860,6 +860,26 @@ public class QuestsManager : MonoBehaviour
         return _rewardData;
     }
 
+    // Pays the finished quests outside a fight (the quest panel shows one done): the rewards the victory screen would apply
+    public void PayQuestsReward()
+    {
+        PlayerProfile profile = GameManager.Instance.PlayerProfile;
+        foreach (RewardCardData card in GetQuestsReward())
+        {
+            if (card != null && card.RewardData != null)
+            {
+                profile.AddXP(card.RewardData.XP);
+                profile.AddSoftCurrency(card.RewardData.SoftCurrency);
+                profile.AddHardCurrency(card.RewardData.HardCurrency, "Quest", "CREDIT_IN_GAME_AWARD");
+                if (card.RewardData.Item != null && !profile.PlayerInventory.HasEquippableItem(card.RewardData.Item))
+                {
+                    profile.AddRewardItem(card.RewardData.Item);
+                }
+            }
+        }
+        GameManager.Instance.SaveImmediately();
+    }
+
     private void RemoveObjectivesFromLists(Quest quest)
     {
         foreach (QuestObjective objective in quest.Objectives)
@@ -1464,7 +1484,7 @@ public class QuestsManager : MonoBehaviour
     public void Load(SaveObject saveObject, SaveDocument rdoc)
     {
         SaveArray storyQuestsSaved = (SaveArray)saveObject[SAVE_STORY_QUEST];
-        if(storyQuestsSaved.Count > 0)
+        if(storyQuestsSaved != null)
         {
             if (_databaseVictories != null)
             {
@@ -1544,7 +1564,7 @@ public class QuestsManager : MonoBehaviour
 
             Quest _quest = AcquireQuest(questId, _randomQuestsDatabase);
 
-            if (_quest != null && questSaved.Count >= 4)
+            if (_quest != null && questSaved.Count >= 5)
             {
                 _acquiredRandomQuests[i] = _quest;
                 _acquiredRandomQuests[i].State = (QuestData.QuestState)(int)questSaved[1];
