@@ -819,6 +819,9 @@ public class PerkOverlayController : MonoBehaviour {
 	}
 
 	private void BuyUnlockRank(PerkCardController cardController) {
+		_cardControllerToBuy = cardController;
+		_buyHelper.EventBuyProcessCompleted = BuyUnlockRankResult;
+		_buyHelper.BuyItem(cardController.Perk.Ranks[cardController.Rank].StoreData);
 	}
 
 	// This gets called when the Buy Perks Offer gets any result
