@@ -534,9 +534,9 @@ public class BuyHelper
             PopupManager.Instance.ShowSimplePopup(_remotePurchaseFailTitleTextId, string.Format(LocaleManager.GetString(_softCurrencyNeededTextId), needed), PopupManager.PopupType.Small);
             if (EventBuyProcessCompleted != null)
             {
-                EventBuyProcessCompleted(_storeDataSugestion1, result);
+                EventBuyProcessCompleted(_storeData, result);
             }
-            FlurryManager.Instance.Caller.BuyProcessCompleted(_storeDataSugestion1, result, _screenId);
+            FlurryManager.Instance.Caller.BuyProcessCompleted(_storeData, result, _screenId);
             _storeDataSugestion1 = null;
             _storeData = null;
         }
@@ -554,11 +554,11 @@ public class BuyHelper
             PopupManager.Instance.ShowSimplePopup(_remotePurchaseFailTitleTextId, string.Format(LocaleManager.GetString(_hardCurrencyNeededTextId), needed3), PopupManager.PopupType.Small);
             if (EventBuyProcessCompleted != null)
             {
-                EventBuyProcessCompleted(_storeDataSugestion1, result);
+                EventBuyProcessCompleted(_storeData, result);
             }
             if (_storeData != null)
             {
-                FlurryManager.Instance.Caller.BuyProcessCompleted(_storeDataSugestion1, result, _screenId);
+                FlurryManager.Instance.Caller.BuyProcessCompleted(_storeData, result, _screenId);
             }
             _storeDataSugestion1 = null;
             _storeData = null;

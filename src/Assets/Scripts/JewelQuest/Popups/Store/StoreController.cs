@@ -424,7 +424,6 @@ public class StoreController : MonoBehaviour
 		if (EventGoToWorldMap != null)
 		{
 			_list.ClearList(true);
-			FlurryManager.Instance.Caller.StoreSession();
 			EventGoToWorldMap();
 		}
 	}

@@ -53,6 +53,8 @@ public class StoreDatabase : IEnumerable<StoreData>
 		foreach(StoreData data in this)
 		{
 			StoreData newItem = (StoreData)data.ShallowCopy();
+			newItem._buyCost = new Cost() + data._buyCost;
+			newItem._promoBuyCost = new Cost() + data._promoBuyCost;
 			newDB.Add(newItem);
 		}
 		return newDB;
