@@ -244,9 +244,9 @@ public class TimedEventManager : MonoBehaviour
 	{
 		const string format = "o"; //Round trip format - 2010-11-10T11 :18:56.8031490-07:00
 		return DateTime.TryParseExact(initialDate, format, System.Globalization.CultureInfo.InvariantCulture, 
-									  System.Globalization.DateTimeStyles.None, out resultInitial) &
+									  System.Globalization.DateTimeStyles.AdjustToUniversal, out resultInitial) &
 			   DateTime.TryParseExact(finalDate, format, System.Globalization.CultureInfo.InvariantCulture, 
-									  System.Globalization.DateTimeStyles.None, out resultFinal);
+									  System.Globalization.DateTimeStyles.AdjustToUniversal, out resultFinal);
 	}
 	
 	/// <summary>
@@ -285,6 +285,7 @@ public class TimedEventManager : MonoBehaviour
 				
 				if(cols.Length >= 2)
 				{
+					try {
 					var type = (TimedEventCommand.CommandType)Enum.Parse(typeof(TimedEventCommand.CommandType), cols[0]);
 					var id = cols[1];
 					
@@ -348,7 +349,7 @@ public class TimedEventManager : MonoBehaviour
 								DateTime start, end;
 								if(TryParseDateRange(cols[2], cols[3], out start, out end))
 								{	
-									refCommands.Add( new TimedGlobalParam( type, id, start, end, cols[4], float.Parse(cols[5]) ) );
+									refCommands.Add( new TimedGlobalParam( type, id, start, end, cols[4], float.Parse(cols[5], System.Globalization.CultureInfo.InvariantCulture) ) );
 								}
 							}
 							else
@@ -358,6 +359,7 @@ public class TimedEventManager : MonoBehaviour
 						}
 						break;
 					}
+					} catch( Exception e ) { Debug.Log( "GameEvents: malformed line skipped - " + e.Message ); }
 				}
 			}
 		}

@@ -342,7 +342,7 @@ public class WelcomeBackManager : MonoBehaviour
 		
 		if (!string.IsNullOrEmpty(lastDate))
 		{
-			if (DateTime.TryParseExact(lastDate, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out _lastWelcomeScreen))
+			if (DateTime.TryParseExact(lastDate, "o", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out _lastWelcomeScreen))
 			{
 				if (_lastWelcomeScreen.AddSeconds(_intervalSeconds) >= DateTime.UtcNow)
 				{
@@ -391,7 +391,7 @@ public class WelcomeBackManager : MonoBehaviour
 		DateTime lastDateTemp = TimeWrapper.Instance.GetNetworkUtcNowTime();
 		if (!string.IsNullOrEmpty(lastDate))
 		{
-			if (!DateTime.TryParseExact(lastDate, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out lastDateTemp))
+			if (!DateTime.TryParseExact(lastDate, "o", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out lastDateTemp))
 			{
 				return false;
 			}
@@ -425,7 +425,7 @@ public class WelcomeBackManager : MonoBehaviour
 		Reward result = null;
 		
 		int currentDailyBonus = PlayerPrefs.GetInt(PLAYERPREFS_CURRENT_DAILYBONUS_KEY);
-		if ((currentDailyBonus < _dailyBonusDatabase.DailyBonus.GetLength(0)) && (currentDailyBonus > 0))
+		if ((currentDailyBonus <= _dailyBonusDatabase.DailyBonus.GetLength(0)) && (currentDailyBonus > 0))
 		{
 			result = _dailyBonusDatabase.DailyBonus[currentDailyBonus - 1].BoostedBonus;
 			
@@ -490,12 +490,12 @@ public class WelcomeBackManager : MonoBehaviour
 		bool result = false;
 		dateTime = TimeWrapper.Instance.GetNetworkUtcNowTime();
 		
-		string lastDate = PlayerPrefs.GetString(PLAYERPREFS_LAST_WELCOMEBACK_KEY);
+		string lastDate = PlayerPrefs.GetString(PLAYERPREFS_LAST_DAILYBONUS_KEY);
 		
 		if (!string.IsNullOrEmpty(lastDate))
 		{
 			DateTime lastDisplayed;
-			if (DateTime.TryParseExact(lastDate, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out lastDisplayed))
+			if (DateTime.TryParseExact(lastDate, "o", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out lastDisplayed))
 			{
 				dateTime = lastDisplayed.AddDays(1);
 				if (avoidLateHours && dateTime.Hour > 0 && dateTime.Hour <= 6)	//Avoid timers that will end when it is probably too late.

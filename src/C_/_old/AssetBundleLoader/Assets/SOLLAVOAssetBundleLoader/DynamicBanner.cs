@@ -71,7 +71,7 @@ public class DynamicBanner : MonoBehaviour
             _urlImage = _welcomeBackManager.GetImageUrl();
             _urlWeb = _welcomeBackManager.GetWebUrl();
             _itemId = _welcomeBackManager.GetItemID();
-            _storeCategory = _welcomeBackManager.GetText();
+            _storeCategory = _welcomeBackManager.GetStoreCategory();
         }
         else
         {
