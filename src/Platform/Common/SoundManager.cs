@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /**
- * Plays the sound effects through AudioSources on its own GameObject.
+ * Plays the sound effects and the background music through AudioSources on its own GameObject.
  * Nothing plays while the sound effects are off (SettingsManager.SFXEnabled), and turning them
- * off stops the effects that are playing.
+ * off stops the effects that are playing; the music likewise follows SettingsManager.BGMEnabled.
  */
 public class SoundManager : MonoBehaviour
 {
@@ -13,6 +13,9 @@ public class SoundManager : MonoBehaviour
 	
 	// the channels, reused when they are free
 	private List<AudioSource> _channels = new List<AudioSource>();
+	
+	// the music's own channel, looping its clip
+	private AudioSource _musicChannel;
 	
 	/**
 	 * Gets the sound manager, creating it when there is none.
@@ -50,12 +53,49 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 	
-	// stops every effect when the effects are turned off
+	// stops every effect when the effects are turned off; stops or resumes the music as it is turned off or on
 	private void Update()
 	{
 		if(!SettingsManager.Instance.SFXEnabled)
 		{
 			StopAllSFX();
+		}
+		if(_musicChannel != null && _musicChannel.clip != null && _musicChannel.isPlaying != SettingsManager.Instance.BGMEnabled)
+		{
+			if(SettingsManager.Instance.BGMEnabled)
+			{
+				_musicChannel.Play();
+			}
+			else
+			{
+				_musicChannel.Stop();
+			}
+		}
+	}
+	
+	/**
+	 * Plays a music in a loop (while the music is on), in place of the one playing; the same music
+	 * goes on uninterrupted, and none stops the music.
+	 *
+	 * @param clip music to play, or null
+	 */
+	public void PlayMusic(AudioClip clip)
+	{
+		if(_musicChannel == null)
+		{
+			_musicChannel = gameObject.AddComponent<AudioSource>();
+			_musicChannel.playOnAwake = false;
+			_musicChannel.loop = true;
+		}
+		if(_musicChannel.clip == clip)
+		{
+			return;
+		}
+		_musicChannel.Stop();
+		_musicChannel.clip = clip;
+		if(clip != null && SettingsManager.Instance.BGMEnabled)
+		{
+			_musicChannel.Play();
 		}
 	}
 	

@@ -174,17 +174,27 @@ public class PopupManager : MonoBehaviour
 	// Chamados pelos popups de confirmacao
 	void PopupConfirmed()
 	{
-		if(EventPopupConfirmed != null)
-			EventPopupConfirmed();
-		
-		ClosePopup();
+		System.Action confirmed = EventPopupConfirmed;
+		CloseAtOnce();
+		if(confirmed != null)
+			confirmed();
 	}
 	
 	void PopupNotConfirmed()
 	{
+		System.Action notConfirmed = EventPopupNotConfirmed;
+		CloseAtOnce();
+		if(notConfirmed != null)
+			notConfirmed();
+	}
+	
+	// off the window stack now, so that a popup the handler opens is not the one closed
+	void CloseAtOnce()
+	{
+		GameObject popup = _currentPopup != null ? _currentPopup : WindowManager.Instance.Window;
+		if(popup != null)
+			popup.GetComponent<PopupControl>().HasTransitionAnimation = false;
 		ClosePopup();
-		if(EventPopupNotConfirmed != null)
-			EventPopupNotConfirmed();
 	}
 	
 	// 1 botao

@@ -26,6 +26,7 @@ public class PlayHavenManagerWrapper : MonoBehaviour
     public bool _showOnBattles20 = true;
     public bool _showOnBattles30 = true;
     public bool _showOnBattleCompleted = true;
+    public bool _showOnDailyBonus = true;
     public bool _showOnPlayerHealth = true;
     public bool _showOnNotUsedPerks = true;
     public bool _showOnNoPerfectBreak = true;
@@ -394,7 +395,7 @@ public class PlayHavenManagerWrapper : MonoBehaviour
 
     public void ShowDailyBonusReceived(int numberOfDailyBonusReceived, bool forcedShow)
     {
-        if (_showOnBattleCompleted)
+        if (_showOnDailyBonus)
         {
             _caller = "Popup";
             _flow = "Daily Bonus Received " + numberOfDailyBonusReceived;
@@ -405,7 +406,7 @@ public class PlayHavenManagerWrapper : MonoBehaviour
 
     public void ShowDaysNotPlaying(int numberOfDaysNotPlaying, bool forcedShow)
     {
-        if (_showOnBattleCompleted && numberOfDaysNotPlaying >= 5)
+        if (_showOnDailyBonus && numberOfDaysNotPlaying >= 5)
         {
             _caller = "Popup";
             _flow = "Daily Bonus Losts " + numberOfDaysNotPlaying;

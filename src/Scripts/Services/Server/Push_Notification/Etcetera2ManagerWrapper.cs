@@ -77,6 +77,8 @@ public class Etcetera2ManagerWrapper : MonoBehaviour
 	{
 		if (pause)
 			OnApplicationDeactivated();
+		else
+			EtceteraTwoBinding.cancelAllLocalNotifications();
 	}
 	
 	protected void OnApplicationDeactivated()

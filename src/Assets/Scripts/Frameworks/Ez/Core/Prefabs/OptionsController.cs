@@ -246,6 +246,7 @@ public class OptionsController : MonoBehaviour
         _crowdButton.AddInputDelegate(OnCrowdButton);
         _soundButton.AddInputDelegate(OnSoundButton);
         _moreGamesButton.AddInputDelegate(OnMoreGamesButton);
+        _appRateButton.AddInputDelegate(OnAppRateButton);
         _intermissionButton.AddInputDelegate(OnIntermissionButton);
         _gameButton.AddInputDelegate(OnGameButton);
         _morePotionsButton.AddInputDelegate(OnMorePotions);

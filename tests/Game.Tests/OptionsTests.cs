@@ -1,0 +1,156 @@
+// Issue 17: the options screen, the graphics quality and the about text (shared/jobs-meta.md A18-A20).
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class OptionsTests
+{
+	const string Settings = "Options/List/Settings/";
+
+	// From the start to the map with the options open on their settings tab.
+	static TestGame OpenOptions()
+	{
+		TestGame game = new TestGame();
+		game.Run("wait 3", "touch", "wait 1", "tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5");
+		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+		Assert.Contains("buttons:\n  Options/TabSettings", game.Screen().Replace("\r", ""));
+		return game;
+	}
+
+	// The sources of SoundManager playing that clip.
+	static bool Playing(string clip)
+	{
+		return SoundManager.Instance.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
+	}
+
+	[Fact]
+	public void EachToggleChangesItsSettingAndKeepsItAfterARestart()
+	{
+		using (TestGame game = OpenOptions())
+		{
+			// the test's player said no to notifications at the first launch
+			Assert.False(SettingsManager.Instance.PushNotificationsEnabled);
+			ServiceLog.Clear();
+			game.Run("tap " + Settings + "ButtonMusic", "tap " + Settings + "ButtonCrowd", "tap " + Settings + "ButtonSound",
+				"tap " + Settings + "ButtonIntermission", "tap " + Settings + "ButtonGame", "wait 0.5");
+			Assert.False(SettingsManager.Instance.BGMEnabled);
+			Assert.False(SettingsManager.Instance.CrowdFeedback);
+			Assert.False(SettingsManager.Instance.SFXEnabled);
+			Assert.False(SettingsManager.Instance.BuyingConfirmation);
+			Assert.True(SettingsManager.Instance.PushNotificationsEnabled);
+			Assert.Contains(ServiceLog.Calls, c => c.Service == "PushNotifications" && c.Call == "RegisterForPushNotification");
+			Assert.Contains(Settings + "ButtonMusic/Image/Label: \"optionsOff\"", game.Screen());
+			Assert.Contains(Settings + "ButtonGame/Image/Label: \"optionsOn\"", game.Screen());
+
+			game.Restart();
+			game.Run("wait 3", "touch", "wait 1", "tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5");
+			Assert.False(SettingsManager.Instance.BGMEnabled);
+			Assert.False(SettingsManager.Instance.CrowdFeedback);
+			Assert.False(SettingsManager.Instance.SFXEnabled);
+			Assert.False(SettingsManager.Instance.BuyingConfirmation);
+			Assert.True(SettingsManager.Instance.PushNotificationsEnabled);
+			string screen = game.Screen();
+			foreach (string toggle in new string[] { "ButtonMusic", "ButtonCrowd", "ButtonSound", "ButtonIntermission" })
+				Assert.Contains(Settings + toggle + "/Image/Label: \"optionsOff\"", screen);
+
+			// and back: notifications off unregisters the push
+			ServiceLog.Clear();
+			game.Run("tap " + Settings + "ButtonGame", "wait 0.2");
+			Assert.False(SettingsManager.Instance.PushNotificationsEnabled);
+			Assert.Contains(ServiceLog.Calls, c => c.Service == "PushNotifications" && c.Call == "UnRegisterForPushNotification");
+		}
+	}
+
+	[Fact]
+	public void MusicOffStopsTheMapMusicAndOnPlaysItAgain()
+	{
+		using (TestGame game = OpenOptions())
+		{
+			Assert.True(Playing("MusicWorldMap"));
+			game.Run("tap " + Settings + "ButtonMusic", "wait 0.2");
+			Assert.False(Playing("MusicWorldMap"));
+			game.Run("tap " + Settings + "ButtonMusic", "wait 0.2");
+			Assert.True(Playing("MusicWorldMap"));
+		}
+	}
+
+	[Fact]
+	public void SoundOffSilencesTheEffects()
+	{
+		using (TestGame game = OpenOptions())
+		{
+			game.Run("tap Options/TabHelp", "wait 0.05");
+			Assert.True(Playing("OptionsSelect"));
+			game.Run("tap Options/TabSettings", "tap " + Settings + "ButtonSound", "wait 0.05");
+			Assert.False(Playing("OptionsSelect"));
+			game.Run("tap Options/TabHelp", "wait 0.05");
+			Assert.False(Playing("OptionsSelect"));
+			Assert.Null(SoundManager.Instance.PlaySoundEffect(new AudioClip("Any", 1f), false));
+			Assert.Contains("Options/List/Help/Text: \"Tap a flag", game.Screen());
+		}
+	}
+
+	// A purchase paid in coins, as the store's buy button starts it.
+	static StoreData CoinItem()
+	{
+		int purse = GameManager.Instance.PlayerProfile.CurrentSoftCurrency;
+		return GameManager.Instance.StoreDatabase.First(s => !s.IapCost.IsValid() && !s.OneTimeConsumable && s.BuyCost.HardCurrency == 0
+			&& s.BuyCost.SoftCurrency > 0 && s.BuyCost.SoftCurrency <= purse);
+	}
+
+	[Fact]
+	public void BuyingConfirmationOnAsksBeforeAPurchaseAndOffBuysAtOnce()
+	{
+		using (TestGame game = OpenOptions())
+		{
+			PlayerProfile profile = GameManager.Instance.PlayerProfile;
+			int purse = profile.CurrentSoftCurrency;
+			StoreData item = CoinItem();
+			game.Run("tap Options/ButtonOk", "wait 0.5");
+			BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.WorldMap).BuyItem(item);
+			game.Run("wait 0.5");
+			Assert.Contains("PopupSmall(Clone)/ButtonOne", game.Screen());
+			Assert.Equal(purse, profile.CurrentSoftCurrency);
+			game.Run("tap PopupSmall(Clone)/ButtonTwo", "wait 0.5");
+
+			game.Run("tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5", "tap " + Settings + "ButtonIntermission", "tap Options/ButtonOk", "wait 0.5");
+			BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.WorldMap).BuyItem(item);
+			game.Run("wait 0.5");
+			Assert.DoesNotContain("PopupSmall(Clone)/ButtonOne", game.Screen());
+			Assert.Equal(purse - item.BuyCost.SoftCurrency, profile.CurrentSoftCurrency);
+		}
+	}
+
+	[Fact]
+	public void TheAboutTabShowsTheBuildsValues()
+	{
+		using (TestGame game = OpenOptions())
+		{
+			game.Run("tap Options/TabAbout", "wait 0.2");
+			string screen = game.Screen();
+			Assert.Contains("Options/List/About/Text: \"Version " + AJavaTools.GameInfo.GetVersionName() + "\\nBuild " + AppManager.Instance.BuildInfo.BuildId, screen);
+			Assert.Contains(AJavaTools.Properties.GetBuildTag(), screen);
+			Assert.DoesNotContain(Settings + "ButtonMusic", screen);
+		}
+	}
+
+	[Fact]
+	public void TheDevicesQualityComesFromTheConfigAndAChangeSwitchesTheScenery()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.Run("wait 3");
+			// the stand-in device isn't listed: the config's fallback
+			Assert.Equal(GfxQualitySettings.GfxQuality.Medium, GfxQualitySettings.Quality);
+			Transform scenery = GameObject.Find("Scenery").transform;
+			GameObject lit = scenery.Find("TorchesLit").gameObject;
+			GameObject plain = scenery.Find("TorchesPlain").gameObject;
+			Assert.False(lit.activeSelf);
+			Assert.True(plain.activeSelf);
+			GfxQualitySettings.Quality = GfxQualitySettings.GfxQuality.Best;
+			Assert.True(lit.activeSelf);
+			Assert.False(plain.activeSelf);
+		}
+	}
+}

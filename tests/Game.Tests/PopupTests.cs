@@ -1,0 +1,153 @@
+// Issue 18: popups, rate-me, local notifications and ads (shared/jobs-meta.md A21, A24, A25).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PopupTests
+{
+	static TestGame StartOnMap()
+	{
+		TestGame game = new TestGame();
+		game.Run("wait 3", "touch", "wait 1");
+		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+		return game;
+	}
+
+	// A purchase paid in coins, as the store's buy button starts it; its results are added to the list.
+	static StoreData BuyCoinItem(List<BuyHelper.BuyResult> results)
+	{
+		int purse = GameManager.Instance.PlayerProfile.CurrentSoftCurrency;
+		StoreData item = GameManager.Instance.StoreDatabase.First(s => !s.IapCost.IsValid() && !s.OneTimeConsumable && s.BuyCost.HardCurrency == 0
+			&& s.BuyCost.SoftCurrency > 0 && s.BuyCost.SoftCurrency <= purse);
+		BuyHelper buy = BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.WorldMap);
+		buy.EventBuyProcessCompleted = delegate(StoreData data, BuyHelper.BuyResult result) { results.Add(result); };
+		buy.BuyItem(item);
+		return item;
+	}
+
+	[Fact]
+	public void TheConfirmationPopupsOkAndCancelReachTheirHandlers()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			PlayerProfile profile = GameManager.Instance.PlayerProfile;
+			int purse = profile.CurrentSoftCurrency;
+			List<BuyHelper.BuyResult> results = new List<BuyHelper.BuyResult>();
+			BuyCoinItem(results);
+			game.Run("wait 0.5", "tap PopupSmall(Clone)/ButtonTwo", "wait 0.5");
+			Assert.Equal(new BuyHelper.BuyResult[] { BuyHelper.BuyResult.FailedCancel }, results);
+			Assert.Equal(purse, profile.CurrentSoftCurrency);
+			Assert.DoesNotContain("PopupSmall(Clone)", game.Screen());
+
+			results.Clear();
+			StoreData item = BuyCoinItem(results);
+			game.Run("wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 0.5");
+			Assert.Equal(new BuyHelper.BuyResult[] { BuyHelper.BuyResult.Success }, results);
+			Assert.Equal(purse - item.BuyCost.SoftCurrency, profile.CurrentSoftCurrency);
+		}
+	}
+
+	[Fact]
+	public void APopupOpenedByAConfirmHandlerStaysAndASameTitledOneIsRefused()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			PopupManager popups = PopupManager.Instance;
+			popups.EventPopupConfirmed += delegate { popups.ShowSimplePopup("Second", "opened by the handler", PopupManager.PopupType.Medium); };
+			popups.ShowConfirmationPopup("First", "confirm?", PopupManager.PopupType.Small, "buttonYes", "buttonNo");
+			popups.ShowConfirmationPopup("First", "again", PopupManager.PopupType.Small, "buttonYes", "buttonNo");
+			game.Run("wait 0.5");
+			Assert.Single(game.Screen().Split('\n'), line => line.Trim() == "PopupSmall(Clone)");
+			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 1");
+			string screen = game.Screen();
+			Assert.DoesNotContain("PopupSmall(Clone)", screen);
+			Assert.Contains("PopupMedium(Clone)/Title: \"Second\"", screen);
+			game.Run("tap PopupMedium(Clone)/ButtonOne", "wait 1");
+			Assert.DoesNotContain("PopupMedium(Clone)", game.Screen());
+			Assert.Null(WindowManager.Instance.Window);
+		}
+	}
+
+	[Fact]
+	public void PauseSchedulesTheNotificationsAndResumeCancelsThem()
+	{
+		// a player who said yes to notifications
+		using (TestGame game = new TestGame(null, false))
+		{
+			game.Run("wait 0.5", "tap Popup(Clone)/ButtonOne", "wait 3", "touch", "wait 1");
+			ServiceLog.Clear();
+			game.Run("pause");
+			int questEnd = QuestsManager.Instance.GetSecondsUntilQuestEnd();
+			List<ServiceCall> scheduled = ServiceLog.Calls.Where(c => c.Call == "scheduleLocalNotification").ToList();
+			Assert.Contains(scheduled, c => c.Parameters[0] == "259200" && c.Parameters[1] == "The crowd misses you, gladiator! Come back to the arena.");
+			Assert.Contains(scheduled, c => Math.Abs(long.Parse(c.Parameters[0]) - questEnd) <= 1 && c.Parameters[1] == "New challenges are waiting for you in the arena!");
+			Assert.Contains(scheduled, c => Math.Abs(long.Parse(c.Parameters[0]) - (questEnd - 7200)) <= 1 && c.Parameters[1] == "Your challenges are about to expire. Finish them now!");
+			Assert.Contains(scheduled, c => c.Parameters[1] == "Win a battle today to boost your daily bonus!");
+			Assert.All(scheduled, c => Assert.Equal("Play", c.Parameters[2]));
+
+			ServiceLog.Clear();
+			game.Run("resume");
+			Assert.Contains(ServiceLog.Calls, c => c.Service == "LocalNotifications" && c.Call == "cancelAllLocalNotifications");
+		}
+	}
+
+	[Fact]
+	public void WithNotificationsOffPauseSchedulesNone()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			ServiceLog.Clear();
+			game.Run("pause", "resume");
+			Assert.DoesNotContain(ServiceLog.Calls, c => c.Call == "scheduleLocalNotification");
+		}
+	}
+
+	// A fight against the flag's enemy, won, and back to the map through the result window's button.
+	static void WinFight(TestGame game, string flag)
+	{
+		game.Run("tap UICamera/FlagBattle(Clone)[" + flag + "]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 1");
+		Assert.Equal(GameManager.State.COMBAT, game.State);
+		CombatController combat = UnityEngine.Object.FindObjectOfType(typeof(CombatController)) as CombatController;
+		combat.OnCombatEnd(WorldMapActData.CombatData.EventMasteryLevel.LevelOne, true);
+		combat.EventOnGoToWorldMap();
+		game.Run("wait 2");
+		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+	}
+
+	[Fact]
+	public void TheRateMeAlertAnsweredYesIsRecordedAndNotAskedAgain()
+	{
+		using (TestGame game = StartOnMap())
+		{
+			// a win over the rate-me enemy asks on the map
+			ServiceLog.Clear();
+			WinFight(game, "Battle1");
+			Assert.Single(ServiceLog.Calls, c => c.Call == "ShowAlert" && c.Parameters[1] == "OnRateMeAlert");
+			// yes opens the store's page; back after the time the data asks for, the game counts as rated
+			string log = game.Run("answer 1", "pause", "wait 6", "resume");
+			Assert.Contains("OpenURL: market://details?id=", log);
+			Assert.Equal(1, PlayerPrefs.GetInt("AppRated"));
+			Assert.Contains(ServiceLog.Calls, c => c.Call == "LogEvent" && c.Parameters[0] == "Game_Rated");
+
+			ServiceLog.Clear();
+			WinFight(game, "Battle1");
+			Assert.DoesNotContain(ServiceLog.Calls, c => c.Call == "ShowAlert");
+		}
+	}
+
+	[Fact]
+	public void TheGameLaunchPlacementIsShownAtStartOnly()
+	{
+		ServiceLog.Clear();
+		using (TestGame game = StartOnMap())
+		{
+			Assert.Single(ServiceLog.Calls, c => c.Service == "PlayHaven" && c.Call == "Show" && c.Parameters[0] == "game_launch");
+			game.Run("tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5", "tap Options/ButtonOk", "wait 0.5");
+			GameManager.Instance.ReloadState();
+			game.Run("wait 1");
+			Assert.Single(ServiceLog.Calls, c => c.Service == "PlayHaven" && c.Call == "Show" && c.Parameters[0] == "game_launch");
+		}
+	}
+}
