@@ -252,7 +252,7 @@ public class SaveDocument
 				WriteBinary(writer);
 			}
 			
-			return memStream.GetBuffer();
+			return memStream.ToArray();
 		}
 	}
 	

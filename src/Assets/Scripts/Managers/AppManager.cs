@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -20,6 +21,9 @@ public class AppManager : MonoBehaviour
 	private const string REQUIRED_VERSION_KEY = "required";
 	private const string UPDATE_URL_KEY = "url";
 	private const string BUNDLES_KEY = "bundles";
+
+	// free bytes the data folder needs (the save file and the settings)
+	private const long MIN_FREE_BYTES = 1024 * 1024;
 
 	public class BuildInfoData
 	{
@@ -189,9 +193,17 @@ public class AppManager : MonoBehaviour
 		// one frame, so that the boot screen has subscribed in its Start
 		yield return null;
 
-		if (CheckingVersion != null)
+		// the save needs room on the device: the player frees some and confirms
+		if (!HasEnoughSpace())
 		{
-			CheckingVersion();
+			if (NotEnoughSpace != null)
+			{
+				NotEnoughSpace();
+			}
+			while (_waitingUserConfirmation)
+			{
+				yield return null;
+			}
 		}
 
 		UpdateErrorType error = UpdateErrorType.None;
@@ -199,10 +211,18 @@ public class AppManager : MonoBehaviour
 
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
+			if (CheckingVersion != null)
+			{
+				CheckingVersion();
+			}
 			error = UpdateErrorType.NoInternetConnection;
 		}
 		else if (string.IsNullOrEmpty(_updateUrl))
 		{
+			if (CheckingVersion != null)
+			{
+				CheckingVersion();
+			}
 			Debug.LogWarning("AppManager: GAME_UPDATE_URL is not set, the game server can't be reached");
 			error = UpdateErrorType.ServerConnectionError;
 		}
@@ -211,6 +231,11 @@ public class AppManager : MonoBehaviour
 			string versionUrl = _updateUrl + VERSION_FILE + WWW.EscapeURL(BuildInfo.BuildId);
 			_cancelled = false;
 			_requestInFlight = true;
+			// raised while the request is in flight, so that the boot screen offers to cancel it
+			if (CheckingVersion != null)
+			{
+				CheckingVersion();
+			}
 			using (WWW www = new WWW(versionUrl))
 			{
 				while (!www.isDone && !_cancelled)
@@ -225,8 +250,9 @@ public class AppManager : MonoBehaviour
 				}
 				else if (!string.IsNullOrEmpty(www.error))
 				{
+					// no reply at all: no connection; a reply with an error status: the server failed
 					Debug.LogWarning("AppManager: version check failed: " + www.error);
-					error = UpdateErrorType.ServerConnectionError;
+					error = www.responseHeaders.ContainsKey("STATUS") ? UpdateErrorType.ServerConnectionError : UpdateErrorType.NoInternetConnection;
 				}
 				else
 				{
@@ -331,6 +357,22 @@ public class AppManager : MonoBehaviour
 		else
 		{
 			Debug.LogError("AppManager: no GameManager to start the game");
+		}
+	}
+
+	// the free space of the data folder's drive against the room the save and settings need
+	private bool HasEnoughSpace()
+	{
+		try
+		{
+			DriveInfo drive = new DriveInfo(Path.GetFullPath(Application.persistentDataPath));
+			return drive.AvailableFreeSpace >= MIN_FREE_BYTES;
+		}
+		catch (Exception ex)
+		{
+			// a drive the system can't describe is not reported as full
+			Debug.LogWarning("AppManager: free space unknown: " + ex.Message);
+			return true;
 		}
 	}
 

@@ -1,5 +1,6 @@
-// Stand-in for AJavaTools.Util, the Android utility bridge. IsFirstLaunch is true during the app's first run
-// on this device's data (a marker file in Application.persistentDataPath, written on the first ask).
+// Stand-in for AJavaTools.Util, the Android utility bridge. IsFirstLaunch is true when asked on the app's first run on this
+// device's data (no marker file in Application.persistentDataPath yet; the ask writes it). The game asks once a launch (the boot
+// screen), so nothing is kept in memory: a restart of the game in the same process sees the marker as a new process would.
 using System.IO;
 using UnityEngine;
 
@@ -9,25 +10,17 @@ namespace AJavaTools
 	{
 		private const string _launchedMarker = "launched.marker";
 
-		private static string _checkedDataPath;
-
-		private static bool _firstLaunch;
-
 		public static bool IsFirstLaunch()
 		{
 			string dataPath = Application.persistentDataPath;
-			if (_checkedDataPath != dataPath)
+			string marker = Path.Combine(dataPath, _launchedMarker);
+			if (File.Exists(marker))
 			{
-				string marker = Path.Combine(dataPath, _launchedMarker);
-				_firstLaunch = !File.Exists(marker);
-				if (_firstLaunch)
-				{
-					Directory.CreateDirectory(dataPath);
-					File.WriteAllText(marker, System.DateTime.UtcNow.ToString("o"));
-				}
-				_checkedDataPath = dataPath;
+				return false;
 			}
-			return _firstLaunch;
+			Directory.CreateDirectory(dataPath);
+			File.WriteAllText(marker, System.DateTime.UtcNow.ToString("o"));
+			return true;
 		}
 	}
 }
