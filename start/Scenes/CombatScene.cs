@@ -4,12 +4,12 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	// the HUD's unit: a button's width on the UI camera
+	const float Unit = 0.2f;
+
 	static GameObject _playerPrefab;
 	static GameObject _enemyPrefab;
-	static GameObject _perksOverlayPrefab;
 	static GameObject _perkSlotFramePrefab;
-	static GameObject _perkCardPrefab;
-	static GameObject _textPopupPrefab;
 	static GameObject _victoryFeedbackPrefab;
 
 	static void Combat()
@@ -65,12 +65,12 @@ public static partial class Scenes
 		combat._pauseOverlay = PauseOverlay(uiCamera);
 		Hud(controller, uiCamera);
 		PerkController perks = controller.AddComponent<PerkController>();
-		perks._perksOverlayPrefab = _perksOverlayPrefab;
+		perks._perksOverlayPrefab = Asset<GameObject>(Prefabs.PerksOverlay);
 		perks._perkCombatSlotFrame = _perkSlotFramePrefab;
 		GameObject prepareSlots = FightChild(combat._combatPrepareController.gameObject, "PerkSlots");
 		perks._perkCombatPrepareSlots = new PerkFrameController[3];
 		for (int i = 0; i < 3; i++)
-			perks._perkCombatPrepareSlots[i] = PerkFrame(FightChild(prepareSlots, "Slot" + i, -2f + 2f * i, -2f, 0f), "Frame");
+			perks._perkCombatPrepareSlots[i] = Prefabs.PerkFrame(prepareSlots.transform, "Slot" + i, new Vector3((-2f + 2f * i) * Unit, -2f * Unit, 0f), false);
 
 		ResultWindows(uiCamera);
 	}
@@ -114,6 +114,42 @@ public static partial class Scenes
 		text._staminaPotion = FightText(feedback, "StaminaPotion");
 		text._fullHealth = FightText(feedback, "FullHealth");
 
+		// the texts (ids without an entry in the strings file show as written)
+		text._outOfStaminaTextId = "Out of stamina!";
+		text._regularBlockSuccessfulTextId = "Blocked!";
+		text._regularBlockFailTextId = "Block failed";
+		text._lastBlockSuccessfulTextId = "Great block!";
+		text._lastBlockFailTextId = "Block failed";
+		text._dodgeSuccessfulTextId = "Dodged!";
+		text._dodgeFailTextId = "Dodge failed";
+		text._dodgeLastSuccessfulTextId = "Great dodge!";
+		text._dodgeLastFailTextId = "Dodge failed";
+		text._parrySuccessfulTextId = "Parried!";
+		text._parryFailTextId = "Parry failed";
+		text._parryLastSuccessfulTextId = "Great parry!";
+		text._parryLastFailTextId = "Parry failed";
+		text._scratchTextId = "Graze";
+		text._goodHitTextId = "Hit!";
+		text._criticalHitTextId = "Critical!";
+		text._hitCounterTextId = "{0}";
+		text._hitTextId = "hit";
+		text._hitsTextId = "hits";
+		text._lastAttackId1 = "{0}-hit combo!";
+		text._lastAttackId2 = "{0}-hit combo!!";
+		text._lastAttackId3 = "{0}-hit combo!!!";
+		text._attackMissedTextId = "Missed";
+		text._attackBlockedTextId = "Attack blocked";
+		text._lastEnemyAttackTextId = "Watch out!";
+		text._perfectBreakTextId = "Perfect break!";
+		text._perfectBreak2TextId = "Perfect break!";
+		text._specialTextId = "Special attack!";
+		text._victoryTextId = "Victory!";
+		text._lostTextId = "Defeat";
+		text._healthPotionId = "Health potion";
+		text._attackPowerPotionId = "Attack potion";
+		text._staminaPotionId = "Stamina potion";
+		text._fullHealthId = "Full health";
+
 		go.AddComponent<PopupFeedbackCombatController>()._popUp = FightText(feedback, "QuestPopup");
 		go.AddComponent<HudFade>()._texture = FightPrefab("ScreenTexture");
 		go.AddComponent<HudFlash>()._texture = FightPrefab("ScreenTexture");
@@ -155,7 +191,7 @@ public static partial class Scenes
 		input._objectPotionMenuButton = HudButton(hud, "ButtonPotions", -4f, -4f, out gui._objectPotionMenuButton, "active", "deactive");
 
 		// the potion panel rises over the potion menu button: health, attack power, stamina
-		GameObject potionPanel = FightChild(hud, "PotionMenu", -4f, -2.5f, 0f);
+		GameObject potionPanel = FightChild(hud, "PotionMenu", -4f * Unit, -2.5f * Unit, 0f);
 		potionPanel.AddComponent<UIPanel>();
 		potionPanel.AddComponent<PotionMenuController>();
 		gui._objectPotionMenuPanel = potionPanel;
@@ -207,7 +243,7 @@ public static partial class Scenes
 
 	static GameObject LifeBarGroup(GameObject parent, string name, float x, float y)
 	{
-		GameObject group = FightChild(parent, name, x, y, 0f);
+		GameObject group = FightChild(parent, name, x * Unit, y * Unit, 0f);
 		UIProgressBar bar = FightBar(group, "Bar");
 		LifeBar life = bar.gameObject.AddComponent<LifeBar>();
 		life._yellowBar = FightBar(group, "BackBar").gameObject;
@@ -317,63 +353,6 @@ public static partial class Scenes
 			FightChild(go, "Icon");
 			return go;
 		});
-		_perkCardPrefab = EngineHost.BuildPrefab(delegate { return PerkCard(); });
-		_perksOverlayPrefab = EngineHost.BuildPrefab(delegate { return PerksOverlay(); });
-	}
-
-	static GameObject PerksOverlay()
-	{
-		GameObject go = new GameObject("PerksOverlay");
-		go.layer = UILayer;
-		go.transform.position = new Vector3(0f, 0f, 7f);
-		go.transform.localScale = new Vector3(0.2f, 0.2f, 1f);
-		PerkOverlayController overlay = go.AddComponent<PerkOverlayController>();
-		overlay._perksSet = Resources.Load<PerksSet>("PerksSet");
-		overlay._perkCardPrefab = _perkCardPrefab;
-		overlay._perkCardEquipPrefab = _perkCardPrefab;
-		overlay._emptyPerkMiniIcon = FightSprite(go, "EmptyIcon").gameObject;
-		overlay._slotGroup = FightChild(go, "SlotGroup");
-		overlay._slotPanel = overlay._slotGroup.AddComponent<UIPanel>();
-		overlay._overlay = FightChild(go, "Overlay");
-		overlay._perksScrollList = FightChild(overlay._overlay, "PerkList");
-		overlay._scrollList = overlay._perksScrollList.AddComponent<UIScrollList>();
-		PackedSprite sprite;
-		overlay._dismissButton = HudButton(overlay._overlay, "Back", -4f, 4f, out sprite).gameObject;
-		overlay._unlockAllPerksButton = HudButton(overlay._overlay, "UnlockAll", 4f, 4f, out sprite).gameObject;
-		overlay._unlockAllPerksPrice = FightLabel(overlay._unlockAllPerksButton, "Price", "");
-		overlay._titleLabel = FightLabel(overlay._overlay, "Title", "").gameObject;
-		overlay._hcCurrency = FightLabel(overlay._overlay, "HardCurrency", "");
-		overlay._xpDisplay = FightChild(overlay._overlay, "Xp");
-		overlay._indicatingArrow = FightSprite(overlay._overlay, "Arrow").gameObject;
-		overlay._upArrow = FightSprite(overlay._overlay, "UpArrow").gameObject;
-		overlay._downArrow = FightSprite(overlay._overlay, "DownArrow").gameObject;
-		overlay._perkSlotButton = new GameObject[3];
-		overlay._perkSlotEffect = new PackedSprite[3];
-		for (int i = 0; i < 3; i++)
-		{
-			GameObject slot = FightChild(overlay._slotGroup, "Slot" + i, -2f + 2f * i, 2f, 0f);
-			overlay._perkSlotButton[i] = PerkFrame(slot, "Frame").gameObject;
-			overlay._perkSlotEffect[i] = FightSprite(slot, "Effect");
-		}
-		overlay._unlockAllOffer = Resources.Load<Offer>("PerksUnlockAll");
-		overlay._unlockSlot1Offer = Resources.Load<Offer>("PerksUnlockSlot1");
-		overlay._unlockSlot2Offer = Resources.Load<Offer>("PerksUnlockSlot2");
-		return go;
-	}
-
-	static GameObject PerkCard()
-	{
-		GameObject go = new GameObject("PerkCard");
-		go.layer = UILayer;
-		PerkCardController card = go.AddComponent<PerkCardController>();
-		card._rankDescription = FightLabel(go, "Description", "");
-		card._perkFrame = PerkFrame(go, "Frame").gameObject;
-		PackedSprite sprite;
-		card._unlockButtonObject = HudButton(go, "Unlock", 0f, -1f, out sprite).gameObject;
-		card._unlockButtonObject.AddComponent<UnlockPerkButton>();
-		card._unlockLevelLabel = FightLabel(go, "UnlockLevel", "").gameObject;
-		card._rankStars = new PerkRankController[0];
-		return go;
 	}
 
 	// The pool of blood under a fallen fighter: a mesh that its clips show and fade.
@@ -391,40 +370,14 @@ public static partial class Scenes
 		return go;
 	}
 
-	static PerkFrameController PerkFrame(GameObject parent, string name)
-	{
-		GameObject go = FightChild(parent, name);
-		go.layer = UILayer;
-		PackedSprite sprite;
-		HudButton(go, "Button", 0f, 0f, out sprite);
-		PerkFrameController frame = go.AddComponent<PerkFrameController>();
-		frame._iconPosition = FightChild(go, "Icon");
-		frame._buttonObject = go.transform.Find("Button").gameObject;
-		frame._buttonText = FightLabel(go, "ButtonText", "");
-		frame._priceText = FightLabel(go, "Price", "");
-		frame._nameObject = FightLabel(go, "Name", "").gameObject;
-		frame._frameObject = FightSprite(go, "FrameSprite").gameObject;
-		frame._frame = frame._frameObject.GetComponent<PackedSprite>();
-		frame._frame.animations = new UVAnimation[] { new UVAnimation { name = "Locked" }, new UVAnimation { name = "Active" }, new UVAnimation { name = "Selected" }, new UVAnimation { name = "Normal" } };
-		frame._rankStars = new PerkRankController[0];
-		frame._nextRankStars = new PerkRankController[0];
-		frame._nextRankDescriptionLabel = FightLabel(go, "NextRank", "");
-		frame._masteredLabel = FightLabel(go, "Mastered", "");
-		frame._newLabel = FightLabel(go, "New", "");
-		frame._newFrames = new PackedSprite[0];
-		return frame;
-	}
-
 	#endregion
 
 	#region UI helpers
 
-	// A screen's root before the UI camera, in the HUD's units (a button is one unit wide).
+	// A screen's root before the UI camera; its controls are laid out in HUD units (Unit wide).
 	static GameObject FightScreen(GameObject uiCamera, string name, float z)
 	{
-		GameObject go = FightChild(uiCamera, name, 0f, 0f, z);
-		go.transform.localScale = new Vector3(0.2f, 0.2f, 1f);
-		return go;
+		return FightChild(uiCamera, name, 0f, 0f, z);
 	}
 
 	static GameObject FightPrefab(string name)
@@ -444,10 +397,10 @@ public static partial class Scenes
 	// A button of the HUD: the touch area (UIButton with a collider) and its sprite with the states the GUI shows.
 	static UIButton HudButton(GameObject parent, string name, float x, float y, out PackedSprite sprite, params string[] states)
 	{
-		GameObject go = FightChild(parent, name, x, y, 0f);
+		GameObject go = FightChild(parent, name, x * Unit, y * Unit, 0f);
 		go.layer = UILayer;
 		UIButton button = go.AddComponent<UIButton>();
-		go.AddComponent<BoxCollider>();
+		Collider(go, Unit * 0.9f);
 		sprite = FightSprite(go, "Sprite", states);
 		return button;
 	}

@@ -8,6 +8,6 @@ public static class Globals
 	/// </summary>
 	public enum Layers
 	{
-		Model = 8
+		Model = 9
 	}
 }

@@ -1,0 +1,266 @@
+// Issue 10: the fight, from Fight on the map to the blows (shared/jobs-combat.md A1, A3, A5, A6, A8-A13). The first battle's enemy
+// is Varro (sword and shield); each test reaches his fight from the map as a player does and plays one job with typed commands.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class FightTests
+{
+	// the enemy's attack phases, as the tutorials follow them
+	string _phase = "";
+
+	static CombatController Combat
+	{
+		get { return GameObject.Find("CombatController").GetComponent<CombatController>(); }
+	}
+
+	static PlayerController Player { get { return Combat.PlayerControllerWrapper; } }
+	static EnemyController Enemy { get { return Combat.EnemyControllerWrapper; } }
+
+	// Map, first battle's flag, Fight: the intro plays, then the prepare screen.
+	static TestGame EnterFight(Action<PlayerProfile> beforeFight)
+	{
+		TestGame game = new TestGame();
+		game.Run("wait 3", "touch", "wait 1");
+		if (beforeFight != null)
+			beforeFight(GameManager.Instance.PlayerProfile);
+		game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
+		Assert.Equal(GameManager.State.COMBAT, game.State);
+		Assert.Equal("PlayerStateCinematics", Player.GetCurrentStateName());
+		return game;
+	}
+
+	// ... and Fight on the prepare screen: the fight-start cinematic, then both fighters stand ready.
+	TestGame StartFight(Action<PlayerProfile> beforeFight = null)
+	{
+		TestGame game = EnterFight(beforeFight);
+		Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
+		game.Run("tap UICamera/CombatPrepare/Fight");
+		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
+		Enemy.EventStartAttackPreparation += delegate { _phase = "preparation"; };
+		Enemy.EventStartAttackExecution += delegate { _phase = "execution"; };
+		return game;
+	}
+
+	static void Until(TestGame game, Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; !condition(); t += 0.1f)
+		{
+			Assert.True(t < seconds, "timed out");
+			game.Run("wait 0.1");
+		}
+	}
+
+	// Until the enemy starts preparing a blow (its hit lands 1.6 s later, 0.2 s into the execution)
+	void UntilEnemyPrepares(TestGame game)
+	{
+		_phase = "";
+		Until(game, () => _phase == "preparation", 10f);
+	}
+
+	// A dodge to the side the coming blow can be dodged to (straight blows either way).
+	static string DodgeButton()
+	{
+		CombatEnums.Direction dir = Enemy.StateAttack.GetCurrentAttackData().AttackDir;
+		bool right = dir == CombatEnums.Direction.Right || dir == CombatEnums.Direction.DownRight || dir == CombatEnums.Direction.UpLeft;
+		return right ? "UICamera/HUD/ButtonRight" : "UICamera/HUD/ButtonLeft";
+	}
+
+	// Dodges blows until one was the last of its combo: the enemy is left open, the next hit makes him vulnerable to a combo.
+	void DodgeALastAttack(TestGame game)
+	{
+		bool open = false;
+		Player.EventLastAttackDodgeSuccessful += delegate { open = true; };
+		for (int i = 0; i < 6 && !open; i++)
+		{
+			UntilEnemyPrepares(game);
+			game.Run("wait 1.45", "tap " + DodgeButton(), "wait 0.4");
+		}
+		Assert.True(open);
+		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 3f);
+	}
+
+	static object EnemyState()
+	{
+		Fsm<EnemyController> fsm = (Fsm<EnemyController>)typeof(EnemyController)
+			.GetField("_fsm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Enemy);
+		return fsm.CurrentState;
+	}
+
+	[Fact]
+	public void FightShowsTheIntroThenThePrepareScreenAndFightStartsIt()
+	{
+		using (TestGame game = StartFight())
+		{
+			Assert.True(Combat.CombatStarted);
+			Assert.Same(Enemy.StateIdle, EnemyState());
+			Until(game, () => game.Screen().Contains("UICamera/HUD/EnemyLife/Value: \"300\""), 2f);
+			string screen = game.Screen();
+			Assert.DoesNotContain("UICamera/CombatPrepare/Fight", screen);
+			Assert.Contains("UICamera/HUD/PlayerLife/Value: \"" + Player.PlayerConfig.Stats.CurrentHp + "\"", screen);
+			Assert.Contains("UICamera/HUD/ButtonShield", screen);
+		}
+	}
+
+	[Fact]
+	public void SkipEndsTheIntroAtOnce()
+	{
+		using (TestGame game = EnterFight(null))
+		{
+			game.Run("tap UICamera/HUD/ButtonSkip", "wait 0.7");
+			Assert.Contains("UICamera/CombatPrepare/Fight/Label: \"Fight\"", game.Screen());
+			Assert.Equal("PlayerStateCinematics", Player.GetCurrentStateName());
+		}
+	}
+
+	[Fact]
+	public void EnemyAttacksAndHurtsThePlayer()
+	{
+		using (TestGame game = StartFight())
+		{
+			float hp = Player.PlayerConfig.Stats.CurrentHp;
+			UntilEnemyPrepares(game);
+			game.Run("wait 2");
+			Assert.True(Player.PlayerConfig.Stats.CurrentHp < hp);
+			Assert.Contains("UICamera/HUD/PlayerLife/Value: \"" + Player.PlayerConfig.Stats.CurrentHp + "\"", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void SwipeDuringTheEnemysBlowHurtsHim()
+	{
+		using (TestGame game = StartFight())
+		{
+			UntilEnemyPrepares(game);
+			game.Run("swipe right", "wait 0.5");
+			Assert.True(Enemy.CurrentHitPoints < 300f);
+			Assert.Contains("UICamera/HUD/EnemyLife/Value: \"" + Enemy.CurrentHitPoints + "\"", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void ThreeSwipesInASequenceMakeALastAttack()
+	{
+		using (TestGame game = StartFight())
+		{
+			int lastAttack = 0;
+			Player.EventLastAttack += delegate (int size, int count, bool alive, bool critical) { lastAttack = size; };
+			DodgeALastAttack(game);
+			float hp = Enemy.CurrentHitPoints;
+			game.Run("swipe right", "wait 0.2", "swipe left", "wait 0.2", "swipe right", "wait 0.3");
+			Assert.Same(Enemy.StateVulnerable, EnemyState());
+			Assert.Equal(3, lastAttack);
+			Assert.True(Enemy.CurrentHitPoints < hp);
+			Assert.Contains("UICamera/Feedback/LastAttack: \"3-hit combo!\"", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void ShieldBlocksTheBlowAndDrainsStamina()
+	{
+		using (TestGame game = StartFight())
+		{
+			float hp = Player.PlayerConfig.Stats.CurrentHp;
+			float stamina = Player.PlayerConfig.Stats.CurrentStamina;
+			UntilEnemyPrepares(game);
+			game.Run("wait 1.45", "tap UICamera/HUD/ButtonShield", "wait 0.3");
+			Assert.Equal(hp, Player.PlayerConfig.Stats.CurrentHp);
+			Assert.True(Player.PlayerConfig.Stats.CurrentStamina < stamina);
+			Assert.Contains("Blocked!\"", game.Screen().Replace("Great block!\"", "Blocked!\""));
+		}
+	}
+
+	[Fact]
+	public void DodgeAvoidsTheBlow()
+	{
+		using (TestGame game = StartFight())
+		{
+			float hp = Player.PlayerConfig.Stats.CurrentHp;
+			UntilEnemyPrepares(game);
+			game.Run("wait 1.45", "tap " + DodgeButton(), "wait 0.4");
+			Assert.Equal("PlayerStateDodge", Player.GetCurrentStateName());
+			Assert.Equal(hp, Player.PlayerConfig.Stats.CurrentHp);
+			Assert.Contains("dodge!\"", game.Screen().Replace("Dodged!\"", "dodge!\""));
+		}
+	}
+
+	[Fact]
+	public void SpecialAttackFiresWhenTheBarIsFull()
+	{
+		using (TestGame game = StartFight())
+		{
+			DodgeALastAttack(game);
+			game.Run("swipe right", "wait 0.2", "swipe left", "wait 0.2", "swipe right", "wait 1");
+			Assert.True(Player.SpecialAttackPoints >= Player.GetSpecialTotalPoints(0));
+			float hp = Enemy.CurrentHitPoints;
+			game.Run("tap UICamera/HUD/ButtonSpecial");
+			Assert.Equal("PlayerStateSpecialAttack", Player.GetCurrentStateName());
+			Assert.Equal(0f, Player.SpecialAttackPoints);
+			game.Run("wait 2");
+			Assert.True(Enemy.CurrentHitPoints < hp);
+		}
+	}
+
+	[Fact]
+	public void HealthPotionFromThePotionMenuIsDrunk()
+	{
+		ItemPotion potion = null;
+		using (TestGame game = StartFight(profile =>
+		{
+			potion = Resources.Load<ItemPotion>("PotionHealth");
+			profile.AddRewardItem(potion);
+		}))
+		{
+			Assert.Equal(1, profile().PlayerInventory[potion.Id].Amount);
+			UntilEnemyPrepares(game);
+			game.Run("wait 2");
+			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
+			Assert.True(stats.CurrentHp < stats.TotalHp);
+			game.Run("tap UICamera/HUD/ButtonPotions", "wait 0.5");
+			Assert.Contains("UICamera/HUD/PotionMenu/PotionHealth/Amount: \"1\"", game.Screen());
+			game.Run("tap UICamera/HUD/PotionMenu/PotionHealth");
+			Assert.Equal(stats.TotalHp * potion.Benefit, stats.CurrentHp);
+			Assert.Null(profile().PlayerInventory[potion.Id]);
+			Assert.Contains("UICamera/Feedback/HealthPotion: \"Health potion\"", game.Screen());
+		}
+	}
+
+	static PlayerProfile profile()
+	{
+		return GameManager.Instance.PlayerProfile;
+	}
+
+	[Fact]
+	public void LeechPerkHealsThePlayerOnEachHit()
+	{
+		// the perk chosen in a slot (the stats screen's perk overlay)
+		using (TestGame game = StartFight(p => p.PlayerPerks.PerkSlot[0] = PerkSlotType.leech))
+		{
+			UntilEnemyPrepares(game);
+			game.Run("wait 2");
+			float hp = Player.PlayerConfig.Stats.CurrentHp;
+			UntilEnemyPrepares(game);
+			game.Run("swipe right", "wait 0.5");
+			Assert.True(Enemy.CurrentHitPoints < 300f);
+			PerksSet perks = Resources.Load<PerksSet>("PerksSet");
+			Assert.True(perks.PerkLeech.Enabled);
+			Assert.Equal(hp + perks.PerkLeech.HpAmount, Player.PlayerConfig.Stats.CurrentHp);
+		}
+	}
+
+	[Fact]
+	public void SwipeWhileThePlayerCannotAttackIsQueued()
+	{
+		using (TestGame game = StartFight())
+		{
+			int attacks = 0;
+			Player.EventHandleGesture += delegate { attacks++; };
+			UntilEnemyPrepares(game);
+			game.Run("wait 1.45", "tap " + DodgeButton(), "swipe left");
+			Assert.Equal("PlayerStateDodge", Player.GetCurrentStateName());
+			Assert.Equal(0, attacks);
+			Until(game, () => attacks == 1, 3f);
+			Assert.Equal("PlayerStateAttack", Player.GetCurrentStateName());
+		}
+	}
+}
