@@ -10,14 +10,34 @@ using Xunit;
 public sealed class TestGame : IDisposable
 {
 	readonly string _dataDir;
-	readonly GameRunner _runner;
+	readonly bool _tutorials;
+	GameRunner _runner;
 
-	public TestGame()
+	// a new player who answers the boot screen's first-launch question (push notifications) with No
+	public TestGame() : this(null, true)
+	{
+	}
+
+	// tutorials: the game as shipped, its tutorials on (the other tests play with them switched off, TutorialManager._enableTutorial)
+	public TestGame(bool tutorials) : this(null, true, tutorials)
+	{
+	}
+
+	// updateUrl: the game server's address instead of the runner's own; answerFirstLaunch: say No to the push question
+	public TestGame(string updateUrl, bool answerFirstLaunch) : this(updateUrl, answerFirstLaunch, false)
+	{
+	}
+
+	TestGame(string updateUrl, bool answerFirstLaunch, bool tutorials)
 	{
 		_dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(_dataDir);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", _dataDir);
-		_runner = new GameRunner();
+		_tutorials = tutorials;
+		_runner = new GameRunner(updateUrl);
+		SwitchTutorials();
+		if (answerFirstLaunch)
+			Run("wait 0.5", "tap Popup(Clone)/ButtonTwo");
 	}
 
 	// Runs the commands, one a line; returns what the game printed.
@@ -42,6 +62,20 @@ public sealed class TestGame : IDisposable
 	public string Screen()
 	{
 		return _runner.Screen();
+	}
+
+	// The program quits and starts again on the same data folder (save file and PlayerPrefs).
+	public void Restart()
+	{
+		_runner.Dispose();
+		_runner = new GameRunner();
+		SwitchTutorials();
+	}
+
+	// before the game starts (the boot scene is built, the map not yet entered)
+	void SwitchTutorials()
+	{
+		((TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)))._enableTutorial = _tutorials;
 	}
 
 	public GameManager.State State

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class FlurryCaller 
 {
-	private const string _tutorialStoreItem = "WeaponDrusus_SC";
+	private const string _tutorialStoreItem = "WeaponDuellator_SC";
 	
 	private CombatController _combatController;
 	private int[] _gameCombatPlayerLastAttacks = new int[3];

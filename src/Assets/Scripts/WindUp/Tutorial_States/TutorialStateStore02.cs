@@ -162,7 +162,7 @@ public class TutorialStateStore02 : TutorialManager.TutorialState
     public void ProcessWaitItemBuy(StoreData storeData, BuyHelper.BuyResult buyResult)
     {
         //If we need to react by item id or item type using store data.
-        if (storeData.ItemData.Id == this._storeItemId)
+        if (storeData != null && storeData.ItemData.Id == this._storeItemId)
         {
             //If the item was bought sucessfully.
             if (buyResult == BuyHelper.BuyResult.Success)
