@@ -12,17 +12,23 @@ public class GameRunner : IDisposable
 
 	readonly UpdateServer _server;
 
-	public GameRunner()
+	public GameRunner() : this(null)
+	{
+	}
+
+	// updateUrl: the game server's address to use instead (a test's, e.g. a closed port)
+	public GameRunner(string updateUrl)
 	{
 		EngineHost.Reset();
 		string seed = Environment.GetEnvironmentVariable("GAME_SEED");
 		UnityEngine.Random.seed = string.IsNullOrEmpty(seed) ? 1 : int.Parse(seed, CultureInfo.InvariantCulture);
 		_server = new UpdateServer();
 		_server.Start(Path.Combine(DataFolder, "Server"));
-		if (string.IsNullOrEmpty(UserUpdateUrl))
-			Environment.SetEnvironmentVariable("GAME_UPDATE_URL", _server.BaseUrl);
+		string url = string.IsNullOrEmpty(UserUpdateUrl) ? _server.BaseUrl : UserUpdateUrl;
+		Environment.SetEnvironmentVariable("GAME_UPDATE_URL", updateUrl ?? url);
 		// assets first (unfilled), then the prefabs that may hold them, then the assets' fields, which may name the prefabs
 		DataAssets.Create(DataFolder);
+		SpriteText.Localize = LocaleManager.GetString;
 		Prefabs.Build();
 		DataAssets.Fill();
 		Scenes.Register();

@@ -40,8 +40,8 @@ public class OptionsTests
 			Assert.False(SettingsManager.Instance.BuyingConfirmation);
 			Assert.True(SettingsManager.Instance.PushNotificationsEnabled);
 			Assert.Contains(ServiceLog.Calls, c => c.Service == "PushNotifications" && c.Call == "RegisterForPushNotification");
-			Assert.Contains(Settings + "ButtonMusic/Image/Label: \"optionsOff\"", game.Screen());
-			Assert.Contains(Settings + "ButtonGame/Image/Label: \"optionsOn\"", game.Screen());
+			Assert.Contains(Settings + "ButtonMusic/Image/Label: \"Off\"", game.Screen());
+			Assert.Contains(Settings + "ButtonGame/Image/Label: \"On\"", game.Screen());
 
 			game.Restart();
 			game.Run("wait 3", "touch", "wait 1", "tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5");
@@ -52,7 +52,7 @@ public class OptionsTests
 			Assert.True(SettingsManager.Instance.PushNotificationsEnabled);
 			string screen = game.Screen();
 			foreach (string toggle in new string[] { "ButtonMusic", "ButtonCrowd", "ButtonSound", "ButtonIntermission" })
-				Assert.Contains(Settings + toggle + "/Image/Label: \"optionsOff\"", screen);
+				Assert.Contains(Settings + toggle + "/Image/Label: \"Off\"", screen);
 
 			// and back: notifications off unregisters the push
 			ServiceLog.Clear();

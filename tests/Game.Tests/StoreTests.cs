@@ -83,8 +83,8 @@ public class StoreTests
 			game.Run("tap " + Card("WeaponFalx") + "/ButtonBuy", "wait 0.5");
 			string screen = game.Screen();
 			Assert.Contains("PopupPurchase(Clone)/Message: \"Falx costs >1200. You need >" + (1200 - coins) + " more.\"", screen);
-			Assert.Contains("PopupPurchase(Clone)/Suggestion1/ItemCard(Clone)/LblName: \"itemCurrencyPackSC\"", screen);
-			Assert.Contains("PopupPurchase(Clone)/Suggestion2/ItemCard(Clone)/LblName: \"itemCurrencyPackSCLarge\"", screen);
+			Assert.Contains("PopupPurchase(Clone)/Suggestion1/ItemCard(Clone)/LblName: \"Bag of Coins\"", screen);
+			Assert.Contains("PopupPurchase(Clone)/Suggestion2/ItemCard(Clone)/LblName: \"Chest of Coins\"", screen);
 
 			// the pack goes to billing, which answers that the player cancelled: nothing paid, nothing given
 			string log = game.Run("tap PopupPurchase(Clone)/Suggestion1/ItemCard(Clone)/ButtonBuyIAP", "wait 1");
@@ -125,9 +125,9 @@ public class StoreTests
 				game.Run("swipe left", "wait 1");
 			game.Run("tap " + Card("SetCenturion") + "/ButtonCompare", "wait 0.5");
 			string screen = game.Screen();
-			Assert.Contains("SetDetailsWindow(Clone)/LblName: \"itemSetCenturion\"", screen);
-			Assert.Contains("SetDetailsWindow(Clone)/List/ItemCard(Clone)/LblName: \"itemArmorCenturion\"", screen);
-			Assert.Contains("SetDetailsWindow(Clone)/List/ItemCard(Clone)/LblName: \"itemHelmetCenturion\"", screen);
+			Assert.Contains("SetDetailsWindow(Clone)/LblName: \"Centurion Set\"", screen);
+			Assert.Contains("SetDetailsWindow(Clone)/List/ItemCard(Clone)/LblName: \"Centurion Armour\"", screen);
+			Assert.Contains("SetDetailsWindow(Clone)/List/ItemCard(Clone)/LblName: \"Centurion Helmet\"", screen);
 			Assert.Contains("SetDetailsWindow(Clone)/ButtonBuy/LblValue: \"<8\"", screen);
 
 			int gems = Profile.CurrentHardCurrency;

@@ -167,8 +167,8 @@ public class WelcomeBackTests
 			Assert.Equal(GameManager.State.STORE, game.State);
 			// the store opens on its gift category, with the gift's card
 			string screen = game.Screen();
-			Assert.Contains("StoreMain/Filter/LblCategory: \"storeCategoryGift\"", screen);
-			Assert.Contains("StoreMain/List/Item0/LblName: \"itemGiftHealthPotions\"", screen);
+			Assert.Contains("StoreMain/Filter/LblCategory: \"Gifts\"", screen);
+			Assert.Contains("StoreMain/List/Item0/LblName: \"Gift: 5 Health Potions\"", screen);
 		}
 	}
 

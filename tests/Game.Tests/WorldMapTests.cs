@@ -30,7 +30,7 @@ public class WorldMapTests
 			Assert.Contains("UICamera/FlagBoss(Clone)/Label: \"Boss1\"", screen);
 			Assert.Contains("UICamera/FlagComic(Clone)/Label: \"Comic I\"", screen);
 			Assert.Contains("WorldMapUIController/Counters/LblBattles: \"00/7\"", screen);
-			Assert.Contains("WorldMapUIController/Top/LblSoftCurrency: \"500\"", screen);
+			Assert.Contains("WorldMapUIController/Top/LblSoftCurrency: \"600\"", screen);
 			// the first battle is open, the next one waits for it
 			Assert.Equal(WorldMapEventData.WorldMapEventState.Enabled, WorldMapManager.Instance.EventsList["Battle1"].State);
 			Assert.Equal(WorldMapEventData.WorldMapEventState.Disabled, WorldMapManager.Instance.EventsList["Battle2"].State);
@@ -104,7 +104,7 @@ public class WorldMapTests
 			Assert.Equal(1, inventory.GetItemAmount("PotionHealth"));
 			Assert.False(WorldMapManager.Instance.IsCaravanAvailable);
 			Assert.InRange(WorldMapManager.Instance.GetSecondsUntilCaravanAvailable(), 59 * 60, 60 * 60);
-			Assert.Contains("Popup(Clone)/Message: \"The merchants leave you a gift: Health Potion.\"", game.Screen());
+			Assert.Contains("PopupBigIcon(Clone)/Message: \"The merchants leave you a gift: Health Potion.\"", game.Screen());
 		}
 	}
 

@@ -19,6 +19,9 @@ public class SpriteText : MonoBehaviour
 	[SerializeField]
 	private bool _hidden;
 
+	// The project's text source: a text set on a label that is a text id shows as the id's text (null: shown as set).
+	public static System.Func<string, string> Localize;
+
 	public string Text
 	{
 		get { return text; }
@@ -46,12 +49,16 @@ public class SpriteText : MonoBehaviour
 		color = c;
 	}
 
-	// The text was changed: a real label lays out its mesh again; the text is kept as set.
+	// The text was changed: a real label lays out its mesh again; a text id becomes its text.
 	public void TextChanged()
 	{
 		if (text == null)
 		{
 			text = "";
+		}
+		if (Localize != null)
+		{
+			text = Localize(text) ?? "";
 		}
 	}
 

@@ -274,7 +274,7 @@ public class UIManager : MonoBehaviour
 		return plain != null && plain.controlIsEnabled;
 	}
 
-	// Active, and in no dismissed panel.
+	// Active, not scaled to nothing, and in no dismissed panel.
 	private static bool IsShown(GameObject go)
 	{
 		if (go == null || !go.activeInHierarchy)
@@ -283,6 +283,10 @@ public class UIManager : MonoBehaviour
 		}
 		for (Transform t = go.transform; t != null; t = t.parent)
 		{
+			if (t.localScale.x == 0f || t.localScale.y == 0f)
+			{
+				return false;
+			}
 			foreach (UIPanelBase panel in t.GetComponents<UIPanelBase>())
 			{
 				if (!panel.IsShown)

@@ -69,7 +69,7 @@ public abstract class UIPanelBase : MonoBehaviour, IUIContainer
 		StartTransition(UIPanelManager.SHOW_MODE.DismissForward);
 	}
 
-	// Plays the transition of the mode (a new one replaces one in progress); a bring-in shows the panel at once, a dismiss hides it at the end.
+	// Plays the transition of the mode (a new one replaces one in progress); a bring-in shows the panel at once (at full size), a dismiss hides it at the end.
 	public virtual void StartTransition(UIPanelManager.SHOW_MODE mode)
 	{
 		if (mode == UIPanelManager.SHOW_MODE.BringInForward)
@@ -77,6 +77,10 @@ public abstract class UIPanelBase : MonoBehaviour, IUIContainer
 			if (!gameObject.activeSelf)
 			{
 				gameObject.SetActive(true);
+			}
+			if (transform.localScale == Vector3.zero)
+			{
+				transform.localScale = Vector3.one;
 			}
 			_shown = true;
 		}
@@ -147,9 +151,28 @@ public abstract class UIPanelBase : MonoBehaviour, IUIContainer
 		}
 		_lastTickFrame = Time.frameCount;
 		_elapsed += Time.unscaledDeltaTime;
+		Move();
 		if (_elapsed >= _duration)
 		{
 			EndTransition();
+		}
+	}
+
+	// A translation given from one point to another moves the panel along it.
+	private void Move()
+	{
+		if (_transition == null || _transition.animParams == null || _transition.animationTypes == null)
+		{
+			return;
+		}
+		for (int i = 0; i < _transition.animParams.Length && i < _transition.animationTypes.Length; i++)
+		{
+			AnimParams p = _transition.animParams[i];
+			if (p != null && p.mode == EZAnimation.ANIM_MODE.FromTo && p.vec != p.vec2 && _transition.animationTypes[i] == EZAnimation.ANIM_TYPE.Translate)
+			{
+				float t = p.duration > 0f ? Mathf.Clamp01((_elapsed - p.delay) / p.duration) : 1f;
+				transform.localPosition = Vector3.Lerp(p.vec, p.vec2, t);
+			}
 		}
 	}
 
