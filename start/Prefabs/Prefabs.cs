@@ -12,7 +12,12 @@ public static partial class Prefabs
 		WorldMap();
 		Popups();
 		Items();
+		Store();
 		Fight();
+		Quests();
+		Perks();
+		WelcomeBack();
+		Tutorials();
 	}
 
 	// Builds a prefab (an object tree outside the scene, that Instantiate clones) and registers it under its name.

@@ -10,6 +10,7 @@ public static partial class Scenes
 	{
 		UICamera();
 		UIManager();
+		BootScreen();
 
 		// the root is built inactive and activated last, when its fields are set and AppManager is live
 		GameObject root = new GameObject("GameManager");
@@ -25,6 +26,8 @@ public static partial class Scenes
 		game._offerDataLists = Assets<OfferDataList>();
 		RatemeData[] rateme = Assets<RatemeData>();
 		game._ratemeData = rateme.Length > 0 ? rateme[0] : null;
+		game._qualitySettingsConfig = Asset<QualitySettingsConfig>("QualitySettings");
+		game._worldMapMusic = Asset<BGMData>("WorldMapMusic");
 		game._GGNCollection = Collection(root.transform, "GGNCollection", "ButtonVIP");
 		game._ALVEVELCollection = Collection(root.transform, "ALVEVELCollection", "ButtonALVEVEL");
 		game._initialSoftCurrency = 500;
@@ -44,15 +47,22 @@ public static partial class Scenes
 		quests._maxStoryQuests = 3;
 		quests._maxRandomQuests = 3;
 		quests._randomQuestMinutesDuration = 1440;
-		// an inspector's lists start empty (the achievements' own data fills them)
+		// the bonus for clearing a whole group of challenges, rolled between these
+		quests._minRandomQuestGroupReward = new Reward { _xp = 50, _hardCurrency = 1 };
+		quests._maxRandomQuestGroupReward = new Reward { _xp = 150, _hardCurrency = 3 };
 		AchievementsManager achievements = root.AddComponent<AchievementsManager>();
-		achievements._achievSpecialAttackData = new AchievementNonRegularAttackData[0];
-		achievements._achievLastAttackData = new AchievementNonRegularAttackData[0];
-		achievements._achievFightStyleVictoryData = new AchievementFightStyleVictoryData[0];
-		achievements._achievDefeatEnemyData = new AchievementDefeatEnemyData[0];
-		achievements._achievLevelUpData = new AchievementLevelUpData[0];
-		achievements._leaderboardTable = new LeaderboardData[0];
-		root.AddComponent<TutorialManager>();
+		AchievementsManagerData achievementsData = Asset<AchievementsManagerData>("Achievements");
+		achievements._achievSpecialAttackData = achievementsData._achievSpecialAttackData;
+		achievements._achievLastAttackData = achievementsData._achievLastAttackData;
+		achievements._achievFightStyleVictoryData = achievementsData._achievFightStyleVictoryData;
+		achievements._achievDefeatEnemyData = achievementsData._achievDefeatEnemyData;
+		achievements._achievLevelUpData = achievementsData._achievLevelUpData;
+		achievements._leaderboardTable = achievementsData._leaderboardTable;
+		TutorialManager tutorial = root.AddComponent<TutorialManager>();
+		TutorialManagerData tutorialData = Asset<TutorialManagerData>("TutorialManager");
+		tutorial._enableTutorial = tutorialData._enableTutorial;
+		tutorial._tutorialPotion = tutorialData._tutorialPotion;
+		tutorial._tutorialData = tutorialData._tutorialData;
 		BuyHelperFactory buy = root.AddComponent<BuyHelperFactory>();
 		buy._yes = "buttonYes";
 		buy._no = "buttonNo";
@@ -60,6 +70,13 @@ public static partial class Scenes
 		buy._remotePurchaseSuccessfulTextId = "storeRemotePurchaseSuccessful";
 		buy._remotePurchaseFailTitleTextId = "storeRemotePurchaseFailTitle";
 		buy._remotePurchaseFailTextId = "storeRemotePurchaseFail";
+		buy._buyConfirmationTitleTextId = "storeBuyConfirmationTitle";
+		buy._buyConfirmationTextId = "storeBuyConfirmation";
+		buy._buyConfirmationGenericTextId = "storeBuyConfirmationGeneric";
+		buy._softCurrencyNeededTextId = "storeSoftCurrencyNeeded";
+		buy._hardCurrencyNeededTextId = "storeHardCurrencyNeeded";
+		buy._currencySugestionTitleTextId = "storeCurrencySugestionTitle";
+		buy._currencySugestionTextId = "storeCurrencySugestion";
 		root.AddComponent<RemotePurchase>();
 		root.AddComponent<WelcomeBackManager>()._dailyBonusDatabase = Asset<DailyBonusDatabase>("DailyBonus");
 		root.AddComponent<EtceteraManagerWrapper>();
@@ -74,7 +91,7 @@ public static partial class Scenes
 		{
 			popups._popupPrefabs[i] = new PopupManager.Popups();
 			popups._popupPrefabs[i]._comment = ((PopupManager.PopupType)i).ToString();
-			popups._popupPrefabs[i]._popupWindow = Asset<GameObject>(Prefabs.Popup);
+			popups._popupPrefabs[i]._popupWindow = Asset<GameObject>(Prefabs.PopupOf((PopupManager.PopupType)i));
 		}
 		Child(null, "WindowManager", Vector3.zero).AddComponent<WindowManager>();
 		new GameObject("AppManager").AddComponent<AppManager>();

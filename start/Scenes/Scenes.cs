@@ -19,8 +19,8 @@ public static partial class Scenes
 		EngineHost.RegisterScene(GameManager.SCENE_COMIC, Comic);
 		EngineHost.RegisterScene(GameManager.SCENE_COMBAT, Combat);
 		// screens whose own file is still to come: the cameras and the UI manager only
-		EngineHost.RegisterScene(GameManager.SCENE_STORE, Plain);
-		EngineHost.RegisterScene(GameManager.SCENE_PLAYER_STATS, Plain);
+		EngineHost.RegisterScene(GameManager.SCENE_STORE, Store);
+		EngineHost.RegisterScene(GameManager.SCENE_PLAYER_STATS, PlayerStats);
 	}
 
 	static void Plain()

@@ -43,9 +43,10 @@ public static partial class Scenes
 		map._caravanAuraColor = Color.green;
 
 		WorldMapHud(options);
+		MapScenery();
+		WelcomeBackScreen();
 
-		// the quests' panel (QuestsUIController and its rows come with the quests)
-		Panel(null, "Quest_panel", new Vector3(0f, 0f, 20f));
+		QuestPanel();
 	}
 
 	static void WorldMapHud(OptionsController options)
@@ -56,7 +57,8 @@ public static partial class Scenes
 		hud._addSoftCurrencyItem = Asset<ItemData>("CurrencyPackSC");
 		hud._addHardCurrencyItem = Asset<ItemData>("CurrencyPackHC");
 		hud._storeOfferData = Asset<StoreOfferBannersData>("StoreOfferBanners");
-		hud._inputBlocker = Collider(Child(t, "InputBlocker", new Vector3(0f, 0f, 5f)), 4f);
+		// in front of the HUD and the flags: the tutorials lock the map with it
+		hud._inputBlocker = Collider(Child(t, "InputBlocker", new Vector3(0f, 0f, -5f)), 4f);
 		hud._inputBlocker.enabled = false;
 
 		WorldMapUIController.UIComponents c = new WorldMapUIController.UIComponents();
@@ -134,6 +136,7 @@ public static partial class Scenes
 		options._perksContent = TabContent(t, "Perks");
 		options._onTextId = "optionsOn";
 		options._offTextId = "optionsOff";
+		OptionsContent(options);
 		root.SetActive(false);
 		return options;
 	}

@@ -57,6 +57,9 @@ public class GameManager : MonoBehaviour
 	public OfferDataList[] _offerDataLists;
 	public ItemDataList[] _subscriptionDataLists;
 	public RatemeData _ratemeData;
+	// the device's graphics quality by its model, and the music of the screens other than the fight
+	public QualitySettingsConfig _qualitySettingsConfig;
+	public BGMData _worldMapMusic;
 
 	// template buttons the screens clone: children "ButtonVIP" (store) and "ButtonALVEVEL" (world map)
 	public GameObject _GGNCollection;
@@ -108,6 +111,8 @@ public class GameManager : MonoBehaviour
 	private CombatController _combatController;
 	private StoreController _storeController;
 	private GameObject _statsControllerObject;
+	private WelcomeBackController _welcomeBackController;
+	private bool _welcomeScreenPending = false;
 
 	private string _storeInitialCategory;
 	private string _storeInitialItem;
@@ -243,6 +248,7 @@ public class GameManager : MonoBehaviour
 		_instance = this;
 		DontDestroyOnLoad(gameObject);
 
+		SetGfxQuality();
 		BuildData();
 	}
 
@@ -279,6 +285,10 @@ public class GameManager : MonoBehaviour
 		{
 			// the game's own interruption (ad, alert, rate app) is over; a purchase ends in BuyHelper
 			_pauseInvoker = PauseReason.Unpaused;
+		}
+		if (_gameStarted && WelcomeBackManager.Instance != null)
+		{
+			WelcomeBackManager.Instance.VerifyPendingWelcomeScreen(false);
 		}
 	}
 
@@ -398,6 +408,7 @@ public class GameManager : MonoBehaviour
 		{
 			WelcomeBackManager.Instance.EventWelcomeBackDownloadSuccess += OnWelcomeBackDownloaded;
 			WelcomeBackManager.Instance.EventWelcomeBackDownloadFail += OnWelcomeBackDownloaded;
+			WelcomeBackManager.Instance.EventShowWelcomeScreen += OnShowWelcomeScreen;
 			WelcomeBackManager.Instance.StartDownloadGameWelcomeBack();
 			StartCoroutine(VerifyWelcomeBack());
 		}
@@ -588,6 +599,17 @@ public class GameManager : MonoBehaviour
 			SaveImmediately();
 		}
 	}
+
+	// the welcome-back screen is on the world map: shown now, or when the map is next set up
+	private void OnShowWelcomeScreen()
+	{
+		_welcomeScreenPending = true;
+		if (_currentState == State.WORLD_MAP && _welcomeBackController != null)
+		{
+			_welcomeScreenPending = false;
+			_welcomeBackController.Show();
+		}
+	}
 	#endregion
 
 	#region States
@@ -654,6 +676,7 @@ public class GameManager : MonoBehaviour
 		_currentState = _nextState;
 
 		SetUpScreen(_currentState);
+		PlayMusic(_currentState);
 
 		if (EventOnEnterState != null)
 		{
@@ -680,6 +703,7 @@ public class GameManager : MonoBehaviour
 		_combatController = null;
 		_storeController = null;
 		_statsControllerObject = null;
+		_welcomeBackController = null;
 	}
 
 	// finds the screen's controller, subscribes its events and calls its Init (before its Start)
@@ -746,6 +770,21 @@ public class GameManager : MonoBehaviour
 			}
 			_worldMapUIController.Init(_playerProfile, worldMapManager.GetActMasteryLevelList(), worldMapManager.GetLastWorldMapActOpen(),
 				enabledBattles, totalBattles, oneStar, twoStars, threeStars);
+		}
+
+		_welcomeBackController = FindController<WelcomeBackController>("WelcomeBackController");
+		if (_welcomeBackController != null)
+		{
+			_welcomeBackController.EventGoToItemInStore += GoToItemInStore;
+			_welcomeBackController.EventGoToStoreCategory += GoToCategoryInStore;
+			if (_worldMapUIController != null)
+			{
+				_worldMapUIController.EventGoToDailyBonus += _welcomeBackController.Show;
+			}
+			if (_welcomeScreenPending)
+			{
+				OnShowWelcomeScreen();
+			}
 		}
 
 		if (!_launchAdsShown && PlayHavenManagerWrapper.Instance != null)
@@ -821,6 +860,37 @@ public class GameManager : MonoBehaviour
 		{
 			PlayHavenManagerWrapper.Instance.ShowOnStore(false);
 		}
+	}
+
+	// the quality listed for this device's model, else the config's fallback
+	private void SetGfxQuality()
+	{
+		if (_qualitySettingsConfig == null)
+		{
+			return;
+		}
+		GfxQualitySettings.GfxQuality quality = _qualitySettingsConfig.Fallback;
+		foreach (QualitySettingsConfig.QualityCfg config in _qualitySettingsConfig.QualityConfig ?? new QualitySettingsConfig.QualityCfg[0])
+		{
+			if (config.Ids != null && Array.IndexOf(config.Ids, SystemInfo.deviceModel) >= 0)
+			{
+				quality = config.Quality;
+			}
+		}
+		GfxQualitySettings.Quality = quality;
+	}
+
+	// the fight plays its arena's soundtrack (else its enemy's), the other screens the world map's music
+	private void PlayMusic(State state)
+	{
+		BGMData music = _worldMapMusic;
+		if (state == State.COMBAT)
+		{
+			ArenaData arena = WorldMapManager.Instance.GetArenaData();
+			WorldMapActData.CombatData combatData = WorldMapManager.Instance.GetCombatData();
+			music = (arena != null && arena.SoundTrack != null) ? arena.SoundTrack : (combatData != null && combatData.EnemyData != null ? combatData.EnemyData.SoundTrack : null);
+		}
+		SoundManager.Instance.PlayMusic(music != null ? music.BackgroundMusic : null);
 	}
 
 	private static T FindController<T>(string objectName) where T : Component
