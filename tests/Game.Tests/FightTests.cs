@@ -1,6 +1,7 @@
 // Issue 10: the fight, from Fight on the map to the blows (shared/jobs-combat.md A1, A3, A5, A6, A8-A13). The first battle's enemy
 // is Varro (sword and shield); each test reaches his fight from the map as a player does and plays one job with typed commands.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -80,11 +81,42 @@ public class FightTests
 		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 3f);
 	}
 
+	static Fsm<EnemyController> EnemyFsm()
+	{
+		return (Fsm<EnemyController>)typeof(EnemyController)
+			.GetField("_fsm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Enemy);
+	}
+
 	static object EnemyState()
 	{
-		Fsm<EnemyController> fsm = (Fsm<EnemyController>)typeof(EnemyController)
-			.GetField("_fsm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Enemy);
-		return fsm.CurrentState;
+		return EnemyFsm().CurrentState;
+	}
+
+	// Issue 6: a finger's swipe reaches PlayerController.HandleGesture once, with its direction.
+	[Fact]
+	public void ASwipeReachesThePlayerWithItsDirection()
+	{
+		using (TestGame game = StartFight())
+		{
+			List<CombatEnums.Direction> seen = new List<CombatEnums.Direction>();
+			Player.EventHandleGesture += seen.Add;
+			game.Run("swipe upleft", "wait 1.5", "swipe down", "wait 1.5");
+			Assert.Equal(new[] { CombatEnums.Direction.UpLeft, CombatEnums.Direction.Down }, seen);
+		}
+	}
+
+	// Issue 6: the idle enemy's deferred change to attack happens at the next update, the state it left being the previous one.
+	[Fact]
+	public void TheEnemyLeavesIdleForItsAttackAtTheNextUpdate()
+	{
+		using (TestGame game = StartFight())
+		{
+			object current = null, previous = null;
+			Enemy.EventStartAttackPreparation += delegate { current = EnemyFsm().CurrentState; previous = EnemyFsm().PreviousState; };
+			UntilEnemyPrepares(game);
+			Assert.Same(Enemy.StateAttack, current);
+			Assert.IsType<EnemyStateIdle>(previous);
+		}
 	}
 
 	[Fact]
