@@ -14,6 +14,7 @@ public static partial class Prefabs
 		Items();
 		Store();
 		Fight();
+		FightEnd();
 		Quests();
 		Perks();
 		WelcomeBack();

@@ -10,7 +10,6 @@ public static partial class Scenes
 	static GameObject _playerPrefab;
 	static GameObject _enemyPrefab;
 	static GameObject _perkSlotFramePrefab;
-	static GameObject _victoryFeedbackPrefab;
 
 	static void Combat()
 	{
@@ -59,7 +58,7 @@ public static partial class Scenes
 		combat._playerPrefab = _playerPrefab;
 		combat._enemyPrefab = _enemyPrefab;
 		combat._combatPosition = combatPosition.transform;
-		combat._crowdController = new GameObject("Crowd").AddComponent<CrowdController>();
+		combat._crowdController = Crowd();
 		combat._cinematicPlayer = new GameObject("CinematicPlayer").AddComponent<CinematicPlayer>();
 		combat._combatPrepareController = CombatPrepare(uiCamera);
 		combat._pauseOverlay = PauseOverlay(uiCamera);
@@ -73,6 +72,18 @@ public static partial class Scenes
 			perks._perkCombatPrepareSlots[i] = Prefabs.PerkFrame(prepareSlots.transform, "Slot" + i, new Vector3((-2f + 2f * i) * Unit, -2f * Unit, 0f), false);
 
 		ResultWindows(uiCamera);
+	}
+
+	// The arena's crowd: its murmur and the cheers, gasps and boos it plays through the SoundManager.
+	static CrowdController Crowd()
+	{
+		CrowdController crowd = new GameObject("Crowd").AddComponent<CrowdController>();
+		crowd._ambientLoop = new AudioClip("CrowdMurmur", 8f);
+		crowd._cheerClips = new AudioClip[] { new AudioClip("CrowdCheer", 1.5f) };
+		crowd._bigCheerClips = new AudioClip[] { new AudioClip("CrowdBigCheer", 2.5f) };
+		crowd._gaspClips = new AudioClip[] { new AudioClip("CrowdGasp", 1f) };
+		crowd._booClips = new AudioClip[] { new AudioClip("CrowdBoo", 2f) };
+		return crowd;
 	}
 
 	#region The UI camera and its feedback
@@ -256,7 +267,7 @@ public static partial class Scenes
 
 	#endregion
 
-	#region The prepare screen and the pause overlay
+	#region The prepare screen
 
 	static CombatPrepareController CombatPrepare(GameObject uiCamera)
 	{
@@ -272,41 +283,6 @@ public static partial class Scenes
 		prepare._potionsLabel = FightLabel(go, "Potions", "");
 		prepare._showDelay = 0.5f;
 		return prepare;
-	}
-
-	static PauseOverlay PauseOverlay(GameObject uiCamera)
-	{
-		GameObject go = FightScreen(uiCamera, "PauseOverlay", 9f);
-		PauseOverlay pause = go.AddComponent<PauseOverlay>();
-		PackedSprite sprite;
-		pause._restartObject = HudButton(go, "Restart", -2f, 2f, out sprite).gameObject;
-		pause._surrenderObject = HudButton(go, "Surrender", 0f, 2f, out sprite).gameObject;
-		pause._unpauseObject = HudButton(go, "Resume", 2f, 2f, out sprite).gameObject;
-		pause._settingsObject = HudButton(go, "Settings", 4f, 2f, out sprite).gameObject;
-		pause._optionsObject = FightChild(go, "Options");
-		pause._softCurrencyLabel = FightLabel(go, "SoftCurrency", "").gameObject;
-		pause._hardCurrencyLabel = FightLabel(go, "HardCurrency", "").gameObject;
-		pause._UIList = FightChild(go, "MiniStore").AddComponent<UIPageScrollList>();
-		pause._righArrow = FightSprite(go, "RightArrow").gameObject;
-		pause._leftArrow = FightSprite(go, "LeftArrow").gameObject;
-		pause._questsAnchor = FightChild(go, "Quests");
-		pause._disableQuests = true;
-		go.active = false;
-		return pause;
-	}
-
-	#endregion
-
-	#region The result windows (only what the fight opens on its own; issue 11 does the windows)
-
-	static void ResultWindows(GameObject uiCamera)
-	{
-		GameObject go = FightScreen(uiCamera, "ResultWindows", 8f);
-		go.AddComponent<ResultWindowsController>()._victoryFeedbackPrefab = _victoryFeedbackPrefab;
-		go.AddComponent<SecondChanceWindowController>();
-		CombatVictoryWindowController victory = go.AddComponent<CombatVictoryWindowController>();
-		victory._resultVictoryWindow = FightChild(go, "ResultVictoryWindow");
-		go.AddComponent<CombatDefeatWindowController>();
 	}
 
 	#endregion
@@ -335,15 +311,6 @@ public static partial class Scenes
 			GameObject go = new GameObject("Enemy");
 			go.AddComponent<EnemyController>();
 			go.AddComponent<EnemySoundController>();
-			return go;
-		});
-		_victoryFeedbackPrefab = EngineHost.BuildPrefab(delegate
-		{
-			GameObject go = new GameObject("VictoryFeedback");
-			go.layer = UILayer;
-			VictoryFeedbackController feedback = go.AddComponent<VictoryFeedbackController>();
-			feedback._defenceRateLabel = FightLabel(go, "DefenceRate", "");
-			feedback._stars = new PackedSprite[] { FightSprite(go, "Star1"), FightSprite(go, "Star2"), FightSprite(go, "Star3") };
 			return go;
 		});
 		_perkSlotFramePrefab = EngineHost.BuildPrefab(delegate

@@ -751,8 +751,8 @@ public class CombatController : MonoBehaviour {
 		if (_playerInitialized && _enemyInitialized)
 		{
             // set notify second chance end events for enemy and player
-            _playerController.StateRecoverFromDead.EventNotifySecondChanceEnd += NotifySecondChanceEnd;
-            _enemyController.StateSecondChance.EventNotifySecondChanceEnd += NotifySecondChanceEnd;
+            _playerController.StateRecoverFromDead.EventNotifySecondChanceEnd = NotifySecondChanceEnd;
+            _enemyController.StateSecondChance.EventNotifySecondChanceEnd = NotifySecondChanceEnd;
 
 			StartCinematics(_enemyController.GetIntroCinematics(), true);
             _crowdController.CinematicsReaction();

@@ -1,0 +1,223 @@
+// Issue 11: the fight's end (shared/jobs-combat.md A14-A17, A20): victory with its rewards and level up, defeat with the second
+// chance, restart and surrender from the pause overlay, the result saved. Each test reaches the first battle (Varro) from the map as
+// FightTests does. A quick win: the player has spent stat points on attack (the stats screen's job) before the fight.
+using System;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class FightEndTests
+{
+	const string Victory = "UICamera/ResultWindows/ResultVictoryWindow/";
+
+	static CombatController Combat
+	{
+		get { return GameObject.Find("CombatController").GetComponent<CombatController>(); }
+	}
+
+	static PlayerController Player { get { return Combat.PlayerControllerWrapper; } }
+	static EnemyController Enemy { get { return Combat.EnemyControllerWrapper; } }
+	static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
+
+	static void Until(TestGame game, Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; !condition(); t += 0.1f)
+		{
+			Assert.True(t < seconds, "timed out");
+			game.Run("wait 0.1");
+		}
+	}
+
+	// Map, first battle's flag, Fight, the prepare screen's Fight: both fighters stand ready.
+	static TestGame StartFight(Action<PlayerProfile> beforeFight)
+	{
+		TestGame game = new TestGame();
+		game.Run("wait 3", "touch", "wait 1");
+		if (beforeFight != null)
+			beforeFight(Profile);
+		game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
+		Assert.Equal(GameManager.State.COMBAT, game.State);
+		Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
+		game.Run("tap UICamera/CombatPrepare/Fight");
+		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
+		return game;
+	}
+
+	// Swipes until the enemy falls, then waits for the victory window.
+	static TestGame WinFight(Action<PlayerProfile> beforeFight = null)
+	{
+		TestGame game = StartFight(p =>
+		{
+			p.AddPointsAttack(85);
+			if (beforeFight != null)
+				beforeFight(p);
+		});
+		for (int i = 0; i < 30 && Enemy.CurrentHitPoints > 0; i++)
+			game.Run("swipe right", "wait 0.3");
+		Assert.True(Enemy.CurrentHitPoints <= 0);
+		Until(game, () => game.Screen().Contains(Victory + "AnchoRight/buttonBack\n"), 20f);
+		game.Run("wait 2");
+		return game;
+	}
+
+	// Swipes without guard until the player falls: the second chance shows.
+	static TestGame LoseFight()
+	{
+		TestGame game = StartFight(null);
+		for (int i = 0; i < 80 && Player.PlayerConfig.Stats.CurrentHp > 0; i++)
+			game.Run("swipe right", "wait 0.3");
+		Assert.Equal(0f, Player.PlayerConfig.Stats.CurrentHp);
+		Until(game, () => game.Screen().Contains("SecondChanceWindow(Clone)/ButtonSecondChance\n"), 15f);
+		return game;
+	}
+
+	// The values the reward cards of one kind show (the battle's and the bonuses'), by the cards' paths in the screen.
+	static int SumOfCards(string screen, Func<RewardCard.RewardCardType, bool> kind)
+	{
+		int sum = 0;
+		CombatVictoryWindowController window = GameObject.Find("ResultWindows").GetComponent<CombatVictoryWindowController>();
+		foreach (RewardCardController card in window._scrollList.GetComponentsInChildren<RewardCardController>())
+		{
+			Match m = Regex.Match(card.ValueLabel.PlainText, "^[0-9]+$");
+			Assert.Contains(card.ValueLabel.PlainText, screen);
+			if (m.Success && kind(CardKind(card)))
+				sum += int.Parse(card.ValueLabel.PlainText);
+		}
+		return sum;
+	}
+
+	static RewardCard.RewardCardType CardKind(RewardCardController card)
+	{
+		Transform icon = card.RewardIcon.childCount > 0 ? card.RewardIcon.GetChild(0) : null;
+		if (icon == null)
+			return RewardCard.RewardCardType.None;
+		return icon.name.StartsWith("RewardIconXp") ? RewardCard.RewardCardType.Xp
+			: icon.name.StartsWith("RewardIconSc") ? RewardCard.RewardCardType.Sc : RewardCard.RewardCardType.Hc;
+	}
+
+	[Fact]
+	public void WonFightAddsTheRewardsTheVictoryWindowShows()
+	{
+		int xp = 0, sc = 0;
+		using (TestGame game = WinFight(p => { p.AddXP(100); xp = p.CurrentXp; sc = p.CurrentSoftCurrency; }))
+		{
+			string screen = game.Screen();
+			int xpShown = SumOfCards(screen, k => k == RewardCard.RewardCardType.Xp);
+			int scShown = SumOfCards(screen, k => k == RewardCard.RewardCardType.Sc);
+			Assert.True(xpShown > 0 && scShown > 0);
+			Assert.Equal(2, Profile.CurrentLevel);
+			Assert.Equal(xp + xpShown, Profile.CurrentXp);
+			Assert.Equal(sc + scShown, Profile.CurrentSoftCurrency);
+			Assert.Contains(Victory + "AnchoRight/coinLabel: \"" + Profile.CurrentSoftCurrency + "\"", screen);
+			Assert.Contains(Victory + "iconXP/XPAmountLabel: \"" + Profile.CurrentXp + "/300 XP\"", screen);
+		}
+	}
+
+	[Fact]
+	public void ContinueAfterAVictoryGoesToTheMap()
+	{
+		using (TestGame game = WinFight(p => p.AddXP(100)))
+		{
+			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
+			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+		}
+	}
+
+	[Fact]
+	public void VictoryPastALevelsXpOpensTheLevelUpWindow()
+	{
+		// the first fight's rewards cross level 1's 100 XP
+		using (TestGame game = WinFight())
+		{
+			Assert.Equal(2, Profile.CurrentLevel);
+			Assert.Contains(Victory + "iconXP/LevelLabel: \"2\"", game.Screen());
+			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
+			Assert.Equal(GameManager.State.COMBAT, game.State);
+			string screen = game.Screen();
+			Assert.Contains("CombatLevelUpWindow(Clone)/LblLevel: \"2\"", screen);
+			Assert.Contains("CombatLevelUpWindow(Clone)/StatsPoints/LblStatsPoints: \"+3\"", screen.Replace("TwoRewards0/", ""));
+			game.Run("tap CombatLevelUpWindow(Clone)/ButtonContinue", "wait 1");
+			Assert.Equal(GameManager.State.PLAYER_STATS, game.State);
+		}
+	}
+
+	[Fact]
+	public void LostFightOffersTheSecondChanceRefusesTheUnpaidReviveAndShowsTheDefeatWindow()
+	{
+		using (TestGame game = LoseFight())
+		{
+			Assert.Contains("SecondChanceWindow(Clone)/SecondChanceLabel: \"Second chance!\"", game.Screen());
+			string log = game.Run("tap SecondChanceWindow(Clone)/ButtonSecondChance", "wait 1.5");
+			Assert.Contains("Billing.RequestPurchase(second_chance", log);
+			string screen = game.Screen();
+			Assert.Contains("PopupSmall(Clone)/Title: \"Purchase failed\"", screen);
+			Assert.Equal(0f, Player.PlayerConfig.Stats.CurrentHp);
+			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 0.5");
+			Assert.Equal("PlayerStateDead", Player.GetCurrentStateName());
+			game.Run("tap SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp");
+			Until(game, () => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
+			Assert.Contains("ResultDefeatWindow(Clone)/AnchorLeft/currency_tab/ConsolationPrizeLabel: \"Consolation prize\"", game.Screen());
+			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/buttonQuitTournament", "wait 1");
+			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+		}
+	}
+
+	[Fact]
+	public void RestartFromTheDefeatWindowReplaysTheFightFromItsIntroWithFullLife()
+	{
+		using (TestGame game = LoseFight())
+		{
+			game.Run("tap SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp");
+			Until(game, () => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
+			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle", "wait 1");
+			Assert.Equal(GameManager.State.COMBAT, game.State);
+			Assert.Equal("PlayerStateCinematics", Player.GetCurrentStateName());
+			Assert.False(Combat.CombatStarted);
+			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
+			Assert.Equal(stats.TotalHp, stats.CurrentHp);
+			Assert.Equal(300f, Enemy.CurrentHitPoints);
+			Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
+			game.Run("tap UICamera/CombatPrepare/Fight");
+			Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
+			Until(game, () => game.Screen().Contains("UICamera/HUD/EnemyLife/Value: \"300\""), 2f);
+			Assert.Contains("UICamera/HUD/PlayerLife/Value: \"" + stats.TotalHp + "\"", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void SurrenderFromThePauseReturnsToTheMap()
+	{
+		// the first fight, until won, offers to quit the game instead (TutorialManager.FirstPlay): won once, then fought again
+		using (TestGame game = WinFight(p => p.AddXP(100)))
+		{
+			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
+			game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
+			Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
+			game.Run("tap UICamera/CombatPrepare/Fight");
+			Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
+			game.Run("tap UICamera/HUD/ButtonPause", "wait 0.5", "tap UICamera/PauseOverlay/Surrender", "wait 0.5");
+			Assert.Contains("PopupSmall(Clone)/Message: \"Leave the fight? It counts as a defeat.\"", game.Screen());
+			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 1");
+			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+		}
+	}
+
+	[Fact]
+	public void TheResultIsSavedAcrossARestartOfTheProgram()
+	{
+		using (TestGame game = WinFight())
+		{
+			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
+			int xp = Profile.CurrentXp;
+			int sc = Profile.CurrentSoftCurrency;
+			WorldMapActData.CombatData.EventMasteryLevel mastery = WorldMapManager.Instance.EventsList["Battle1"].MasteryLevel;
+			Assert.NotEqual(WorldMapActData.CombatData.EventMasteryLevel.None, mastery);
+			game.Restart();
+			game.Run("wait 3", "touch", "wait 1");
+			Assert.Equal(xp, Profile.CurrentXp);
+			Assert.Equal(sc, Profile.CurrentSoftCurrency);
+			Assert.Equal(mastery, WorldMapManager.Instance.EventsList["Battle1"].MasteryLevel);
+			Assert.Equal(WorldMapEventData.WorldMapEventState.Completed, WorldMapManager.Instance.EventsList["Battle1"].State);
+		}
+	}
+}
