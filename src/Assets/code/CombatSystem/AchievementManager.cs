@@ -147,6 +147,11 @@ public class AchievementsManager : MonoBehaviour
 		{
 			Debug.LogWarning("AchievementManager: Wrong number of saved fields at combatVictoriesFsSave!");
 		}
+		SaveArray combatVictoriesUniqueFsSave = (SaveArray)saveObject[SAVE_TAG_COMBAT_UNIQUE_VICTORIES];
+		for (int i = 0; i < combatVictoriesUniqueFsSave.Count && i < _enemyFightStyleUniqueVictories.Length; i++)
+		{
+			_enemyFightStyleUniqueVictories[i] = (int)combatVictoriesUniqueFsSave[i];
+		}
 		_combatVictories = (int)saveObject[SAVE_TAG_COMBAT_VICTORIES];
 		_totalXp = (int)saveObject[SAVE_TAG_TOTAL_XP];
 
@@ -340,7 +345,7 @@ public class AchievementsManager : MonoBehaviour
 
 	public void SpecialAttack(int specialLevel, bool enemyAlive)
 	{
-		if (specialLevel < _specialAttack.Length)
+		if (specialLevel < _specialAttack[0].AttackCounter.Length)
 		{
 			_specialAttack[(int)_currentEnemyfightStyle].AttackCounter[specialLevel]++;
 			_specialAttack[(int)_currentEnemyfightStyle].AttackCounterInTheSameFight[specialLevel]++;
@@ -360,7 +365,7 @@ public class AchievementsManager : MonoBehaviour
 	public void LastAttack(int lastAttackSize, int hits, bool enemyAlive, bool critical)
 	{
 		lastAttackSize -= 3;
-		if (lastAttackSize < _specialAttack.Length)
+		if (lastAttackSize >= 0 && lastAttackSize < _lastAttack[0].AttackCounter.Length)
 		{
 			_lastAttack[(int)_currentEnemyfightStyle].AttackCounter[lastAttackSize]++;
 			_lastAttack[(int)_currentEnemyfightStyle].AttackCounterInTheSameFight[lastAttackSize]++;
@@ -464,7 +469,7 @@ public class AchievementsManager : MonoBehaviour
 				if(archiev.UniqueVictory)
 				{
 					//Número total de combats completados, tanto faz o FightStyle
-					int numOfVictories = WorldMapManager.Instance.GetMasteryLevelCount(WorldMapActData.CombatData.EventMasteryLevel.None);
+					int numOfVictories = System.Linq.Enumerable.Sum(_enemyFightStyleUniqueVictories);
 					UpdateAchievement(archiev, numOfVictories, archiev.VictoryCount[0]);
 				}
 				else
@@ -768,7 +773,7 @@ public class AchievementsManager : MonoBehaviour
 		{
 			GameCenterControl.Instance.ReportScore(_combatVictories, GetLeaderboardGameCenterId("Victories"));
 
-			int uniqueVictories = WorldMapManager.Instance.GetMasteryLevelCount(WorldMapActData.CombatData.EventMasteryLevel.None);
+			int uniqueVictories = System.Linq.Enumerable.Sum(_enemyFightStyleUniqueVictories);
 			GameCenterControl.Instance.ReportScore(uniqueVictories, GetLeaderboardGameCenterId("UniqueVictories"));
 
 			int masteredCombats = WorldMapManager.Instance.GetMasteryLevelCount(WorldMapActData.CombatData.EventMasteryLevel.LevelThree);

@@ -1,0 +1,153 @@
+// Issue 15: achievements and leaderboards (shared/jobs-meta.md A15). The first battle (Varro) is fought from the map; the fight's
+// events count towards the achievements of src/Data/Achievements/Achievements.json, and what AchievementsManager reports reaches
+// the Game Center stand-in (ServiceLog, service "GameCenter").
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class AchievementTests
+{
+	static CombatController Combat
+	{
+		get { return GameObject.Find("CombatController").GetComponent<CombatController>(); }
+	}
+
+	static PlayerController Player { get { return Combat.PlayerControllerWrapper; } }
+	static EnemyController Enemy { get { return Combat.EnemyControllerWrapper; } }
+
+	static void Until(TestGame game, Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; !condition(); t += 0.1f)
+		{
+			Assert.True(t < seconds, "timed out");
+			game.Run("wait 0.1");
+		}
+	}
+
+	// Map, the first battle's flag, Fight, and Fight on the prepare screen: both fighters stand ready.
+	static void StartFight(TestGame game)
+	{
+		game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
+		Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
+		game.Run("tap UICamera/CombatPrepare/Fight");
+		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
+	}
+
+	// A new player on the map.
+	static TestGame OnTheMap()
+	{
+		TestGame game = new TestGame();
+		game.Run("wait 3", "touch", "wait 1");
+		return game;
+	}
+
+	// The fight as a player wins it: each blow of the enemy dodged to the side it can be dodged to, then a 3-hit combo (right, left,
+	// right), and the special attack whenever its bar is full, until the enemy falls. Then the victory feedback and the victory window
+	// with its reward cards (the game is saved as it opens).
+	static void Win(TestGame game)
+	{
+		bool preparing = false;
+		Enemy.EventStartAttackPreparation += delegate { preparing = true; };
+		for (int i = 0; i < 20 && Enemy.CurrentHitPoints > 0; i++)
+		{
+			preparing = false;
+			Until(game, () => preparing, 10f);
+			CombatEnums.Direction dir = Enemy.StateAttack.GetCurrentAttackData().AttackDir;
+			bool right = dir == CombatEnums.Direction.Right || dir == CombatEnums.Direction.DownRight || dir == CombatEnums.Direction.UpLeft;
+			game.Run("wait 1.45", "tap UICamera/HUD/" + (right ? "ButtonRight" : "ButtonLeft"), "wait 0.4");
+			game.Run("swipe right", "wait 0.2", "swipe left", "wait 0.2", "swipe right", "wait 0.3");
+			if (Player.SpecialAttackPoints >= Player.GetSpecialTotalPoints(0))
+				game.Run("tap UICamera/HUD/ButtonSpecial", "wait 2");
+		}
+		Assert.Equal(0f, Enemy.CurrentHitPoints);
+		Until(game, () => game.Screen().Contains("UICamera/ResultWindows/ResultVictoryWindow/RewardCards/"), 20f);
+	}
+
+	// The value reported to Game Center for each report of this call and id.
+	static List<string> Reports(string call, string id)
+	{
+		List<string> values = new List<string>();
+		foreach (ServiceCall c in ServiceLog.Calls)
+		{
+			if (c.Service != "GameCenter" || c.Call != call)
+				continue;
+			if (call == "ReportScore" && c.Parameters[1] == id)
+				values.Add(c.Parameters[0]);
+			else if (call == "ReportAchievement" && c.Parameters[0] == id)
+				values.Add(c.Parameters[1]);
+		}
+		return values;
+	}
+
+	[Fact]
+	public void WonFightReportsTheVictoryCountersToTheLeaderboards()
+	{
+		using (TestGame game = OnTheMap())
+		{
+			StartFight(game);
+			ServiceLog.Clear();
+			Win(game);
+			Assert.Equal(new[] { "1" }, Reports("ReportScore", "leaderboard.victories"));
+			Assert.Equal(new[] { "1" }, Reports("ReportScore", "leaderboard.unique_victories"));
+			Assert.Equal(new[] { "0" }, Reports("ReportScore", "leaderboard.mastered_combats"));
+			Assert.True(int.Parse(Reports("ReportScore", "leaderboard.glory")[0]) > 0);
+			// an achievement not reached yet is reported with its share: 1 of 10 victories
+			Assert.Equal(new[] { "10" }, Reports("ReportAchievement", "achievement.victories10"));
+		}
+	}
+
+	// The fight's own achievements: the first victory, a 3-hit combo (last attack of size 3) in the fight, a special attack.
+	[Fact]
+	public void AchievementsReachedInTheFightAreReportedOnceAt100AndShownInTheVictoryWindow()
+	{
+		using (TestGame game = OnTheMap())
+		{
+			StartFight(game);
+			ServiceLog.Clear();
+			Win(game);
+			string screen = game.Screen();
+			foreach (string id in new[] { "first_victory", "combo3", "special_first" })
+				Assert.Equal(new[] { "100" }, Reports("ReportAchievement", "achievement." + id));
+			foreach (string title in new[] { "First Blood", "Three of a Kind", "Crowd Pleaser" })
+				Assert.Contains("ResultVictoryWindow/RewardCards/RewardCard(Clone)/Description: \"" + title + "\"", screen);
+			// ten 5-hit combos: none yet, nothing to report
+			Assert.Empty(Reports("ReportAchievement", "achievement.combo5_ten"));
+		}
+	}
+
+	[Fact]
+	public void LevelUpReportsTheLevelAchievement()
+	{
+		using (TestGame game = OnTheMap())
+		{
+			ServiceLog.Clear();
+			GameManager.Instance.PlayerProfile.AddXP(100);
+			Assert.Equal(2, GameManager.Instance.PlayerProfile.CurrentLevel);
+			Assert.Equal(new[] { "100" }, Reports("ReportAchievement", "achievement.level2"));
+			Assert.Empty(Reports("ReportAchievement", "achievement.level5"));
+		}
+	}
+
+	// A replay of a battle already won is a victory but not a new one; the counters come back from the save.
+	[Fact]
+	public void CountersSurviveASaveAndLoad()
+	{
+		using (TestGame game = OnTheMap())
+		{
+			StartFight(game);
+			Win(game);
+			game.Run("tap UICamera/ResultWindows/ResultVictoryWindow/AnchoRight/buttonBack", "wait 2");
+			ServiceLog.Clear();
+			game.Restart();
+			game.Run("wait 3", "touch", "wait 1");
+			// on load, the unlocked achievements are reported again
+			Assert.Equal(new[] { "100" }, Reports("ReportAchievement", "achievement.first_victory"));
+			StartFight(game);
+			Win(game);
+			Assert.Equal(new[] { "2" }, Reports("ReportScore", "leaderboard.victories"));
+			Assert.Equal(new[] { "1" }, Reports("ReportScore", "leaderboard.unique_victories"));
+			Assert.Equal(new[] { "20" }, Reports("ReportAchievement", "achievement.victories10"));
+		}
+	}
+}
