@@ -1,4 +1,4 @@
-// Issue 10: the fight, from Fight on the map to the blows (shared/jobs-combat.md A1, A3, A5, A6, A8-A13). The first battle's enemy
+// Issue 10: the fight, from Fight on the map to the blows (shared/jobs-combat.md A1, A3-A13). The first battle's enemy
 // is Varro (sword and shield); each test reaches his fight from the map as a player does and plays one job with typed commands.
 using System;
 using System.Collections.Generic;
@@ -9,6 +9,8 @@ public class FightTests
 {
 	// the enemy's attack phases, as the tutorials follow them
 	string _phase = "";
+	// the slash the perfect-break QTE asks for
+	CombatEnums.Direction _qteSlash = CombatEnums.Direction.None;
 
 	static CombatController Combat
 	{
@@ -59,6 +61,17 @@ public class FightTests
 		Until(game, () => _phase == "preparation", 10f);
 	}
 
+	// Frame by frame until the enemy's blow starts its execution: the parry window is open until the hit lands 0.2 s later.
+	void UntilEnemyStrikes(TestGame game)
+	{
+		_phase = "";
+		for (int i = 0; _phase != "execution"; i++)
+		{
+			Assert.True(i < 300, "timed out");
+			game.Run("wait 0");
+		}
+	}
+
 	// A dodge to the side the coming blow can be dodged to (straight blows either way).
 	static string DodgeButton()
 	{
@@ -68,9 +81,11 @@ public class FightTests
 	}
 
 	// Dodges blows until one was the last of its combo: the enemy is left open, the next hit makes him vulnerable to a combo.
+	// It also opens the perfect-break QTE, whose slash is kept.
 	void DodgeALastAttack(TestGame game)
 	{
 		bool open = false;
+		Enemy.StartPerfectBreakRandomQteSlash += (duration, dir) => _qteSlash = dir;
 		Player.EventLastAttackDodgeSuccessful += delegate { open = true; };
 		for (int i = 0; i < 6 && !open; i++)
 		{
@@ -79,6 +94,13 @@ public class FightTests
 		}
 		Assert.True(open);
 		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 3f);
+	}
+
+	// A 3-hit combo's swipes, the first not the QTE's slash (that one would perfectly break instead and close the combo).
+	string[] ThreeHitCombo()
+	{
+		string a = _qteSlash == CombatEnums.Direction.Right ? "left" : "right", b = a == "right" ? "left" : "right";
+		return new string[] { "swipe " + a, "wait 0.2", "swipe " + b, "wait 0.2", "swipe " + a };
 	}
 
 	static Fsm<EnemyController> EnemyFsm()
@@ -179,11 +201,15 @@ public class FightTests
 			Player.EventLastAttack += delegate (int size, int count, bool alive, bool critical) { lastAttack = size; };
 			DodgeALastAttack(game);
 			float hp = Enemy.CurrentHitPoints;
-			game.Run("swipe right", "wait 0.2", "swipe left", "wait 0.2", "swipe right", "wait 0.3");
+			game.Run(ThreeHitCombo());
+			game.Run("wait 0.3");
 			Assert.Same(Enemy.StateVulnerable, EnemyState());
 			Assert.Equal(3, lastAttack);
 			Assert.True(Enemy.CurrentHitPoints < hp);
 			Assert.Contains("UICamera/Feedback/LastAttack: \"3-hit combo!\"", game.Screen());
+			// the crowd cheers the combo
+			Assert.True(Combat.CrowdController.Excitement > 0f);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)), o => ((AudioSource)o).isPlaying && ((AudioSource)o).clip == Combat.CrowdController._cheerClips[0]);
 		}
 	}
 
@@ -222,12 +248,14 @@ public class FightTests
 		using (TestGame game = StartFight())
 		{
 			DodgeALastAttack(game);
-			game.Run("swipe right", "wait 0.2", "swipe left", "wait 0.2", "swipe right", "wait 1");
+			game.Run(ThreeHitCombo());
+			game.Run("wait 1");
 			Assert.True(Player.SpecialAttackPoints >= Player.GetSpecialTotalPoints(0));
 			float hp = Enemy.CurrentHitPoints;
 			game.Run("tap UICamera/HUD/ButtonSpecial");
 			Assert.Equal("PlayerStateSpecialAttack", Player.GetCurrentStateName());
 			Assert.Equal(0f, Player.SpecialAttackPoints);
+			Assert.Contains("UICamera/Feedback/Special: \"Special attack!\"", game.Screen());
 			game.Run("wait 2");
 			Assert.True(Enemy.CurrentHitPoints < hp);
 		}
@@ -293,6 +321,68 @@ public class FightTests
 			Assert.Equal(0, attacks);
 			Until(game, () => attacks == 1, 3f);
 			Assert.Equal("PlayerStateAttack", Player.GetCurrentStateName());
+		}
+	}
+
+	// The swipe that parries the coming blow (EnemyStateAttack.CheckParrySuccess): a blow from above (Down) is met by a swipe up,
+	// one from a side by a swipe to that side.
+	static string ParrySwipe()
+	{
+		switch (Enemy.StateAttack.GetCurrentAttackData().AttackDir)
+		{
+			case CombatEnums.Direction.Up: return "swipe down";
+			case CombatEnums.Direction.Down: return "swipe up";
+			case CombatEnums.Direction.UpLeft: return "swipe downleft";
+			case CombatEnums.Direction.UpRight: return "swipe downright";
+			case CombatEnums.Direction.DownLeft: return "swipe upleft";
+			case CombatEnums.Direction.DownRight: return "swipe upright";
+			default: return "swipe " + Enemy.StateAttack.GetCurrentAttackData().AttackDir.ToString().ToLowerInvariant();
+		}
+	}
+
+	// Swipes as each blow starts to fall (its parry window) until the combo's last blow is parried: no blow lands, the enemy is open.
+	[Fact]
+	public void SwipeInTheParryWindowParriesTheLastBlow()
+	{
+		using (TestGame game = StartFight())
+		{
+			bool lastParried = false, vulnerable = false;
+			float hp = Player.PlayerConfig.Stats.CurrentHp;
+			Player.EventLastAttackParrySuccessful += delegate { lastParried = true; };
+			Enemy.EventVulnerableParry += delegate { vulnerable = true; };
+			for (int i = 0; i < 6 && !lastParried; i++)
+			{
+				UntilEnemyStrikes(game);
+				game.Run(ParrySwipe());
+			}
+			Assert.True(lastParried);
+			Assert.Contains("UICamera/Feedback/ParryLastSuccessful: \"Great parry!\"", game.Screen());
+			Until(game, () => vulnerable, 2f);
+			Assert.Same(Enemy.StateVulnerable, EnemyState());
+			Assert.Equal(hp, Player.PlayerConfig.Stats.CurrentHp);
+		}
+	}
+
+	// A dodged last blow opens the perfect-break QTE (one avoided blow is enough for a short combo): its arrow's slash, swiped
+	// inside the window, turns the player around the enemy and lands a critical blow.
+	[Fact]
+	public void TheQteSlashSwipedInItsWindowPerfectlyBreaks()
+	{
+		using (TestGame game = StartFight())
+		{
+			DodgeALastAttack(game);
+			Until(game, () => Enemy.IsWithinQteWindow, 3f);
+			float hp = Enemy.CurrentHitPoints, angle = Player.PlayerDegAngle;
+			game.Run("swipe " + _qteSlash.ToString().ToLowerInvariant());
+			Assert.Equal("PlayerStatePerfectBreak", Player.GetCurrentStateName());
+			Assert.Same(Enemy.StateVulnerable, EnemyState());
+			Assert.False(Enemy.IsOpenForPerfectBreak);
+			Assert.Equal(90f, Math.Abs(Player.PlayerDegAngle - angle));
+			game.Run("wait 1");
+			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
+			Assert.Equal(hp - stats.CurrentAttackPower * stats.CriticalAttackPowerFactor, Enemy.CurrentHitPoints);
+			Assert.IsType<EnemyStateTurn>(EnemyState());
+			Assert.Contains("UICamera/Feedback/PerfectBreak: \"Perfect break!\"", game.Screen());
 		}
 	}
 }
