@@ -138,16 +138,16 @@ public class EventInfoUI : MonoBehaviour
 				enemyRank = enemyData.EnemyStats.EnemyRank;
 				
 		        if(_lblEnemyThreat != null)
-				    _lblEnemyThreat.Text = LocaleManager.GetString(labelThreat);
+				    _lblEnemyThreat.Text = labelThreat;
                 
                 if(_iconThreat != null)
                     _iconThreat.SetColor(_color);
                 
 		        if (_lblEnemyName != null)
-					_lblEnemyName.Text = LocaleManager.GetString(nameTextId);
+					_lblEnemyName.Text = nameTextId;
 
                 if (_lblEnemyRank != null)
-					_lblEnemyRank.Text = LocaleManager.GetString(enemyRank);
+					_lblEnemyRank.Text = enemyRank;
 
 				if(_enemyIcon != null)
 					_enemyIcon.SetEnemyIcon(enemyData.EnemyFightStyle.FightStyle);
@@ -156,7 +156,7 @@ public class EventInfoUI : MonoBehaviour
 					_lblBattleNumber.Text = LocaleManager.GetString(battleEventData.BattleDescription);
 
                 if (_lblEnemyNameBattle != null)
-                    _lblEnemyNameBattle.Text = LocaleManager.GetString(nameTextId);
+                    _lblEnemyNameBattle.Text = nameTextId;
 
                 if(eventView.EventData.EventType == WorldMapEventData.WorldMapEventType.SideBattle)
                 {
