@@ -1,47 +1,12 @@
 // Issue 15: achievements and leaderboards (shared/jobs-meta.md A15). The first battle (Varro) is fought from the map; the fight's
 // events count towards the achievements of src/Data/Achievements/Achievements.json, and what AchievementsManager reports reaches
 // the Game Center stand-in (ServiceLog, service "GameCenter").
-using System;
 using System.Collections.Generic;
-using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class AchievementTests
 {
-	static CombatController Combat
-	{
-		get { return GameObject.Find("CombatController").GetComponent<CombatController>(); }
-	}
-
-	static PlayerController Player { get { return Combat.PlayerControllerWrapper; } }
-	static EnemyController Enemy { get { return Combat.EnemyControllerWrapper; } }
-
-	static void Until(TestGame game, Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; !condition(); t += 0.1f)
-		{
-			Assert.True(t < seconds, "timed out");
-			game.Run("wait 0.1");
-		}
-	}
-
-	// Map, the first battle's flag, Fight, and Fight on the prepare screen: both fighters stand ready.
-	static void StartFight(TestGame game)
-	{
-		game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
-		Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
-		game.Run("tap UICamera/CombatPrepare/Fight");
-		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
-	}
-
-	// A new player on the map.
-	static TestGame OnTheMap()
-	{
-		TestGame game = new TestGame();
-		game.Run("wait 3", "touch", "wait 1");
-		return game;
-	}
-
 	// The fight as a player wins it: each blow of the enemy dodged to the side it can be dodged to, then a 3-hit combo (right, left,
 	// right), and the special attack whenever its bar is full, until the enemy falls. Then the victory feedback and the victory window
 	// with its reward cards (the game is saved as it opens).
@@ -52,7 +17,7 @@ public class AchievementTests
 		for (int i = 0; i < 20 && Enemy.CurrentHitPoints > 0; i++)
 		{
 			preparing = false;
-			Until(game, () => preparing, 10f);
+			game.Until(() => preparing, 10f);
 			CombatEnums.Direction dir = Enemy.StateAttack.GetCurrentAttackData().AttackDir;
 			bool right = dir == CombatEnums.Direction.Right || dir == CombatEnums.Direction.DownRight || dir == CombatEnums.Direction.UpLeft;
 			game.Run("wait 1.45", "tap UICamera/HUD/" + (right ? "ButtonRight" : "ButtonLeft"), "wait 0.4");
@@ -61,7 +26,7 @@ public class AchievementTests
 				game.Run("tap UICamera/HUD/ButtonSpecial", "wait 2");
 		}
 		Assert.Equal(0f, Enemy.CurrentHitPoints);
-		Until(game, () => game.Screen().Contains("UICamera/ResultWindows/ResultVictoryWindow/RewardCards/"), 20f);
+		game.Until(() => game.Screen().Contains("UICamera/ResultWindows/ResultVictoryWindow/RewardCards/"), 20f);
 	}
 
 	// The value reported to Game Center for each report of this call and id.
@@ -83,9 +48,9 @@ public class AchievementTests
 	[Fact]
 	public void WonFightReportsTheVictoryCountersToTheLeaderboards()
 	{
-		using (TestGame game = OnTheMap())
+		using (TestGame game = TestGame.OnMap())
 		{
-			StartFight(game);
+			game.StartFight();
 			ServiceLog.Clear();
 			Win(game);
 			Assert.Equal(new[] { "1" }, Reports("ReportScore", "leaderboard.victories"));
@@ -101,9 +66,9 @@ public class AchievementTests
 	[Fact]
 	public void AchievementsReachedInTheFightAreReportedOnceAt100AndShownInTheVictoryWindow()
 	{
-		using (TestGame game = OnTheMap())
+		using (TestGame game = TestGame.OnMap())
 		{
-			StartFight(game);
+			game.StartFight();
 			ServiceLog.Clear();
 			Win(game);
 			string screen = game.Screen();
@@ -119,7 +84,7 @@ public class AchievementTests
 	[Fact]
 	public void LevelUpReportsTheLevelAchievement()
 	{
-		using (TestGame game = OnTheMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			ServiceLog.Clear();
 			GameManager.Instance.PlayerProfile.AddXP(100);
@@ -133,9 +98,9 @@ public class AchievementTests
 	[Fact]
 	public void CountersSurviveASaveAndLoad()
 	{
-		using (TestGame game = OnTheMap())
+		using (TestGame game = TestGame.OnMap())
 		{
-			StartFight(game);
+			game.StartFight();
 			Win(game);
 			game.Run("tap UICamera/ResultWindows/ResultVictoryWindow/AnchoRight/buttonBack", "wait 2");
 			ServiceLog.Clear();
@@ -143,7 +108,7 @@ public class AchievementTests
 			game.Run("wait 3", "touch", "wait 1");
 			// on load, the unlocked achievements are reported again
 			Assert.Equal(new[] { "100" }, Reports("ReportAchievement", "achievement.first_victory"));
-			StartFight(game);
+			game.StartFight();
 			Win(game);
 			Assert.Equal(new[] { "2" }, Reports("ReportScore", "leaderboard.victories"));
 			Assert.Equal(new[] { "1" }, Reports("ReportScore", "leaderboard.unique_victories"));

@@ -5,48 +5,19 @@ using System;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class FightEndTests
 {
 	const string Victory = "UICamera/ResultWindows/ResultVictoryWindow/";
 
-	static CombatController Combat
-	{
-		get { return GameObject.Find("CombatController").GetComponent<CombatController>(); }
-	}
-
-	static PlayerController Player { get { return Combat.PlayerControllerWrapper; } }
-	static EnemyController Enemy { get { return Combat.EnemyControllerWrapper; } }
 	static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
-
-	static void Until(TestGame game, Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; !condition(); t += 0.1f)
-		{
-			Assert.True(t < seconds, "timed out");
-			game.Run("wait 0.1");
-		}
-	}
-
-	// Map, first battle's flag, Fight, the prepare screen's Fight: both fighters stand ready.
-	static TestGame StartFight(Action<PlayerProfile> beforeFight)
-	{
-		TestGame game = new TestGame();
-		game.Run("wait 3", "touch", "wait 1");
-		if (beforeFight != null)
-			beforeFight(Profile);
-		game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
-		Assert.Equal(GameManager.State.COMBAT, game.State);
-		Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
-		game.Run("tap UICamera/CombatPrepare/Fight");
-		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
-		return game;
-	}
 
 	// Swipes until the enemy falls, then waits for the victory window.
 	static TestGame WinFight(Action<PlayerProfile> beforeFight = null)
 	{
-		TestGame game = StartFight(p =>
+		TestGame game = TestGame.OnMap();
+		game.StartFight(p =>
 		{
 			p.AddPointsAttack(85);
 			if (beforeFight != null)
@@ -55,7 +26,7 @@ public class FightEndTests
 		for (int i = 0; i < 30 && Enemy.CurrentHitPoints > 0; i++)
 			game.Run("swipe right", "wait 0.3");
 		Assert.True(Enemy.CurrentHitPoints <= 0);
-		Until(game, () => game.Screen().Contains(Victory + "AnchoRight/buttonBack\n"), 20f);
+		game.Until(() => game.Screen().Contains(Victory + "AnchoRight/buttonBack\n"), 20f);
 		game.Run("wait 2");
 		return game;
 	}
@@ -63,11 +34,12 @@ public class FightEndTests
 	// Swipes without guard until the player falls: the second chance shows.
 	static TestGame LoseFight()
 	{
-		TestGame game = StartFight(null);
+		TestGame game = TestGame.OnMap();
+		game.StartFight();
 		for (int i = 0; i < 80 && Player.PlayerConfig.Stats.CurrentHp > 0; i++)
 			game.Run("swipe right", "wait 0.3");
 		Assert.Equal(0f, Player.PlayerConfig.Stats.CurrentHp);
-		Until(game, () => game.Screen().Contains("SecondChanceWindow(Clone)/ButtonSecondChance\n"), 15f);
+		game.Until(() => game.Screen().Contains("SecondChanceWindow(Clone)/ButtonSecondChance\n"), 15f);
 		return game;
 	}
 
@@ -155,7 +127,7 @@ public class FightEndTests
 			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 0.5");
 			Assert.Equal("PlayerStateDead", Player.GetCurrentStateName());
 			game.Run("tap SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp");
-			Until(game, () => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
+			game.Until(() => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
 			Assert.Contains("ResultDefeatWindow(Clone)/AnchorLeft/currency_tab/ConsolationPrizeLabel: \"Consolation prize\"", game.Screen());
 			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/buttonQuitTournament", "wait 1");
 			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
@@ -168,7 +140,7 @@ public class FightEndTests
 		using (TestGame game = LoseFight())
 		{
 			game.Run("tap SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp");
-			Until(game, () => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
+			game.Until(() => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
 			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle", "wait 1");
 			Assert.Equal(GameManager.State.COMBAT, game.State);
 			Assert.Equal("PlayerStateCinematics", Player.GetCurrentStateName());
@@ -176,10 +148,8 @@ public class FightEndTests
 			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
 			Assert.Equal(stats.TotalHp, stats.CurrentHp);
 			Assert.Equal(300f, Enemy.CurrentHitPoints);
-			Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
-			game.Run("tap UICamera/CombatPrepare/Fight");
-			Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
-			Until(game, () => game.Screen().Contains("UICamera/HUD/EnemyLife/Value: \"300\""), 2f);
+			game.FightOnPrepareScreen();
+			game.Until(() => game.Screen().Contains("UICamera/HUD/EnemyLife/Value: \"300\""), 2f);
 			Assert.Contains("UICamera/HUD/PlayerLife/Value: \"" + stats.TotalHp + "\"", game.Screen());
 		}
 	}
@@ -191,10 +161,7 @@ public class FightEndTests
 		using (TestGame game = WinFight(p => p.AddXP(100)))
 		{
 			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
-			game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
-			Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
-			game.Run("tap UICamera/CombatPrepare/Fight");
-			Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
+			game.StartFight();
 			game.Run("tap UICamera/HUD/ButtonPause", "wait 0.5", "tap UICamera/PauseOverlay/Surrender", "wait 0.5");
 			Assert.Contains("PopupSmall(Clone)/Message: \"Leave the fight? It counts as a defeat.\"", game.Screen());
 			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 1");

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class FightTests
 {
@@ -12,23 +13,11 @@ public class FightTests
 	// the slash the perfect-break QTE asks for
 	CombatEnums.Direction _qteSlash = CombatEnums.Direction.None;
 
-	static CombatController Combat
-	{
-		get { return GameObject.Find("CombatController").GetComponent<CombatController>(); }
-	}
-
-	static PlayerController Player { get { return Combat.PlayerControllerWrapper; } }
-	static EnemyController Enemy { get { return Combat.EnemyControllerWrapper; } }
-
 	// Map, first battle's flag, Fight: the intro plays, then the prepare screen.
 	static TestGame EnterFight(Action<PlayerProfile> beforeFight)
 	{
-		TestGame game = new TestGame();
-		game.Run("wait 3", "touch", "wait 1");
-		if (beforeFight != null)
-			beforeFight(GameManager.Instance.PlayerProfile);
-		game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
-		Assert.Equal(GameManager.State.COMBAT, game.State);
+		TestGame game = TestGame.OnMap();
+		game.EnterFight(beforeFight);
 		Assert.Equal("PlayerStateCinematics", Player.GetCurrentStateName());
 		return game;
 	}
@@ -37,28 +26,17 @@ public class FightTests
 	TestGame StartFight(Action<PlayerProfile> beforeFight = null)
 	{
 		TestGame game = EnterFight(beforeFight);
-		Until(game, () => game.Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
-		game.Run("tap UICamera/CombatPrepare/Fight");
-		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
+		game.FightOnPrepareScreen();
 		Enemy.EventStartAttackPreparation += delegate { _phase = "preparation"; };
 		Enemy.EventStartAttackExecution += delegate { _phase = "execution"; };
 		return game;
-	}
-
-	static void Until(TestGame game, Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; !condition(); t += 0.1f)
-		{
-			Assert.True(t < seconds, "timed out");
-			game.Run("wait 0.1");
-		}
 	}
 
 	// Until the enemy starts preparing a blow (its hit lands 1.6 s later, 0.2 s into the execution)
 	void UntilEnemyPrepares(TestGame game)
 	{
 		_phase = "";
-		Until(game, () => _phase == "preparation", 10f);
+		game.Until(() => _phase == "preparation", 10f);
 	}
 
 	// Frame by frame until the enemy's blow starts its execution: the parry window is open until the hit lands 0.2 s later.
@@ -93,7 +71,7 @@ public class FightTests
 			game.Run("wait 1.45", "tap " + DodgeButton(), "wait 0.4");
 		}
 		Assert.True(open);
-		Until(game, () => Player.GetCurrentStateName() == "PlayerStateIdle", 3f);
+		game.Until(() => Player.GetCurrentStateName() == "PlayerStateIdle", 3f);
 	}
 
 	// A 3-hit combo's swipes, the first not the QTE's slash (that one would perfectly break instead and close the combo).
@@ -148,7 +126,7 @@ public class FightTests
 		{
 			Assert.True(Combat.CombatStarted);
 			Assert.Same(Enemy.StateIdle, EnemyState());
-			Until(game, () => game.Screen().Contains("UICamera/HUD/EnemyLife/Value: \"300\""), 2f);
+			game.Until(() => game.Screen().Contains("UICamera/HUD/EnemyLife/Value: \"300\""), 2f);
 			string screen = game.Screen();
 			Assert.DoesNotContain("UICamera/CombatPrepare/Fight", screen);
 			Assert.Contains("UICamera/HUD/PlayerLife/Value: \"" + Player.PlayerConfig.Stats.CurrentHp + "\"", screen);
@@ -319,7 +297,7 @@ public class FightTests
 			game.Run("wait 1.45", "tap " + DodgeButton(), "swipe left");
 			Assert.Equal("PlayerStateDodge", Player.GetCurrentStateName());
 			Assert.Equal(0, attacks);
-			Until(game, () => attacks == 1, 3f);
+			game.Until(() => attacks == 1, 3f);
 			Assert.Equal("PlayerStateAttack", Player.GetCurrentStateName());
 		}
 	}
@@ -357,7 +335,7 @@ public class FightTests
 			}
 			Assert.True(lastParried);
 			Assert.Contains("UICamera/Feedback/ParryLastSuccessful: \"Great parry!\"", game.Screen());
-			Until(game, () => vulnerable, 2f);
+			game.Until(() => vulnerable, 2f);
 			Assert.Same(Enemy.StateVulnerable, EnemyState());
 			Assert.Equal(hp, Player.PlayerConfig.Stats.CurrentHp);
 		}
@@ -371,7 +349,7 @@ public class FightTests
 		using (TestGame game = StartFight())
 		{
 			DodgeALastAttack(game);
-			Until(game, () => Enemy.IsWithinQteWindow, 3f);
+			game.Until(() => Enemy.IsWithinQteWindow, 3f);
 			float hp = Enemy.CurrentHitPoints, angle = Player.PlayerDegAngle;
 			game.Run("swipe " + _qteSlash.ToString().ToLowerInvariant());
 			Assert.Equal("PlayerStatePerfectBreak", Player.GetCurrentStateName());

@@ -7,14 +7,6 @@ using Xunit;
 
 public class PopupTests
 {
-	static TestGame StartOnMap()
-	{
-		TestGame game = new TestGame();
-		game.Run("wait 3", "touch", "wait 1");
-		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
-		return game;
-	}
-
 	// A purchase paid in coins, as the store's buy button starts it; its results are added to the list.
 	static StoreData BuyCoinItem(List<BuyHelper.BuyResult> results)
 	{
@@ -30,7 +22,7 @@ public class PopupTests
 	[Fact]
 	public void TheConfirmationPopupsOkAndCancelReachTheirHandlers()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			PlayerProfile profile = GameManager.Instance.PlayerProfile;
 			int purse = profile.CurrentSoftCurrency;
@@ -52,7 +44,7 @@ public class PopupTests
 	[Fact]
 	public void APopupOpenedByAConfirmHandlerStaysAndASameTitledOneIsRefused()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			PopupManager popups = PopupManager.Instance;
 			popups.EventPopupConfirmed += delegate { popups.ShowSimplePopup("Second", "opened by the handler", PopupManager.PopupType.Medium); };
@@ -96,7 +88,7 @@ public class PopupTests
 	[Fact]
 	public void WithNotificationsOffPauseSchedulesNone()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			ServiceLog.Clear();
 			game.Run("pause", "resume");
@@ -119,7 +111,7 @@ public class PopupTests
 	[Fact]
 	public void TheRateMeAlertAnsweredYesIsRecordedAndNotAskedAgain()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			// a win over the rate-me enemy asks on the map
 			ServiceLog.Clear();
@@ -141,7 +133,7 @@ public class PopupTests
 	public void TheGameLaunchPlacementIsShownAtStartOnly()
 	{
 		ServiceLog.Clear();
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			Assert.Single(ServiceLog.Calls, c => c.Service == "PlayHaven" && c.Call == "Show" && c.Parameters[0] == "game_launch");
 			game.Run("tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5", "tap Options/ButtonOk", "wait 0.5");

@@ -9,14 +9,6 @@ using Xunit;
 
 public class QuestTests
 {
-	static TestGame StartOnMap()
-	{
-		TestGame game = new TestGame();
-		game.Run("wait 3", "touch", "wait 1");
-		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
-		return game;
-	}
-
 	static QuestsManager Quests
 	{
 		get { return QuestsManager.Instance; }
@@ -54,7 +46,7 @@ public class QuestTests
 	[Fact]
 	public void WinningTheFightsAVictoriesQuestAsksCompletesItAndPaysItOnce()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			Quest quest = Story("StoryWinFights");
 			Assert.Equal(QuestData.QuestState.Active, quest.State);
@@ -78,7 +70,7 @@ public class QuestTests
 	[Fact]
 	public void BuyingTheItemAnItemsQuestNamesCompletesIt()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			Quest quest = Story("StoryBuyPotion");
 			BuyHelper buy = BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.Store);
@@ -101,7 +93,7 @@ public class QuestTests
 	[Fact]
 	public void ThePanelShowsEachChallengesProgressAndReward()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			WinFight(game);
 			game.Run("tap ButtonQuests", "wait 1");
@@ -128,7 +120,7 @@ public class QuestTests
 	[Fact]
 	public void AChallengeFinishedOutsideAFightIsPaidWhenThePanelShowsIt()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			PlayerProfile profile = GameManager.Instance.PlayerProfile;
 			Quest challenge = Quests.GetRandomQuests()[0];
@@ -150,7 +142,7 @@ public class QuestTests
 	[Fact]
 	public void QuestsAndTheirProgressSurviveASaveAndLoad()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			WinFight(game);
 			string[] story = Quests.GetStoryQuests().Select(q => q.Id).ToArray();

@@ -9,14 +9,6 @@ public class StatsTests
 	const string LeechCard = "PerksOverlay(Clone)/PerkList/PerkCard(Clone)[perkLeech]";
 	const string OverlaySlot0 = "PerksOverlay(Clone)/SlotGroup/Slot0/Frame/Button";
 
-	static TestGame StartOnMap()
-	{
-		TestGame game = new TestGame();
-		game.Run("wait 3", "touch", "wait 1");
-		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
-		return game;
-	}
-
 	static void GoToStats(TestGame game)
 	{
 		game.Run("tap WorldMapUIController/AnchorLeft/ButtonStats", "wait 0.5");
@@ -32,7 +24,7 @@ public class StatsTests
 	[Fact]
 	public void XpPastTheLevelRaisesTheLevelAndThePoints()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			Assert.Equal(1, Profile.CurrentLevel);
 			Assert.Equal(0, Profile.StatPointsBuffer);
@@ -51,7 +43,7 @@ public class StatsTests
 	[Fact]
 	public void APointAddedToAttackRaisesItUntilNoPointsAreLeft()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			Profile.AddXP(100);
 			GoToStats(game);
@@ -70,7 +62,7 @@ public class StatsTests
 	[Fact]
 	public void APerkEquippedInASlotActsInTheNextFight()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			GoToStats(game);
 			game.Run("tap " + Slot0, "wait 0.5", "tap " + LeechCard, "tap " + OverlaySlot0, "tap PerksOverlay(Clone)/ButtonBack");
@@ -91,7 +83,7 @@ public class StatsTests
 	[Fact]
 	public void BuyingALockedSlotWithTooLittleCurrencyLeavesItLocked()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			GoToStats(game);
 			int hc = Profile.CurrentHardCurrency;
@@ -110,7 +102,7 @@ public class StatsTests
 	[Fact]
 	public void LevelPointsAndPerksSurviveASaveAndLoad()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			Profile.AddXP(150);
 			Profile.AddHardCurrency(20, "Test", "Test");

@@ -83,6 +83,58 @@ public sealed class TestGame : IDisposable
 		get { return GameManager.Instance.CurrentState; }
 	}
 
+	// From the start to the map, with the first battle's panel (shown by the map itself) closed by a tap on empty screen.
+	public static TestGame OnMap()
+	{
+		TestGame game = new TestGame();
+		game.Run("wait 3", "touch", "wait 1");
+		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+		return game;
+	}
+
+	// A tenth of a second at a time until the condition holds; fails once the seconds have passed.
+	public void Until(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; !condition(); t += 0.1f)
+		{
+			Assert.True(t < seconds, "timed out");
+			Run("wait 0.1");
+		}
+	}
+
+	// The fight in the combat scene, and its two fighters.
+	public static CombatController Combat
+	{
+		get { return GameObject.Find("CombatController").GetComponent<CombatController>(); }
+	}
+
+	public static PlayerController Player { get { return Combat.PlayerControllerWrapper; } }
+	public static EnemyController Enemy { get { return Combat.EnemyControllerWrapper; } }
+
+	// From the map: the first battle's flag and Fight, the intro plays. beforeFight: what is done to the profile on the map first.
+	public void EnterFight(Action<PlayerProfile> beforeFight = null)
+	{
+		if (beforeFight != null)
+			beforeFight(GameManager.Instance.PlayerProfile);
+		Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
+		Assert.Equal(GameManager.State.COMBAT, State);
+	}
+
+	// Fight on the prepare screen once it shows: the fight-start cinematic, then both fighters stand ready.
+	public void FightOnPrepareScreen()
+	{
+		Until(() => Screen().Contains("UICamera/CombatPrepare/Fight/Label"), 6f);
+		Run("tap UICamera/CombatPrepare/Fight");
+		Until(() => Player.GetCurrentStateName() == "PlayerStateIdle", 4f);
+	}
+
+	// From the map into the first battle, until both fighters stand ready.
+	public void StartFight(Action<PlayerProfile> beforeFight = null)
+	{
+		EnterFight(beforeFight);
+		FightOnPrepareScreen();
+	}
+
 	public void Dispose()
 	{
 		_runner.Dispose();

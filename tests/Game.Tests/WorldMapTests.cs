@@ -5,15 +5,6 @@ using Xunit;
 
 public class WorldMapTests
 {
-	// From the start to the map, with the first battle's panel (shown by the map itself) closed by a tap on empty screen.
-	static TestGame StartOnMap()
-	{
-		TestGame game = new TestGame();
-		game.Run("wait 3", "touch", "wait 1");
-		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
-		return game;
-	}
-
 	[Fact]
 	public void StartShowsTheMapWithItsActsFlagsAndCounters()
 	{
@@ -40,7 +31,7 @@ public class WorldMapTests
 	[Fact]
 	public void TappingAFlagShowsItsEnemyAndFightEntersTheFight()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			Assert.DoesNotContain("Varro", game.Screen());
 			game.Run("tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1");
@@ -57,7 +48,7 @@ public class WorldMapTests
 	[Fact]
 	public void TappingALockedFlagDoesNothing()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			game.Run("tap UICamera/FlagBattle(Clone)[Battle2]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 0.5");
 			Assert.DoesNotContain("Crixus", game.Screen());
@@ -69,7 +60,7 @@ public class WorldMapTests
 	[Fact]
 	public void AComicPlaysAndIsMarkedWatched()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			// the two battles before the comic won, as the fight's end records them
 			foreach (string battle in new string[] { "Battle1", "Battle2" })
@@ -95,7 +86,7 @@ public class WorldMapTests
 	[Fact]
 	public void TheCaravanGivesItsRewardAndRestartsItsTimer()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			Assert.True(WorldMapManager.Instance.IsCaravanAvailable);
 			PlayerInventory inventory = GameManager.Instance.PlayerProfile.PlayerInventory;
@@ -114,7 +105,7 @@ public class WorldMapTests
 	[InlineData("AnchorLeft/ButtonStats", GameManager.State.PLAYER_STATS)]
 	public void AMapButtonReachesItsScreen(string button, GameManager.State state)
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			game.Run("tap WorldMapUIController/" + button, "wait 0.5");
 			Assert.Equal(state, game.State);
@@ -124,7 +115,7 @@ public class WorldMapTests
 	[Fact]
 	public void TheOptionsDailyBonusAndAchievementsButtonsOpenTheirScreens()
 	{
-		using (TestGame game = StartOnMap())
+		using (TestGame game = TestGame.OnMap())
 		{
 			game.Run("tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5");
 			Assert.Contains("Options/TabSettings", game.Screen());
