@@ -1,6 +1,6 @@
 // The host's part: what the options screen (built in WorldMapScene.cs) shows in its tabs - the help, combo, potions, perks and credits
-// texts, the about text with the build's values (AboutTextChanger) - and its sounds; and the map's scenery that follows the graphics
-// quality (GfxObjectSwitch): the lit torches on the high qualities, plain ones below.
+// texts, the about text with the build's values (AboutTextChanger) - and its sounds; the fight's options screen, opened from the pause
+// overlay; and the map's scenery that follows the graphics quality (GfxObjectSwitch): the lit torches on the high qualities, plain ones below.
 using UnityEngine;
 
 public static partial class Scenes
@@ -18,6 +18,17 @@ public static partial class Scenes
 		options._openOptions = new AudioClip("OptionsOpen", 0.3f);
 		options._closeOptions = new AudioClip("OptionsClose", 0.3f);
 		options._selectCategory = new AudioClip("OptionsSelect", 0.2f);
+	}
+
+	// The fight's options screen, the map's: the pause overlay's settings button shows it and its close goes back to the paused fight;
+	// while it shows, the overlay's mini store doesn't scroll. The screen is the overlay's options object.
+	static GameObject PauseOptions(PauseOverlay pause)
+	{
+		OptionsController options = Options();
+		pause.EventSettings += options.Show;
+		options.EventOptionsOpened += pause.DisableListDrag;
+		options.EventOptionsClosed += pause.EnableListDrag;
+		return options.gameObject;
 	}
 
 	static void TabText(GameObject content, string textId)

@@ -95,8 +95,8 @@ public static partial class Scenes
 		pause._restartObject = HudButton(go, "Restart", -2f, 2f, out sprite).gameObject;
 		pause._surrenderObject = HudButton(go, "Surrender", 0f, 2f, out sprite).gameObject;
 		pause._unpauseObject = HudButton(go, "Resume", 2f, 2f, out sprite).gameObject;
-		pause._settingsObject = HudButton(go, "Settings", 4f, 2f, out sprite).gameObject;
-		pause._optionsObject = FightChild(go, "Options");
+		pause._settingsObject = HudButton(go, "Options", 4f, 2f, out sprite).gameObject;
+		pause._optionsObject = PauseOptions(pause);
 		pause._softCurrencyLabel = FightLabel(go, "SoftCurrency", "").gameObject;
 		pause._hardCurrencyLabel = FightLabel(go, "HardCurrency", "").gameObject;
 		UIPageScrollList miniStore = FightChild(go, "MiniStore", -4f * Unit, -1f * Unit, 0f).AddComponent<UIPageScrollList>();

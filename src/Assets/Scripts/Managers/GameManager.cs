@@ -1010,7 +1010,13 @@ public class GameManager : MonoBehaviour
 		switch (_currentState)
 		{
 		case State.COMBAT:
-			if (_combatController != null)
+			if (_combatController != null && _combatController.PauseOverlay._optionsObject != null
+				&& _combatController.PauseOverlay._optionsObject.active)
+			{
+				// the options opened from the pause close first, back to the pause
+				_combatController.PauseOverlay._optionsObject.GetComponent<OptionsController>().BackKey();
+			}
+			else if (_combatController != null)
 			{
 				_combatController.BackKey();
 			}

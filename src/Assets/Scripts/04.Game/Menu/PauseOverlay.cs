@@ -96,6 +96,9 @@ public class PauseOverlay : MonoBehaviour
         _unpauseButton = _unpauseObject.GetComponent<UIButton>();
         _unpauseButton.AddInputDelegate(OnUnpause);
 
+        _settingsButton = _settingsObject.GetComponent<UIButton>();
+        _settingsButton.AddInputDelegate(OnSettings);
+
         _UIList.EventFillData = FillCardData;
         _UIList.EventFreeData = FreeCardData;
 
@@ -433,6 +436,14 @@ public class PauseOverlay : MonoBehaviour
         if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP && EventUnpause != null)
         {
             EventUnpause();
+        }
+    }
+
+    void OnSettings(ref POINTER_INFO inf)
+    {
+        if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP && EventSettings != null)
+        {
+            EventSettings();
         }
     }
 

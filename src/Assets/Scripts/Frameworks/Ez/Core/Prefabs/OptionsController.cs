@@ -269,9 +269,9 @@ public class OptionsController : MonoBehaviour
     
     public void Show()
     {
-        if (EventOptionsOpened != null && Camera.mainCamera != null) {
+        if (EventOptionsOpened != null) {
             _mainCamera = Camera.mainCamera;
-            _mainCamera.enabled = false;
+            if (_mainCamera != null) _mainCamera.enabled = false;
             gameObject.SetActiveRecursively(true);
             SoundManager.Instance.PlaySoundEffect(_openOptions);
             EventOptionsOpened();
@@ -412,9 +412,9 @@ public class OptionsController : MonoBehaviour
 
     private void OnClose (ref POINTER_INFO inf)
     {
-        if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP && EventOptionsClosed != null && _mainCamera != null) {
+        if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP && EventOptionsClosed != null && gameObject.active) {
             gameObject.SetActiveRecursively(false);
-            _mainCamera.enabled = true;
+            if (_mainCamera != null) _mainCamera.enabled = true;
             SoundManager.Instance.PlaySoundEffect(_closeOptions);
             EventOptionsClosed();
         }
