@@ -136,6 +136,31 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void TheOptionsOpenFromThePauseAndCloseBackToThePausedFight()
+	{
+		using (TestGame game = TestGame.OnMap())
+		{
+			game.StartFight();
+			game.Run("tap UICamera/HUD/ButtonPause", "wait 0.5", "tap UICamera/PauseOverlay/Options", "wait 0.5");
+			Assert.Contains("  Options/TabSettings", game.Screen());
+			game.Run("tap " + Settings + "ButtonSound", "tap Options/ButtonOk", "wait 0.5");
+			Assert.False(SettingsManager.Instance.SFXEnabled);
+			string screen = game.Screen();
+			Assert.DoesNotContain("Options/TabSettings", screen);
+			Assert.Contains("UICamera/PauseOverlay/Resume", screen);
+			Assert.True(TestGame.Combat.PauseOverlay.IsEnabled);
+			Assert.Equal(0f, TestGame.Combat.CombatTimeWrapper.DeltaTime);
+
+			// the back key closes the options first, back to the pause
+			game.Run("tap UICamera/PauseOverlay/Options", "wait 0.5", "back", "wait 0.5");
+			screen = game.Screen();
+			Assert.DoesNotContain("Options/TabSettings", screen);
+			Assert.Contains("UICamera/PauseOverlay/Resume", screen);
+			Assert.Equal(0f, TestGame.Combat.CombatTimeWrapper.DeltaTime);
+		}
+	}
+
+	[Fact]
 	public void TheDevicesQualityComesFromTheConfigAndAChangeSwitchesTheScenery()
 	{
 		using (TestGame game = new TestGame())
