@@ -246,6 +246,7 @@ public class EnemyStateVulnerable : EnemyController.EnemyState
 	public override void PlayerFinishedSpecialAttack()
 	{
 		_waitSpecialAttackEnd = false;
+		RaiseStunLoop();
 	}
 
 	public override bool IsDamageAnimPlaying()
@@ -308,7 +309,7 @@ public class EnemyStateVulnerable : EnemyController.EnemyState
 
 	private void RaiseStunLoop()
 	{
-		if (_vulnerableCause == CombatEnums.VulnerableCause.SpecialAttack && _vulnerableIdleAnim == VulnerableIdleAnimType.StunIdle && !_damagePlaying)
+		if (_vulnerableCause == CombatEnums.VulnerableCause.SpecialAttack && _vulnerableIdleAnim == VulnerableIdleAnimType.StunIdle && !_damagePlaying && !_waitSpecialAttackEnd)
 		{
 			_owner.RaiseEventVulnerableSpecialStunLoop();
 		}

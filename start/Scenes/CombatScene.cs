@@ -228,8 +228,8 @@ public static partial class Scenes
 		specialController._focusObject = FightSprite(special, "Focus").gameObject;
 		specialController._blinkObject = FightSprite(special, "Blink").gameObject;
 		specialController._focusInSprite = FightSprite(special, "FocusIn").gameObject;
-		specialController._barLevels = new GameObject[] { FightSprite(special, "Level1").gameObject, FightSprite(special, "Level2").gameObject };
-		specialController._glow = new GameObject[] { FightSprite(special, "Glow1").gameObject, FightSprite(special, "Glow2").gameObject };
+		specialController._barLevels = new GameObject[] { FightSprite(special, "Level0").gameObject, FightSprite(special, "Level1").gameObject, FightSprite(special, "Level2").gameObject, FightSprite(special, "Level3").gameObject };
+		specialController._glow = new GameObject[] { FightSprite(special, "Glow1").gameObject, FightSprite(special, "Glow2").gameObject, FightSprite(special, "Glow3").gameObject };
 		specialController._TextLevelColors = new Color[] { Color.white, Color.yellow, Color.red };
 		gui._specialAttackGroup = special;
 

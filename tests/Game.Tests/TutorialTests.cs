@@ -1,6 +1,6 @@
 // Issue 19: the tutorials of a new player: the flag tutorial (the map locked, the hand on the first battle's panel), the combat tutorial
-// of the first fight (paused until the taught action), the store tutorial (the Duellator bought) and none for a player who finished them
-// (shared/jobs-meta.md A27, shared/jobs-combat.md A18).
+// of the first fight (paused until the taught action), the store tutorial (the Duellator bought), the combat tutorials of the later
+// fights (dodge, special attack and combo, potion, parry) and none for a player who finished them (shared/jobs-meta.md A27, jobs-combat.md A18).
 using UnityEngine;
 using Xunit;
 
@@ -48,6 +48,47 @@ public class TutorialTests
 			CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
 			return !combat.PlayerControllerWrapper.CanUpdate && !combat.EnemyControllerWrapper.CanUpdate;
 		}
+	}
+
+	// A player with these battles won (and comics watched) and these tutorial flags, back on the map.
+	static TestGame PlayerWhoWon(bool combatBeforeStore, bool store, bool flag, params string[] events)
+	{
+		TestGame game = NewPlayerOnMap();
+		foreach (string id in events)
+		{
+			WorldMapManager.Instance.SetCurrentEvent(id);
+			if (id.StartsWith("Comic"))
+				WorldMapManager.Instance.OnCinematicsWatched();
+			else
+				WorldMapManager.Instance.PlayerVictory(WorldMapActData.CombatData.EventMasteryLevel.LevelTwo);
+		}
+		LoadTutorialFlags(game, true, combatBeforeStore, store, flag);
+		Profile.AddPointsAttack(85);
+		return game;
+	}
+
+	// Fight on the info panel the map shows, then on the prepare screen: the tutorial's first screen shows.
+	static void Fight(TestGame game, string panel, string firstScreen)
+	{
+		game.Run("tap WorldMapController/" + panel + "(Clone)/ButtonFight", "wait 4", "tap UICamera/CombatPrepare/Fight");
+		game.Until(() => game.Screen().Contains(firstScreen), 12f);
+	}
+
+	// The enemy's blow is held (the fight paused) with this screen until the taught action.
+	static void HeldWith(TestGame game, string screen)
+	{
+		game.Until(() => game.Screen().Contains(screen), 6f);
+		game.Run("wait 2");
+		Assert.True(CombatPaused);
+		Assert.Contains(screen, game.Screen());
+	}
+
+	// Swipes until the enemy falls (the player's attack raised on the map first): the fight's end is recorded.
+	static void WinTheFight(TestGame game)
+	{
+		for (int i = 0; i < 40 && TestGame.Enemy.CurrentHitPoints > 0; i++)
+			game.Run("swipe right", "wait 0.3");
+		game.Until(() => game.Screen().Contains("ResultVictoryWindow/AnchoRight/buttonBack\n"), 20f);
 	}
 
 	// The path of the store card that shows this item.
@@ -103,6 +144,121 @@ public class TutorialTests
 			game.Run("wait 5");
 			Assert.Contains("TutorialBlock3(Clone)/tutorialText: \"Well blocked! Tap to continue.\"", game.Screen());
 			Assert.True(CombatPaused);
+			game.Run("wait 1.2", "touch", "wait 0.5");
+			Assert.False(CombatPaused);
+			Assert.DoesNotContain("Tutorial", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void TheSecondFightTeachesTheDodgeThenTheStoreTutorialFollows()
+	{
+		using (TestGame game = PlayerWhoWon(false, false, false, "Battle1"))
+		{
+			Fight(game, "InfoBattle", "TutorialDodge1(Clone)/tutorialText: \"Your enemy is quick. Tap to continue.\"");
+			game.Run("wait 1.2", "touch");
+			HeldWith(game, "TutorialDodge2(Clone)/tutorialText: \"Tap the left dodge!\"");
+			game.Run("tap UICamera/HUD/ButtonLeft");
+			Assert.False(CombatPaused);
+			HeldWith(game, "TutorialDodge3(Clone)/tutorialText: \"Tap the right dodge!\"");
+			game.Run("tap UICamera/HUD/ButtonRight");
+			Assert.False(CombatPaused);
+			HeldWith(game, "TutorialDodge4(Clone)/tutorialText: \"He is open: swipe to attack!\"");
+			game.Run("swipe left");
+			Assert.False(CombatPaused);
+			Assert.DoesNotContain("Tutorial", game.Screen());
+			// the victory records it: back on the map the store tutorial begins
+			WinTheFight(game);
+			Assert.False(Tutorial.FirstPlay);
+			// the comic that follows plays first
+			game.Run("tap UICamera/ResultWindows/ResultVictoryWindow/AnchoRight/buttonBack");
+			game.Until(() => game.State == GameManager.State.WORLD_MAP, 12f);
+			game.Run("wait 2");
+			Assert.Contains("TutorialStore1(Clone)/tutorialText", game.Screen());
+		}
+	}
+
+	// needs the HUD's special button to show 3 levels (start/Scenes/CombatScene.cs: _barLevels Level0-Level3, _glow Glow1-Glow3)
+	[Fact]
+	public void TheBossFightTeachesTheSpecialAttackAndTheCombo()
+	{
+		using (TestGame game = PlayerWhoWon(true, true, false, "Battle1", "Battle2", "Comic1"))
+		{
+			Fight(game, "InfoBoss", "TutorialCombo1(Clone)/tutorialText");
+			// entering the combo's fight ends the flag tutorial, saved
+			Assert.True(Tutorial.FinishedFlagTutorial);
+			game.Run("wait 1.2", "touch");
+			HeldWith(game, "TutorialCombo2(Clone)/tutorialText: \"Hold the shield to block!\"");
+			game.Run("hold UICamera/HUD/ButtonShield", "wait 0.2", "release UICamera/HUD/ButtonShield");
+			Assert.False(CombatPaused);
+			// the bar fills, then waits for the special attack
+			game.Until(() => game.Screen().Contains("TutorialCombo3(Clone)/tutorialText: \"Your special attack is ready: tap it!\""), 6f);
+			game.Run("tap UICamera/HUD/ButtonSpecial");
+			Assert.Equal("PlayerStateSpecialAttack", TestGame.Player.GetCurrentStateName());
+			// the stunned enemy waits for the combo, one blow at a time
+			HeldWith(game, "TutorialCombo4(Clone)/tutorialText: \"He is stunned: swipe left!\"");
+			game.Run("swipe right");
+			Assert.True(CombatPaused);
+			game.Run("swipe left");
+			Assert.False(CombatPaused);
+			HeldWith(game, "TutorialCombo5(Clone)/tutorialText: \"Now swipe right!\"");
+			game.Run("swipe right");
+			HeldWith(game, "TutorialCombo6(Clone)/tutorialText: \"And left again!\"");
+			game.Run("swipe left");
+			HeldWith(game, "TutorialCombo7(Clone)/tutorialText: \"Great combo! Tap to continue.\"");
+			game.Run("touch", "wait 0.5");
+			Assert.False(CombatPaused);
+			Assert.DoesNotContain("Tutorial", game.Screen());
+			Assert.True(TestGame.Player.CanHandleSpecialAttack);
+		}
+	}
+
+	[Fact]
+	public void TheSideFightTeachesTheHealthPotion()
+	{
+		using (TestGame game = PlayerWhoWon(true, true, true, "Battle1", "Battle2", "Comic1", "Boss1"))
+		{
+			game.Run("tap UICamera/FlagSideBattle(Clone)[Side1]", "wait 1");
+			Fight(game, "InfoSideBattle", "TutorialPotion1(Clone)/tutorialText: \"You are hurt: open the potion menu!\"");
+			// one blow took the player down to 30%; the enemy waits in guard until the potion
+			PlayerConfig.PlayerStats stats = TestGame.Player.PlayerConfig.Stats;
+			Assert.True(stats.CurrentHp <= stats.TotalHp * 0.3f);
+			game.Run("wait 2");
+			Assert.False(TestGame.Enemy.CanExitIdleToAttack);
+			game.Run("tap UICamera/HUD/ButtonPotions", "wait 0.5");
+			Assert.Contains("TutorialPotion2(Clone)/tutorialText: \"Drink the health potion!\"", game.Screen());
+			game.Run("tap UICamera/HUD/PotionMenu/PotionHealth");
+			game.Until(() => game.Screen().Contains("TutorialPotion3(Clone)/tutorialText: \"Your health is back. Tap to continue.\""), 4f);
+			Assert.Equal(stats.TotalHp, stats.CurrentHp);
+			game.Run("wait 1.2", "touch", "wait 0.5");
+			Assert.DoesNotContain("Tutorial", game.Screen());
+			// the victory records it
+			Assert.True(Tutorial.SecondTutorialFirstTime);
+			WinTheFight(game);
+			Assert.False(Tutorial.SecondTutorialFirstTime);
+		}
+	}
+
+	[Fact]
+	public void TheFourthBattleTeachesTheParryAndThePerfectBreak()
+	{
+		using (TestGame game = PlayerWhoWon(true, true, true, "Battle1", "Battle2", "Comic1", "Boss1"))
+		{
+			Fight(game, "InfoBattle", "TutorialParry1(Clone)/tutorialText: \"Strike back when he attacks. Tap to continue.\"");
+			game.Run("wait 1.2", "touch");
+			// a blow from the left is parried by a swipe to the left, one from above by a swipe up (the tutorial's filter: up-right)
+			HeldWith(game, "TutorialParry2(Clone)/tutorialText: \"Parry: swipe against his blow!\"");
+			game.Run("swipe left");
+			Assert.False(CombatPaused);
+			HeldWith(game, "TutorialParry3(Clone)/tutorialText: \"Parry once more!\"");
+			game.Run("swipe upright");
+			Assert.False(CombatPaused);
+			// the last blow parried opens the perfect break: held until its slash
+			HeldWith(game, "TutorialParry4(Clone)/tutorialText: \"Dodge his rush, then slash!\"");
+			game.Run("swipe " + TestGame.Enemy.PossiblePerfectBreakDirectionSlash.ToString().ToLowerInvariant());
+			Assert.False(CombatPaused);
+			HeldWith(game, "TutorialParry5(Clone)/tutorialText: \"He is open: attack!\"");
+			Assert.Equal(TestGame.Player.PlayerConfig.Stats.TotalHp, TestGame.Player.PlayerConfig.Stats.CurrentHp);
 			game.Run("wait 1.2", "touch", "wait 0.5");
 			Assert.False(CombatPaused);
 			Assert.DoesNotContain("Tutorial", game.Screen());
