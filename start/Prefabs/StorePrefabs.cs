@@ -70,7 +70,7 @@ public static partial class Prefabs
 		c._bg = new PackedSprite[] { Scenes.Sprite<PackedSprite>(t, "Bg", new Vector3(0f, 0f, 0.04f)) };
 		c._itemIconAnchor = Scenes.Child(t, "IconAnchor", new Vector3(0f, 0.35f, 0f)).transform;
 		c._upperBanner = Scenes.Child(t, "UpperBanner", new Vector3(0f, 0.6f, 0f));
-		Scenes.Label(c._upperBanner.transform, "LblRecommended", Vector3.zero, "storeRecommended");
+		Scenes.Label(c._upperBanner.transform, "LblRecommended", Vector3.zero, "Recommended");
 		c._promoBadge = Scenes.Sprite<SimpleSprite>(t, "PromoBadge", new Vector3(0.07f, 0.55f, 0f)).gameObject;
 		c._levelLockBlocker = Scenes.Child(t, "LevelLock", new Vector3(0f, 0f, -0.02f));
 		c._lblLevelLock = Scenes.Label(c._levelLockBlocker.transform, "LblLevelLock", Vector3.zero, "");
@@ -79,15 +79,15 @@ public static partial class Prefabs
 		c._lblCurrency = Scenes.Label(t, "LblCurrency", new Vector3(0f, 0.4f, 0f), "");
 		c._lblStat = Scenes.Label(t, "LblStat", new Vector3(0f, 0.2f, 0f), "");
 		c._lblStatValue = Scenes.Label(t, "LblStatValue", new Vector3(0f, 0.15f, 0f), "");
-		c._lblOwned = Scenes.Label(t, "LblOwned", new Vector3(0f, 0.1f, 0f), "storeOwned");
+		c._lblOwned = Scenes.Label(t, "LblOwned", new Vector3(0f, 0.1f, 0f), "Owned");
 		c._lblAmount = Scenes.Label(t, "LblAmount", new Vector3(0f, 0.05f, 0f), "");
 		c._lblBonus1 = Scenes.Label(t, "LblBonus1", new Vector3(0f, 0f, 0f), "");
 		c._lblBonus2 = Scenes.Label(t, "LblBonus2", new Vector3(0f, -0.05f, 0f), "");
 		c._lblPromoTimer = Scenes.Label(t, "LblPromoTimer", new Vector3(0f, 0.62f, 0f), "");
-		c._lblLimited = Scenes.Label(t, "LblLimited", new Vector3(0f, 0.65f, 0f), "storeLimited");
-		c._lblWas = Scenes.Label(t, "LblWas", new Vector3(0f, -0.1f, 0f), "storeWas");
+		c._lblLimited = Scenes.Label(t, "LblLimited", new Vector3(0f, 0.65f, 0f), "Limited");
+		c._lblWas = Scenes.Label(t, "LblWas", new Vector3(0f, -0.1f, 0f), "Was");
 		c._lblPackAmount = Scenes.Label(t, "LblPackAmount", new Vector3(0f, 0.3f, 0f), "");
-		c._lblSetItem = Scenes.Label(t, "LblSetItem", new Vector3(0f, 0.3f, 0f), "storeSetItem");
+		c._lblSetItem = Scenes.Label(t, "LblSetItem", new Vector3(0f, 0.3f, 0f), "Set item");
 		c._badgeSavingPercentage = Scenes.Sprite<SimpleSprite>(t, "BadgeSaving", new Vector3(-0.07f, 0.55f, 0f)).gameObject;
 		c._lblSavingPercentage = Scenes.Label(c._badgeSavingPercentage.transform, "LblSaving", Vector3.zero, "");
 		c._statUp = Scenes.Sprite<PackedSprite>(t, "StatUp", new Vector3(0.06f, 0.15f, 0f));
@@ -96,7 +96,7 @@ public static partial class Prefabs
 		c._vorpal = Scenes.Sprite<PackedSprite>(t, "Vorpal", new Vector3(-0.06f, 0.35f, 0f));
 		c._giftCard = Scenes.Child(t, "GiftCard", Vector3.zero);
 		Scenes.Sprite<SimpleSprite>(c._giftCard.transform, "GiftSprite", Vector3.zero);
-		Scenes.Label(c._giftCard.transform, "LblGift", Vector3.zero, "storeGiftsSoon");
+		Scenes.Label(c._giftCard.transform, "LblGift", Vector3.zero, "Gifts coming soon");
 
 		// the text that pops over the card after a purchase (its clip plays forwards to show, backwards to hide)
 		GameObject feedback = Scenes.Child(t, "TextFeedback", new Vector3(0f, 0.25f, -0.03f));
@@ -112,7 +112,7 @@ public static partial class Prefabs
 		c._btnEquipped = CardButton(t, "ButtonEquipped", new Vector3(0f, -0.56f, -0.01f), false);
 		c._btnOwned = CardButton(t, "ButtonOwned", new Vector3(0f, -0.68f, -0.01f), false);
 		c._btnCompare = CardButton(t, "ButtonCompare", new Vector3(0f, -0.8f, -0.01f), false);
-		c._lblBtnCompare = Scenes.Label(c._btnCompare.transform, "LblCompare", Vector3.zero, "storeMoreInfo");
+		c._lblBtnCompare = Scenes.Label(c._btnCompare.transform, "LblCompare", Vector3.zero, "More info");
 		return root;
 	}
 
@@ -122,7 +122,7 @@ public static partial class Prefabs
 		UIButton button = Scenes.Button(parent, name, localPosition, null, null);
 		ButtonCard card = button.gameObject.AddComponent<ButtonCard>();
 		card._lblTitle = Scenes.Label(button.transform, "LblTitle", Vector3.zero, name.Substring("Button".Length));
-		card._lblSubTitle = Scenes.Label(button.transform, "LblSubTitle", Vector3.zero, "storeFree");
+		card._lblSubTitle = Scenes.Label(button.transform, "LblSubTitle", Vector3.zero, "Free");
 		card._lblValue = Scenes.Label(button.transform, "LblValue", Vector3.zero, "");
 		card._lblOldValue = Scenes.Label(button.transform, "LblOldValue", Vector3.zero, "");
 		if (buyEffect)

@@ -157,6 +157,45 @@ public class StoreTests
 		}
 	}
 
+	// The cards the store's list shows now, in the list's order (the first shown first).
+	static ItemCardController[] Page()
+	{
+		ItemCardController[] cards = GameObject.Find("StoreMain/List").GetComponentsInChildren<ItemCardController>();
+		Array.Sort(cards, delegate(ItemCardController a, ItemCardController b) { return int.Parse(a.name.Substring(4)).CompareTo(int.Parse(b.name.Substring(4))); });
+		return cards;
+	}
+
+	[Fact]
+	public void ATabTapScrollsTheListToItsCategory()
+	{
+		using (TestGame game = StartInStore())
+		{
+			game.Run("tap StoreMain/Filter/ButtonShowFilter", "wait 1", "tap StoreMain/Filter/Tabs/Shield/ButtonTab", "wait 4.5");
+			Assert.Equal("ShieldScutum", Page()[0].StoreItemData.ItemData.Id);
+			string screen = game.Screen();
+			Assert.Contains("StoreMain/Filter/LblCategory: \"Shields\"", screen);
+			Assert.Contains("StoreMain/List/" + Page()[0].name + "/LblName: \"Scutum\"", screen);
+			// the tabs went up again
+			Assert.DoesNotContain("StoreMain/Filter/Tabs/Armor/ButtonTab", screen);
+		}
+	}
+
+	[Fact]
+	public void TheRecommendedItemShowsFirstInFeatured()
+	{
+		using (TestGame game = StartInStore())
+		{
+			// no equipment beats the next enemy at a suggested price, so the store recommends a health potion pack (not the hidden gift)
+			StoreData featured = Page()[0].StoreItemData;
+			Assert.Equal("Featured", featured.Category);
+			Assert.Equal("PackHealthPotions", featured.ItemData.Id);
+			string screen = game.Screen();
+			Assert.Contains("StoreMain/Filter/LblCategory: \"Featured\"", screen);
+			Assert.Contains("StoreMain/List/Item0/UpperBanner/LblRecommended: \"Recommended\"", screen);
+			Assert.Contains("StoreMain/List/Item0/ButtonBuy/LblValue: \">100\"", screen);
+		}
+	}
+
 	[Fact]
 	public void SayingNoToTheConfirmationTakesNothingAndLeavesTheStoreFreeToBuy()
 	{

@@ -41,6 +41,10 @@ public class UIPageScrollList : UIScrollList
 	[NonSerialized]
 	private float _scrollTime;
 
+	// the data index ScrollToItemIndex asked for, told as entering the visible area when the list gets there (-1: none)
+	[NonSerialized]
+	private int _scrollTarget = -1;
+
 	[NonSerialized]
 	private bool _canScroll = true;
 
@@ -75,6 +79,7 @@ public class UIPageScrollList : UIScrollList
 
 	public override void ScrollListTo(float pos)
 	{
+		_scrollTarget = -1;
 		_scrollTime = 0f;
 		_scrollFrom = _scrollTo = Mathf.Clamp01(pos) * LastFirstIndex();
 	}
@@ -115,6 +120,7 @@ public class UIPageScrollList : UIScrollList
 	public void ScrollToItemIndex(int index, float scrollTime)
 	{
 		ScrollToFirst(index, scrollTime);
+		_scrollTarget = Mathf.Clamp(index, 0, _totalItens - 1);
 	}
 
 	public override void ClearList(bool destroy)
@@ -201,6 +207,16 @@ public class UIPageScrollList : UIScrollList
 				EventItemEnterVisibleArea(GetItem(entered[i] - first), entered[i]);
 			}
 		}
+		// at the end of a scroll to an item, that item is told last (it may not be the first shown, on the last page)
+		if (_scrollTarget >= first && _scrollTarget < first + Count && !AutoScrolling)
+		{
+			int target = _scrollTarget;
+			_scrollTarget = -1;
+			if (EventItemEnterVisibleArea != null)
+			{
+				EventItemEnterVisibleArea(GetItem(target - first), target);
+			}
+		}
 	}
 
 	// A finger that goes down on the list and slides sideways turns a page.
@@ -224,6 +240,7 @@ public class UIPageScrollList : UIScrollList
 			if (_canScroll && touch.phase == TouchPhase.Ended && Math.Abs(delta.x) >= _swipeDistance && Math.Abs(delta.x) > Math.Abs(delta.y))
 			{
 				int first = Mathf.RoundToInt(_scrollTo);
+				_scrollTarget = -1;
 				ScrollToFirst(delta.x < 0f ? first + Count : first - Count, _pageScrollTime);
 			}
 		}
