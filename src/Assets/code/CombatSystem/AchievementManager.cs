@@ -741,6 +741,7 @@ public class AchievementsManager : MonoBehaviour
 	public void CombatStarted(CombatEnums.FightStyles enemyfightStyle)
 	{
 		_currentEnemyfightStyle = enemyfightStyle;
+		ResetCombatValues();
 	}
 
 	public void CombatEnded(bool victory, EnemyData enemy, RewardInfo rewardInfo, bool isCombatReplay)
