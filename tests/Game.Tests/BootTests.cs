@@ -83,19 +83,10 @@ public class BootTests
 	[Fact]
 	public void AWonFightABoughtItemAndASettingAreThereAfterARestart()
 	{
-		using (TestGame game = new TestGame())
+		using (TestGame game = TestGame.WinFirstFight())
 		{
-			game.Run("wait 2", "touch", "wait 1", "tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 1",
-				"tap UICamera/HUD/ButtonSkip", "wait 1", "tap UICamera/CombatPrepare/Fight", "wait 1");
-			Assert.Equal(GameManager.State.COMBAT, game.State);
-			// the fight's end as CombatController gives it on a win (the win itself is not reachable by commands yet)
-			CombatController combat = UnityEngine.Object.FindObjectOfType(typeof(CombatController)) as CombatController;
+			game.BackToMap();
 			PlayerProfile profile = GameManager.Instance.PlayerProfile;
-			combat.OnCombatEnd(WorldMapActData.CombatData.EventMasteryLevel.LevelTwo, true);
-			profile.AddXP(40);
-			profile.AddSoftCurrency(100);
-			GameManager.Instance.ChangeState(GameManager.State.WORLD_MAP);
-			game.Run("wait 1");
 
 			// bought (and equipped) as the store buys it
 			StoreData weapon = null;
@@ -161,16 +152,11 @@ public class BootTests
 	public void AnalyticsHoldTheSessionStartAndTheFightsEvents()
 	{
 		ServiceLog.Clear();
-		using (TestGame game = new TestGame())
+		using (TestGame game = TestGame.WinFirstFight())
 		{
-			game.Run("wait 2", "touch", "wait 1", "tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 1",
-				"tap UICamera/HUD/ButtonSkip", "wait 1", "tap UICamera/CombatPrepare/Fight", "wait 1");
 			Assert.True(Logged("SessionStart"));
 			Assert.True(Logged("Combat_Started"));
 			Assert.True(Logged("Combat_Gear"));
-			CombatController combat = UnityEngine.Object.FindObjectOfType(typeof(CombatController)) as CombatController;
-			// the win as CombatController ends it (not reachable by commands yet)
-			combat.OnCombatEnd(WorldMapActData.CombatData.EventMasteryLevel.LevelOne, true);
 			Assert.True(Logged("Combat_Completed"));
 		}
 	}

@@ -1,6 +1,6 @@
 // Issue 11: the fight's end (shared/jobs-combat.md A14-A17, A20): victory with its rewards and level up, defeat with the second
 // chance, restart and surrender from the pause overlay, the result saved. Each test reaches the first battle (Varro) from the map as
-// FightTests does. A quick win: the player has spent stat points on attack (the stats screen's job) before the fight.
+// FightTests does; the win is TestGame.WinFight's.
 using System;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -9,35 +9,15 @@ using static TestGame;
 
 public class FightEndTests
 {
-	const string Victory = "UICamera/ResultWindows/ResultVictoryWindow/";
-
 	static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
 
-	// Swipes until the enemy falls, then waits for the victory window.
-	static TestGame WinFight(Action<PlayerProfile> beforeFight = null)
-	{
-		TestGame game = TestGame.OnMap();
-		game.StartFight(p =>
-		{
-			p.AddPointsAttack(85);
-			if (beforeFight != null)
-				beforeFight(p);
-		});
-		for (int i = 0; i < 30 && Enemy.CurrentHitPoints > 0; i++)
-			game.Run("swipe right", "wait 0.3");
-		Assert.True(Enemy.CurrentHitPoints <= 0);
-		game.Until(() => game.Screen().Contains(Victory + "AnchoRight/buttonBack\n"), 20f);
-		game.Run("wait 2");
-		return game;
-	}
-
-	// Swipes without guard until the player falls: the second chance shows.
+	// A player worn down to his last blows stands without guard until he falls: the second chance shows.
 	static TestGame LoseFight()
 	{
 		TestGame game = TestGame.OnMap();
 		game.StartFight();
-		for (int i = 0; i < 80 && Player.PlayerConfig.Stats.CurrentHp > 0; i++)
-			game.Run("swipe right", "wait 0.3");
+		Player.PlayerConfig.Stats.CurrentHp = 100f;
+		game.Until(() => Player.PlayerConfig.Stats.CurrentHp <= 0f, 40f);
 		Assert.Equal(0f, Player.PlayerConfig.Stats.CurrentHp);
 		game.Until(() => game.Screen().Contains("SecondChanceWindow(Clone)/ButtonSecondChance\n"), 15f);
 		return game;
@@ -71,7 +51,7 @@ public class FightEndTests
 	public void WonFightAddsTheRewardsTheVictoryWindowShows()
 	{
 		int xp = 0, sc = 0;
-		using (TestGame game = WinFight(p => { p.AddXP(100); xp = p.CurrentXp; sc = p.CurrentSoftCurrency; }))
+		using (TestGame game = WinFirstFight(p => { p.AddXP(100); xp = p.CurrentXp; sc = p.CurrentSoftCurrency; }))
 		{
 			string screen = game.Screen();
 			int xpShown = SumOfCards(screen, k => k == RewardCard.RewardCardType.Xp);
@@ -80,17 +60,17 @@ public class FightEndTests
 			Assert.Equal(2, Profile.CurrentLevel);
 			Assert.Equal(xp + xpShown, Profile.CurrentXp);
 			Assert.Equal(sc + scShown, Profile.CurrentSoftCurrency);
-			Assert.Contains(Victory + "AnchoRight/coinLabel: \"" + Profile.CurrentSoftCurrency + "\"", screen);
-			Assert.Contains(Victory + "iconXP/XPAmountLabel: \"" + Profile.CurrentXp + "/300 XP\"", screen);
+			Assert.Contains(VictoryWindow + "AnchoRight/coinLabel: \"" + Profile.CurrentSoftCurrency + "\"", screen);
+			Assert.Contains(VictoryWindow + "iconXP/XPAmountLabel: \"" + Profile.CurrentXp + "/300 XP\"", screen);
 		}
 	}
 
 	[Fact]
 	public void ContinueAfterAVictoryGoesToTheMap()
 	{
-		using (TestGame game = WinFight(p => p.AddXP(100)))
+		using (TestGame game = WinFirstFight(p => p.AddXP(100)))
 		{
-			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
+			game.Run("tap " + VictoryWindow + "AnchoRight/buttonBack", "wait 1");
 			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
 		}
 	}
@@ -99,11 +79,11 @@ public class FightEndTests
 	public void VictoryPastALevelsXpOpensTheLevelUpWindow()
 	{
 		// the first fight's rewards cross level 1's 100 XP
-		using (TestGame game = WinFight())
+		using (TestGame game = WinFirstFight())
 		{
 			Assert.Equal(2, Profile.CurrentLevel);
-			Assert.Contains(Victory + "iconXP/LevelLabel: \"2\"", game.Screen());
-			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
+			Assert.Contains(VictoryWindow + "iconXP/LevelLabel: \"2\"", game.Screen());
+			game.Run("tap " + VictoryWindow + "AnchoRight/buttonBack", "wait 1");
 			Assert.Equal(GameManager.State.COMBAT, game.State);
 			string screen = game.Screen();
 			Assert.Contains("CombatLevelUpWindow(Clone)/LblLevel: \"2\"", screen);
@@ -158,9 +138,9 @@ public class FightEndTests
 	public void SurrenderFromThePauseReturnsToTheMap()
 	{
 		// the first fight, until won, offers to quit the game instead (TutorialManager.FirstPlay): won once, then fought again
-		using (TestGame game = WinFight(p => p.AddXP(100)))
+		using (TestGame game = WinFirstFight(p => p.AddXP(100)))
 		{
-			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
+			game.Run("tap " + VictoryWindow + "AnchoRight/buttonBack", "wait 1");
 			game.StartFight();
 			game.Run("tap UICamera/HUD/ButtonPause", "wait 0.5", "tap UICamera/PauseOverlay/Surrender", "wait 0.5");
 			Assert.Contains("PopupSmall(Clone)/Message: \"Leave the fight? It counts as a defeat.\"", game.Screen());
@@ -172,9 +152,9 @@ public class FightEndTests
 	[Fact]
 	public void TheResultIsSavedAcrossARestartOfTheProgram()
 	{
-		using (TestGame game = WinFight())
+		using (TestGame game = WinFirstFight())
 		{
-			game.Run("tap " + Victory + "AnchoRight/buttonBack", "wait 1");
+			game.Run("tap " + VictoryWindow + "AnchoRight/buttonBack", "wait 1");
 			int xp = Profile.CurrentXp;
 			int sc = Profile.CurrentSoftCurrency;
 			WorldMapActData.CombatData.EventMasteryLevel mastery = WorldMapManager.Instance.EventsList["Battle1"].MasteryLevel;

@@ -96,26 +96,15 @@ public class PopupTests
 		}
 	}
 
-	// A fight against the flag's enemy, won, and back to the map through the result window's button.
-	static void WinFight(TestGame game, string flag)
-	{
-		game.Run("tap UICamera/FlagBattle(Clone)[" + flag + "]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 1");
-		Assert.Equal(GameManager.State.COMBAT, game.State);
-		CombatController combat = UnityEngine.Object.FindObjectOfType(typeof(CombatController)) as CombatController;
-		combat.OnCombatEnd(WorldMapActData.CombatData.EventMasteryLevel.LevelOne, true);
-		combat.EventOnGoToWorldMap();
-		game.Run("wait 2");
-		Assert.Equal(GameManager.State.WORLD_MAP, game.State);
-	}
-
 	[Fact]
 	public void TheRateMeAlertAnsweredYesIsRecordedAndNotAskedAgain()
 	{
 		using (TestGame game = TestGame.OnMap())
 		{
-			// a win over the rate-me enemy asks on the map
+			// a win over the rate-me enemy (Varro) asks on the map
 			ServiceLog.Clear();
-			WinFight(game, "Battle1");
+			game.WinFight();
+			game.BackToMap();
 			Assert.Single(ServiceLog.Calls, c => c.Call == "ShowAlert" && c.Parameters[1] == "OnRateMeAlert");
 			// yes opens the store's page; back after the time the data asks for, the game counts as rated
 			string log = game.Run("answer 1", "pause", "wait 6", "resume");
@@ -124,7 +113,8 @@ public class PopupTests
 			Assert.Contains(ServiceLog.Calls, c => c.Call == "LogEvent" && c.Parameters[0] == "Game_Rated");
 
 			ServiceLog.Clear();
-			WinFight(game, "Battle1");
+			game.WinFight();
+			game.BackToMap();
 			Assert.DoesNotContain(ServiceLog.Calls, c => c.Call == "ShowAlert");
 		}
 	}

@@ -1,8 +1,8 @@
 // Issue 14: quests and challenges (shared/jobs-meta.md A14): a victories quest completes and pays once, an items quest completes on
 // the purchase, the quest panel shows each challenge's progress, and quests with their progress survive a save and load.
-// The fight can't yet be won by commands here: a victory is raised the way CombatController raises it (EventStartCombat,
-// EventOnCombatEnd, EventPlayerVictoryFeedback into QuestsManager, then GetQuestsReward, whose cards the victory pays).
+// The victories are won from the map against Varro by commands (TestGame.WinFight).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -19,16 +19,25 @@ public class QuestTests
 		return Quests.GetStoryQuests().Single(q => q != null && q.Id == id);
 	}
 
-	// A won fight against Varro, as CombatController reports it; the reward cards the victory screen pays.
-	static RewardCardData[] WinFight(TestGame game)
+	// A won fight against Varro, then back to the map: the quests its victory paid (marked rewarded by it). The victory window
+	// shows exactly their rewards, a "Quest Reward" or "Challenge Reward" card for each currency and the XP.
+	static Quest[] WinFight(TestGame game)
 	{
-		Quests.StartCombat("Varro");
-		game.Run("wait 0.2");
-		Quests.EndCombat(WorldMapActData.CombatData.EventMasteryLevel.LevelOne, true);
-		Quests.PlayerVictoryFeedback("Varro", false, null);
-		RewardCardData[] cards = Quests.GetQuestsReward();
-		game.Run("wait 0.2");
-		return cards;
+		Quest[] story = Quests.GetStoryQuests().Where(q => q != null && !q.Rewarded).ToArray();
+		Quest[] challenges = Quests.GetRandomQuests().Where(q => q != null && !q.Rewarded).ToArray();
+		game.WinFight();
+		IEnumerable<string> cards = story.Where(q => q.Rewarded).SelectMany(q => Cards("Quest Reward", q.QuestData.Reward))
+			.Concat(challenges.Where(q => q.Rewarded).SelectMany(q => Cards("Challenge Reward", q.RandomReward)));
+		MatchCollection shown = Regex.Matches(game.Screen(), "/Name: \"((?:Quest|Challenge) Reward)\"\n.*/Value: \"([0-9]+)\"");
+		Assert.Equal(cards.OrderBy(c => c), shown.Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).OrderBy(c => c));
+		game.BackToMap();
+		return story.Concat(challenges).Where(q => q.Rewarded).ToArray();
+	}
+
+	// (a challenge's own reward is empty in the data: it pays its random one)
+	static IEnumerable<string> Cards(string name, Reward reward)
+	{
+		return new[] { reward.HardCurrency, reward.SoftCurrency, reward.XP }.Where(v => v != 0).Select(v => name + " " + v);
 	}
 
 	// The progress a challenge's row shows: "- done/target".
@@ -51,17 +60,16 @@ public class QuestTests
 			Quest quest = Story("StoryWinFights");
 			Assert.Equal(QuestData.QuestState.Active, quest.State);
 
-			Assert.DoesNotContain(WinFight(game), c => c.RewardData == quest.QuestData.Reward);
+			Assert.DoesNotContain(quest, WinFight(game));
 			Assert.Equal(1, ((QuestVictoriesObjective)quest.Objectives.Single()).CurVictories);
 
-			RewardCardData[] cards = WinFight(game);
-			RewardCardData card = Assert.Single(cards, c => c.RewardData == quest.QuestData.Reward);
-			Assert.Equal(150, card.RewardData.SoftCurrency);
-			Assert.Equal(100, card.RewardData.XP);
+			Quest paid = Assert.Single(WinFight(game), q => q == quest);
+			Assert.Equal(150, paid.QuestData.Reward.SoftCurrency);
+			Assert.Equal(100, paid.QuestData.Reward.XP);
 			Assert.Equal(QuestData.QuestState.Completed, quest.State);
 
 			// paid once: the next victory has no card for it, and its place went to the next story quest
-			Assert.DoesNotContain(WinFight(game), c => c.RewardData == quest.QuestData.Reward);
+			Assert.DoesNotContain(quest, WinFight(game));
 			Assert.DoesNotContain(Quests.GetStoryQuests(), q => q != null && q.Id == "StoryWinFights");
 			Assert.Contains(Quests.GetStoryQuests(), q => q != null && q.Id == "StorySkillPoints");
 		}
@@ -86,7 +94,7 @@ public class QuestTests
 			Assert.Equal(QuestData.QuestState.PendingComplete, quest.State);
 
 			// finished outside a fight, it is paid with the next victory
-			Assert.Single(WinFight(game), c => c.RewardData == quest.QuestData.Reward);
+			Assert.Single(WinFight(game), q => q == quest);
 		}
 	}
 
@@ -135,7 +143,7 @@ public class QuestTests
 			Assert.True(profile.CurrentHardCurrency >= hc + challenge.RandomReward.HardCurrency);
 			Assert.True(challenge.Rewarded);
 			Assert.Contains("Quest_panel/Challenge1/Completed: \"Completed\"", game.Screen());
-			Assert.DoesNotContain(WinFight(game), c => c.RewardData == challenge.RandomReward);
+			Assert.DoesNotContain(challenge, WinFight(game));
 		}
 	}
 
@@ -161,7 +169,7 @@ public class QuestTests
 			Assert.Equal("- 1/2", Progress(quest.Objectives.Single()));
 
 			// the loaded objectives count once: the second win completes the quest
-			Assert.Single(WinFight(game), c => c.RewardData == quest.QuestData.Reward);
+			Assert.Single(WinFight(game), q => q == quest);
 		}
 	}
 }

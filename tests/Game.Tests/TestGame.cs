@@ -135,6 +135,46 @@ public sealed class TestGame : IDisposable
 		FightOnPrepareScreen();
 	}
 
+	public const string VictoryWindow = "UICamera/ResultWindows/ResultVictoryWindow/";
+	bool _attackRaised;
+
+	// From the map: the first battle (Varro) won by swipes alone, until the victory window shows. Before the first fight the player
+	// has spent stat points on attack (the stats screen's job). beforeFight: what is done to the profile on the map first.
+	public void WinFight(Action<PlayerProfile> beforeFight = null)
+	{
+		StartFight(p =>
+		{
+			if (!_attackRaised)
+				_attackRaised = p.AddPointsAttack(85);
+			if (beforeFight != null)
+				beforeFight(p);
+		});
+		for (int i = 0; i < 30 && Enemy.CurrentHitPoints > 0; i++)
+			Run("swipe right", "wait 0.3");
+		Assert.True(Enemy.CurrentHitPoints <= 0);
+		Until(() => Screen().Contains(VictoryWindow + "AnchoRight/buttonBack\n"), 20f);
+		Run("wait 2");
+	}
+
+	// From the start to the map, and the first battle won there.
+	public static TestGame WinFirstFight(Action<PlayerProfile> beforeFight = null)
+	{
+		TestGame game = OnMap();
+		game.WinFight(beforeFight);
+		return game;
+	}
+
+	// The victory window's Continue, then (after a level up) the level-up window's and the stats screen's, back on the map; its
+	// battle panel closed as OnMap does.
+	public void BackToMap()
+	{
+		Run("tap " + VictoryWindow + "AnchoRight/buttonBack", "wait 1");
+		if (State == GameManager.State.COMBAT)
+			Run("tap CombatLevelUpWindow(Clone)/ButtonContinue", "wait 1", "tap StatsController/ButtonBack", "wait 1");
+		Assert.Equal(GameManager.State.WORLD_MAP, State);
+		Run("touch", "wait 1");
+	}
+
 	public void Dispose()
 	{
 		_runner.Dispose();

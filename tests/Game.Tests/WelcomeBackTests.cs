@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -123,9 +124,22 @@ public class WelcomeBackTests
 		}
 	}
 
+	// The first fight won in a game served these events: its own XP card (the battle's cards: its coins, then its XP).
+	static int BattleXp(ServedGame served)
+	{
+		served.Game.Run("touch", "wait 1");
+		served.Game.WinFight();
+		MatchCollection cards = Regex.Matches(served.Game.Screen(), "/Name: \"Battle Reward\"\n.*/Value: \"([0-9]+)\"");
+		return int.Parse(cards[cards.Count - 1].Groups[1].Value);
+	}
+
 	[Fact]
 	public void AnOpenXpEventMultipliesTheFightsXpAndAnEndedOneDoesNot()
 	{
+		// the same fight in a game served no events
+		int xp;
+		using (ServedGame served = new ServedGame(""))
+			xp = BattleXp(served);
 		DateTime now = DateTime.UtcNow;
 		string events = "GLOBAL_MULTIPLYER,xpWeekend," + Date(now.AddHours(-1)) + "," + Date(now.AddHours(1)) + ",XP,2\n"
 			+ "GLOBAL_MULTIPLYER,xpLastWeek," + Date(now.AddDays(-7)) + "," + Date(now.AddDays(-6)) + ",XP,3\n"
@@ -135,6 +149,8 @@ public class WelcomeBackTests
 			PlayerProfile profile = GameManager.Instance.PlayerProfile;
 			Assert.Equal(2f, profile.GetXpMultiplier());
 			Assert.Equal(1f, profile.GetScMultiplier());
+			// raised by the open event's 2 only, not by the ended one's 3
+			Assert.Equal(2 * xp, BattleXp(served));
 		}
 	}
 
