@@ -21,12 +21,6 @@ namespace UnityEngine
 		StopAll = 4
 	}
 
-	public enum AnimationBlendMode
-	{
-		Blend = 0,
-		Additive = 1
-	}
-
 	// A clip: only its name, length and wrap mode (the host makes placeholders of set lengths).
 	public sealed class AnimationClip : Object
 	{
@@ -36,15 +30,8 @@ namespace UnityEngine
 
 		public AnimationClip() { }
 
-		public AnimationClip(string name, float length)
-		{
-			this.name = name;
-			m_Length = length;
-		}
-
 		public float length { get { return m_Length; } set { m_Length = value < 0f ? 0f : value; } }
 		public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-		public float frameRate { get { return m_FrameRate; } set { m_FrameRate = value; } }
 	}
 
 	public sealed class AnimationState
@@ -80,11 +67,6 @@ namespace UnityEngine
 			set { _time = value * length; }
 		}
 		public float speed { get { return _speed; } set { _speed = value; } }
-		public float normalizedSpeed
-		{
-			get { float l = length; return l > 0f ? _speed / l : 0f; }
-			set { _speed = value * length; }
-		}
 		public float weight { get { return _weight; } set { _weight = value; } }
 		public bool enabled
 		{
@@ -98,7 +80,6 @@ namespace UnityEngine
 		}
 		public WrapMode wrapMode { get { return _wrapMode; } set { _wrapMode = value; } }
 		public int layer { get { return _layer; } set { _layer = value; } }
-		public AnimationBlendMode blendMode { get; set; }
 
 		// The clip's own wrap mode, else the Animation's (Default acts as Once).
 		internal WrapMode EffectiveWrapMode
@@ -119,7 +100,6 @@ namespace UnityEngine
 			if (mix != null && !_mixingTransforms.Contains(mix))
 				_mixingTransforms.Add(mix);
 		}
-		public void RemoveMixingTransform(Transform mix) { _mixingTransforms.Remove(mix); }
 
 		internal void Advance(float dt)
 		{
@@ -171,8 +151,6 @@ namespace UnityEngine
 		}
 
 		public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
-		public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
-		public bool animatePhysics { get { return m_AnimatePhysics; } set { m_AnimatePhysics = value; } }
 		public WrapMode wrapMode
 		{
 			get { return m_WrapMode; }
@@ -229,8 +207,6 @@ namespace UnityEngine
 
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(States).GetEnumerator(); }
 
-		public int GetClipCount() { return States.Count; }
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			if (clip == null || newName == null)
@@ -251,29 +227,6 @@ namespace UnityEngine
 		{
 			AnimationState state = Find(name);
 			return state != null ? state.clip : null;
-		}
-
-		public void RemoveClip(string clipName)
-		{
-			int index = _clipNames.IndexOf(clipName);
-			if (index >= 0)
-			{
-				_clips.RemoveAt(index);
-				_clipNames.RemoveAt(index);
-			}
-			AnimationState state = Find(clipName);
-			if (state != null)
-			{
-				_states.Remove(clipName);
-				_order.Remove(state);
-			}
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			foreach (AnimationState state in States.ToArray())
-				if (state.clip == clip)
-					RemoveClip(state.name);
 		}
 
 		// The default clip's state, added under the clip's name if it isn't there yet.
@@ -332,13 +285,9 @@ namespace UnityEngine
 			return true;
 		}
 
-		// A fade is not blended headless: the clip takes over at once, as Play does.
-		public void CrossFade(string animation) { CrossFade(animation, 0.3f, PlayMode.StopSameLayer); }
 		public void CrossFade(string animation, float fadeLength) { CrossFade(animation, fadeLength, PlayMode.StopSameLayer); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 
-		public void Blend(string animation) { Blend(animation, 1f, 0.3f); }
-		public void Blend(string animation, float targetWeight) { Blend(animation, targetWeight, 0.3f); }
 		public void Blend(string animation, float targetWeight, float fadeLength)
 		{
 			AnimationState state = Find(animation);
@@ -369,22 +318,6 @@ namespace UnityEngine
 			if (state != null)
 				StopState(state);
 		}
-
-		public void Rewind()
-		{
-			foreach (AnimationState s in States)
-				s.time = 0f;
-		}
-
-		public void Rewind(string name)
-		{
-			AnimationState state = Find(name);
-			if (state != null)
-				state.time = 0f;
-		}
-
-		// Nothing is posed headless.
-		public void Sample() { }
 
 		internal static void MarkPlaying(Animation animation)
 		{

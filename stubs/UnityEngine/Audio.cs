@@ -18,10 +18,6 @@ namespace UnityEngine
 		}
 
 		public float length { get { return m_Length; } set { m_Length = value < 0f ? 0f : value; } }
-		public int frequency { get { return 44100; } }
-		public int channels { get { return 2; } }
-		public int samples { get { return (int)(m_Length * 44100f); } }
-		public bool isReadyToPlay { get { return true; } }
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -52,18 +48,9 @@ namespace UnityEngine
 
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-		public bool ignoreListenerVolume { get { return m_IgnoreListenerVolume; } set { m_IgnoreListenerVolume = value; } }
-		public int priority { get { return m_Priority; } set { m_Priority = value; } }
 		public bool isPlaying { get { return (_playing && !_paused) || _oneShots.Count > 0; } }
-		public float time
-		{
-			get { return _time; }
-			set { _time = value < 0f ? 0f : value; }
-		}
 
 		public void Play()
 		{
@@ -79,27 +66,6 @@ namespace UnityEngine
 			_delay = 0f;
 		}
 
-		// delay: in samples at 44.1 kHz, as Unity.
-		public void Play(ulong delay)
-		{
-			Play();
-			_delay = delay / 44100f;
-		}
-
-		public void PlayDelayed(float delay)
-		{
-			Play();
-			_delay = Math.Max(0f, delay);
-		}
-
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			_started = true;
-			if (clip != null && clip.length > 0f)
-				_oneShots.Add(clip.length);
-		}
-
 		public void Stop()
 		{
 			_started = true;
@@ -108,12 +74,6 @@ namespace UnityEngine
 			_time = 0f;
 			_delay = 0f;
 			_oneShots.Clear();
-		}
-
-		public void Pause()
-		{
-			if (_playing)
-				_paused = true;
 		}
 
 		bool Live { get { return !_destroyed && _gameObject != null && !_gameObject._destroyed && !_gameObject._isAsset; } }

@@ -63,31 +63,20 @@ namespace UnityEngine
 				return sorted;
 			}
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public float fov { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-		public bool isOrthoGraphic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-		public float near { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
 		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
-		public float far { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
 		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
-		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
-		public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
-
-		// The normalized viewport rectangle on the screen.
-		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
 		public Rect pixelRect
 		{
 			get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); }
 			set { m_Rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
 		public float GetScreenWidth() { return Screen.width; }
 		public float GetScreenHeight() { return Screen.height; }
 
@@ -103,7 +92,6 @@ namespace UnityEngine
 			}
 			set { m_Aspect = value; }
 		}
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		float TanHalfFov { get { return (float)Math.Tan(m_FieldOfView * 0.5 * Math.PI / 180.0); } }
 

@@ -32,13 +32,9 @@ namespace UnityEngine
 			_tapCount = tapCount;
 		}
 
-		public int fingerId { get { return _fingerId; } }
 		public Vector2 position { get { return _position; } }
-		public Vector2 rawPosition { get { return _position; } }
 		public Vector2 deltaPosition { get { return _deltaPosition; } }
-		public float deltaTime { get { return _deltaTime; } }
 		public TouchPhase phase { get { return _phase; } }
-		public int tapCount { get { return _tapCount; } }
 	}
 
 	public enum KeyCode
@@ -134,9 +130,6 @@ namespace UnityEngine
 		public static void FingerUp() { Enqueue(Kind.Up, Vector2.zero); }
 		public static void PressKey(KeyCode key) { lock (_lock) _keyRequests.Add(key); }
 
-		// True while finger changes wait for their frames.
-		public static bool HasPendingInput { get { lock (_lock) return _fingerEvents.Count > 0 || _keyRequests.Count > 0; } }
-
 		static void Enqueue(Kind kind, Vector2 pos)
 		{
 			lock (_lock)
@@ -230,33 +223,14 @@ namespace UnityEngine
 		}
 
 		public static Vector3 mousePosition { get { return new Vector3(_position.x, _position.y, 0f); } }
-		public static bool mousePresent { get { return false; } }
 		public static bool GetMouseButton(int button) { return button == 0 && FingerHeld; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && _fingerWentDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && _fingerWentUp; }
-
-		public static bool GetKey(KeyCode key)
-		{
-			if (key == KeyCode.Mouse0)
-				return FingerHeld;
-			return _keysDown.Contains(key);
-		}
 		public static bool GetKeyDown(KeyCode key)
 		{
 			if (key == KeyCode.Mouse0)
 				return _fingerWentDown;
 			return _keysDown.Contains(key);
 		}
-		public static bool GetKeyUp(KeyCode key)
-		{
-			if (key == KeyCode.Mouse0)
-				return _fingerWentUp;
-			return _keysUp.Contains(key);
-		}
-
-		// The only virtual button a touch screen has: Fire1, the finger.
-		public static bool GetButton(string buttonName) { return buttonName == "Fire1" && FingerHeld; }
-		public static bool GetButtonDown(string buttonName) { return buttonName == "Fire1" && _fingerWentDown; }
 		public static bool GetButtonUp(string buttonName) { return buttonName == "Fire1" && _fingerWentUp; }
 
 		public static bool anyKey { get { return FingerHeld || _keysDown.Count > 0; } }

@@ -35,33 +35,6 @@ namespace UnityEngine
 		public float duration { get { return m_Duration; } set { m_Duration = Math.Max(0f, value); } }
 		public float startDelay { get { return m_StartDelay; } set { m_StartDelay = Math.Max(0f, value); } }
 		public float playbackSpeed { get { return m_PlaybackSpeed; } set { m_PlaybackSpeed = value; } }
-		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-		public float emissionRate { get { return m_EmissionRate; } set { m_EmissionRate = value; } }
-		public bool enableEmission { get { return m_EnableEmission; } set { m_EnableEmission = value; } }
-		public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
-		public float startSpeed { get { return m_StartSpeed; } set { m_StartSpeed = value; } }
-		public float startSize { get { return m_StartSize; } set { m_StartSize = value; } }
-		public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
-		public int maxParticles { get { return m_MaxParticles; } set { m_MaxParticles = value; } }
-
-		public bool isPlaying { get { return _playing && !_paused; } }
-		public bool isPaused { get { return _paused; } }
-		public bool isStopped { get { return !_playing; } }
-		public bool IsAlive() { return _playing; }
-		public bool IsAlive(bool withChildren) { return _playing; }
-		public int particleCount { get { return _particleCount; } }
-
-		// Time into the current cycle (after the start delay).
-		public float time
-		{
-			get
-			{
-				float t = Math.Max(0f, _elapsed - m_StartDelay);
-				return m_Loop && m_Duration > 0f ? t % m_Duration : Math.Min(t, m_Duration);
-			}
-			set { _elapsed = m_StartDelay + Math.Max(0f, value); }
-		}
 
 		ParticleSystem[] Family(bool withChildren)
 		{
@@ -95,35 +68,11 @@ namespace UnityEngine
 			}
 		}
 
-		public void Pause() { Pause(true); }
-		public void Pause(bool withChildren)
-		{
-			foreach (ParticleSystem p in Family(withChildren))
-				if (p._playing)
-					p._paused = true;
-		}
-
 		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren)
 		{
 			foreach (ParticleSystem p in Family(withChildren))
 				p._particleCount = 0;
-		}
-
-		public void Emit(int count)
-		{
-			_particleCount = Math.Min(m_MaxParticles, _particleCount + Math.Max(0, count));
-		}
-
-		public void Simulate(float t) { Simulate(t, true); }
-		public void Simulate(float t, bool withChildren)
-		{
-			foreach (ParticleSystem p in Family(withChildren))
-			{
-				p._playing = true;
-				p._paused = true;
-				p._elapsed = t;
-			}
 		}
 
 		bool Live { get { return !_destroyed && _gameObject != null && !_gameObject._destroyed && !_gameObject._isAsset; } }
@@ -180,12 +129,6 @@ namespace UnityEngine
 		[SerializeField] float m_MaxEmission = 50f;
 		[NonSerialized] int _particleCount;
 
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool emit { get { return m_Emit; } set { m_Emit = value; } }
-		public float minEmission { get { return m_MinEmission; } set { m_MinEmission = value; } }
-		public float maxEmission { get { return m_MaxEmission; } set { m_MaxEmission = value; } }
-		public int particleCount { get { return _particleCount; } }
-
 		// A burst of the mean of min and max emission (the game's Random is left alone).
 		public void Emit()
 		{
@@ -197,7 +140,5 @@ namespace UnityEngine
 			if (count > 0)
 				_particleCount += count;
 		}
-
-		public void ClearParticles() { _particleCount = 0; }
 	}
 }

@@ -12,9 +12,7 @@ namespace UnityEngine
 		internal float _distance;
 
 		public Collider collider { get { return _collider; } }
-		public Transform transform { get { return _collider != null ? _collider.transform : null; } }
 		public Vector3 point { get { return _point; } set { _point = value; } }
-		public Vector3 normal { get { return _normal; } set { _normal = value; } }
 		public float distance { get { return _distance; } set { _distance = value; } }
 	}
 
@@ -24,7 +22,6 @@ namespace UnityEngine
 		[SerializeField] bool m_IsTrigger;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
 		// The world-space box around the collider.
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -35,11 +32,6 @@ namespace UnityEngine
 			hit = new RaycastHit();
 			return false;
 		}
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-		{
-			return Intersect(ray, distance, out hitInfo);
-		}
 	}
 
 	public class BoxCollider : Collider
@@ -49,7 +41,6 @@ namespace UnityEngine
 
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
-		public Vector3 extents { get { return m_Size * 0.5f; } set { m_Size = value * 2f; } }
 
 		// The box's eight corners through the transform, boxed along the world axes.
 		public override Bounds bounds
@@ -149,11 +140,6 @@ namespace UnityEngine
 			Array.Sort(keys, result);
 			return result;
 		}
-		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return RaycastAll(new Ray(origin, direction), distance, layerMask); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(new Ray(origin, direction), distance, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(new Ray(origin, direction), Mathf.Infinity, DefaultRaycastLayers); }
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
@@ -161,16 +147,6 @@ namespace UnityEngine
 			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
 			return hits.Length > 0;
 		}
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit hit; return Raycast(ray, out hit, distance, layerMask); }
-		public static bool Raycast(Ray ray, float distance) { RaycastHit hit; return Raycast(ray, out hit, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray) { RaycastHit hit; return Raycast(ray, out hit, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(new Ray(origin, direction), out hitInfo, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(new Ray(origin, direction), out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit hit; return Raycast(new Ray(origin, direction), out hit, distance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit hit; return Raycast(new Ray(origin, direction), out hit, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit hit; return Raycast(new Ray(origin, direction), out hit, Mathf.Infinity, DefaultRaycastLayers); }
 	}
 }

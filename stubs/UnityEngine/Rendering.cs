@@ -40,8 +40,6 @@ namespace UnityEngine
 		}
 
 		public static int globalMaximumLOD { get { return _globalMaximumLOD; } set { _globalMaximumLOD = value; } }
-		public int maximumLOD { get { return _maximumLOD; } set { _maximumLOD = value; } }
-		public bool isSupported { get { return true; } }
 	}
 
 	public class Texture : Object
@@ -52,11 +50,7 @@ namespace UnityEngine
 		[SerializeField] FilterMode m_FilterMode = FilterMode.Bilinear;
 		[SerializeField] int m_AnisoLevel = 1;
 
-		public virtual int width { get { return m_Width; } set { m_Width = value; } }
-		public virtual int height { get { return m_Height; } set { m_Height = value; } }
 		public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-		public FilterMode filterMode { get { return m_FilterMode; } set { m_FilterMode = value; } }
-		public int anisoLevel { get { return m_AnisoLevel; } set { m_AnisoLevel = value; } }
 	}
 
 	// A blank placeholder texture of a size.
@@ -67,8 +61,6 @@ namespace UnityEngine
 			m_Width = width;
 			m_Height = height;
 		}
-
-		public void Apply() { }
 	}
 
 	public class Material : Object
@@ -112,22 +104,10 @@ namespace UnityEngine
 			_scales = new Dictionary<string, Vector2>(_scales);
 		}
 
-		public Shader shader { get { return _shader; } set { _shader = value; } }
-		public int renderQueue { get { return _renderQueue; } set { _renderQueue = value; } }
-
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		public void SetColor(string propertyName, Color color) { Own(); _colors[propertyName] = color; }
-		public Color GetColor(string propertyName)
-		{
-			Color c;
-			if (_colors.TryGetValue(propertyName, out c))
-				return c;
-			return propertyName == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f);
-		}
 
 		public void SetTexture(string propertyName, Texture texture) { Own(); _textures[propertyName] = texture; }
 		public Texture GetTexture(string propertyName)
@@ -136,26 +116,7 @@ namespace UnityEngine
 			return _textures.TryGetValue(propertyName, out t) ? t : null;
 		}
 
-		public void SetFloat(string propertyName, float value) { Own(); _floats[propertyName] = value; }
-		public float GetFloat(string propertyName)
-		{
-			float f;
-			return _floats.TryGetValue(propertyName, out f) ? f : 0f;
-		}
-
-		public void SetVector(string propertyName, Vector4 vector) { Own(); _vectors[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName)
-		{
-			Vector4 v;
-			return _vectors.TryGetValue(propertyName, out v) ? v : new Vector4(0f, 0f, 0f, 0f);
-		}
-
 		public void SetTextureOffset(string propertyName, Vector2 offset) { Own(); _offsets[propertyName] = offset; }
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 v;
-			return _offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
-		}
 
 		public void SetTextureScale(string propertyName, Vector2 scale) { Own(); _scales[propertyName] = scale; }
 		public Vector2 GetTextureScale(string propertyName)
@@ -194,10 +155,6 @@ namespace UnityEngine
 		[NonSerialized] bool[] _instanced;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool castShadows { get { return m_CastShadows; } set { m_CastShadows = value; } }
-		public bool receiveShadows { get { return m_ReceiveShadows; } set { m_ReceiveShadows = value; } }
-		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 
 		public Material sharedMaterial
 		{
@@ -298,9 +255,7 @@ namespace UnityEngine
 
 		// The arrays are copied in and out, as Unity does, so copies of a mesh never share them.
 		public Vector3[] vertices { get { return (Vector3[])_vertices.Clone(); } set { _vertices = Copy(value); RecalculateBounds(); } }
-		public Vector3[] normals { get { return (Vector3[])_normals.Clone(); } set { _normals = Copy(value); } }
 		public Vector2[] uv { get { return (Vector2[])_uv.Clone(); } set { _uv = Copy(value); } }
-		public Vector2[] uv2 { get { return (Vector2[])_uv2.Clone(); } set { _uv2 = Copy(value); } }
 		public Color[] colors { get { return (Color[])_colors.Clone(); } set { _colors = Copy(value); } }
 		public int[] triangles { get { return (int[])_triangles.Clone(); } set { _triangles = Copy(value); } }
 		public int vertexCount { get { return _vertices.Length; } }
@@ -330,25 +285,6 @@ namespace UnityEngine
 			foreach (Vector3 v in _vertices)
 				b.Encapsulate(v);
 			_bounds = b;
-		}
-
-		// Face normals summed at each vertex.
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[_vertices.Length];
-			for (int i = 0; i + 2 < _triangles.Length; i += 3)
-			{
-				int a = _triangles[i], b = _triangles[i + 1], c = _triangles[i + 2];
-				if (a >= n.Length || b >= n.Length || c >= n.Length)
-					continue;
-				Vector3 f = Vector3.Cross(_vertices[b] - _vertices[a], _vertices[c] - _vertices[a]);
-				n[a] += f;
-				n[b] += f;
-				n[c] += f;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			_normals = n;
 		}
 	}
 
@@ -391,15 +327,6 @@ namespace UnityEngine
 			_bytes = System.Text.Encoding.UTF8.GetBytes(_text);
 		}
 
-		public TextAsset(string name, byte[] bytes)
-		{
-			this.name = name;
-			_bytes = bytes ?? new byte[0];
-			_text = System.Text.Encoding.UTF8.GetString(_bytes);
-			if (_text.Length > 0 && _text[0] == '\uFEFF')
-				_text = _text.Substring(1);
-		}
-
 		// Settable for the host, which fills the assets it registers.
 		public string text
 		{
@@ -410,7 +337,6 @@ namespace UnityEngine
 				_bytes = System.Text.Encoding.UTF8.GetBytes(_text);
 			}
 		}
-		public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
 		public override string ToString() { return _text; }
 	}
 }

@@ -93,16 +93,11 @@ namespace UnityEngine
 
 		bool IAsyncWait.IsDone { get { return _done; } }
 
-		public string url { get { return _url; } }
 		public bool isDone { get { return _done; } }
-		public float progress { get { return _done ? 1f : 0f; } }
-		public float uploadProgress { get { return _done ? 1f : 0f; } }
 		public ThreadPriority threadPriority { get; set; }
 
 		// null on success; else what went wrong (a status such as "404 Not Found").
 		public string error { get { return _done ? _error : null; } }
-		public byte[] bytes { get { return _done ? _bytes : new byte[0]; } }
-		public int bytesDownloaded { get { return _done ? _bytes.Length : 0; } }
 		public Dictionary<string, string> responseHeaders { get { return _done ? new Dictionary<string, string>(_headers) : new Dictionary<string, string>(); } }
 
 		public string text
@@ -137,6 +132,5 @@ namespace UnityEngine
 		}
 
 		public static string EscapeURL(string s) { return s == null ? null : WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return s == null ? null : WebUtility.UrlDecode(s); }
 	}
 }

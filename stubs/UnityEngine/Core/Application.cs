@@ -32,8 +32,6 @@ namespace UnityEngine
 		static string _persistentDataPath;
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static int targetFrameRate = 30;
 		public static bool runInBackground;
@@ -58,12 +56,8 @@ namespace UnityEngine
 		internal static void ResetSettings() { _persistentDataPath = null; }
 
 		public static string loadedLevelName { get { return EngineHost._loadedLevelName; } }
-		public static int loadedLevel { get { return EngineHost._loadedLevel; } }
-		public static int levelCount { get { return EngineHost.SceneCount; } }
-		public static bool isLoadingLevel { get { return EngineHost._pendingLevel != null; } }
 
 		public static void LoadLevel(string name) { EngineHost.RequestLevel(name); }
-		public static void LoadLevel(int index) { EngineHost.RequestLevel(EngineHost.SceneName(index)); }
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); EngineHost.OpenedUrls.Add(url); }
 		public static void Quit() { Debug.Log("Application.Quit"); EngineHost.QuitRequested = true; }

@@ -15,10 +15,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { _seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
 	// Something a coroutine can wait for until it is done (WWW).
 	internal interface IAsyncWait
 	{

@@ -48,9 +48,6 @@ namespace UnityEngine
 			_scenes[name] = build;
 		}
 
-		internal static int SceneCount { get { return _sceneNames.Count; } }
-		internal static string SceneName(int index) { return index >= 0 && index < _sceneNames.Count ? _sceneNames[index] : null; }
-
 		internal static void RequestLevel(string name)
 		{
 			if (name == null || !_scenes.ContainsKey(name))
@@ -447,8 +444,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool HasMethod(object target, string name) { return FindMethod(target.GetType(), name) != null; }
-
 		internal static object CallMethod(object target, string name, object arg) { return Call(target, name, arg); }
 
 		static object Call(object target, string name, object arg)
@@ -497,17 +492,6 @@ namespace UnityEngine
 				Call(mb, methodName, value);
 			}
 			return received;
-		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name, false);
-				if (t != null)
-					return t;
-			}
-			return null;
 		}
 	}
 }

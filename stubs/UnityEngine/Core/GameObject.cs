@@ -93,7 +93,6 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(EngineHost.FindType(className)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -103,7 +102,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { Type t = EngineHost.FindType(type); return t == null ? null : GetComponent(t); }
 
 		public Component[] GetComponents(Type type)
 		{
@@ -129,21 +127,8 @@ namespace UnityEngine
 			CollectComponents(_transform, type, includeInactive, list, false);
 			return list.ToArray();
 		}
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Cast<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = _transform; t != null; t = t.parent)
-			{
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null)
-					return c;
-			}
-			return null;
-		}
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
 		static void CollectComponents(Transform t, Type type, bool includeInactive, List<Component> list, bool first)
 		{
@@ -183,30 +168,12 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			List<GameObject> all = new List<GameObject>();
-			Collect(_transform, all);
-			bool received = false;
-			foreach (GameObject go in all)
-				if (go.activeInHierarchy)
-					received |= EngineHost.SendMessageTo(go, methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 		public static GameObject Find(string name)
 		{
@@ -240,16 +207,6 @@ namespace UnityEngine
 				if (go._tag == tag && go.activeInHierarchy)
 					return go;
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineHost.LiveObjects())
-				if (go._tag == tag && go.activeInHierarchy)
-					list.Add(go);
-			return list.ToArray();
 		}
 	}
 }

@@ -24,29 +24,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			object result = EngineHost.CallMethod(this, methodName, value);
-			Coroutine c = StartCoroutine(result as IEnumerator);
-			if (c != null)
-				c._methodName = methodName;
-			return c;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in _coroutines.ToArray())
-				if (c._root == routine)
-					c.Stop();
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in _coroutines.ToArray())
-				if (c._methodName == methodName)
-					c.Stop();
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in _coroutines.ToArray())
@@ -59,11 +36,5 @@ namespace UnityEngine
 		{
 			_invokes.Add(new EngineHost.Invocation { Method = methodName, Due = Time.time + time, Rate = repeatRate });
 		}
-		public void CancelInvoke() { _invokes.Clear(); }
-		public void CancelInvoke(string methodName) { _invokes.RemoveAll(i => i.Method == methodName); }
-		public bool IsInvoking() { return _invokes.Count > 0; }
-		public bool IsInvoking(string methodName) { return _invokes.Exists(i => i.Method == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

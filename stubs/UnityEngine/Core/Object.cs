@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return _name; }
 		internal virtual void SetName(string value) { _name = value; }
 
-		public int GetInstanceID() { return _id; }
 		public override int GetHashCode() { return _id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
@@ -41,9 +40,7 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineHost.ScheduleDestroy(obj, t); }
 		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineHost.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{

@@ -12,10 +12,8 @@ namespace UnityEngine
 
 		public static float deltaTime { get { return _delta; } }
 		public static float unscaledDeltaTime { get { return _unscaledDelta; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float time { get { return _time; } }
 		public static float realtimeSinceStartup { get { return _realtime; } }
-		public static float timeSinceLevelLoad { get { return _time - EngineHost._levelLoadTime; } }
 		public static int frameCount { get { return _frameCount; } }
 		public static float timeScale { get { return _timeScale; } set { _timeScale = value < 0f ? 0f : value; } }
 		public static float fixedDeltaTime = 0.02f;

@@ -68,25 +68,6 @@ namespace UnityEngine
 			return AddKey(key);
 		}
 
-		// Replaces the key at index (it moves to its place in time order); its new index, or -1 if its time is taken.
-		public int MoveKey(int index, Keyframe key)
-		{
-			Keyframe old = _keys[index];
-			_keys.RemoveAt(index);
-			int result = AddKey(key);
-			if (result < 0)
-			{
-				AddKey(old);
-			}
-			return result;
-		}
-
-		public void RemoveKey(int index)
-		{
-			_keys.RemoveAt(index);
-			UpdateSmoothTangents();
-		}
-
 		// Sets the key's in and out tangents to the slope through its neighbours (weight unused).
 		public void SmoothTangents(int index, float weight)
 		{

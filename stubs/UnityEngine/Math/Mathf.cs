@@ -15,97 +15,15 @@ namespace UnityEngine
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
-		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Exp(float power) { return (float)Math.Exp(power); }
-		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
-		public static float Log(float f) { return (float)Math.Log(f); }
-		public static float Log10(float f) { return (float)Math.Log10(f); }
 
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 
-		public static float Min(params float[] values)
-		{
-			if (values == null || values.Length == 0)
-			{
-				return 0f;
-			}
-			float result = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] < result)
-				{
-					result = values[i];
-				}
-			}
-			return result;
-		}
-
-		public static int Min(params int[] values)
-		{
-			if (values == null || values.Length == 0)
-			{
-				return 0;
-			}
-			int result = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] < result)
-				{
-					result = values[i];
-				}
-			}
-			return result;
-		}
-
-		public static float Max(params float[] values)
-		{
-			if (values == null || values.Length == 0)
-			{
-				return 0f;
-			}
-			float result = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] > result)
-				{
-					result = values[i];
-				}
-			}
-			return result;
-		}
-
-		public static int Max(params int[] values)
-		{
-			if (values == null || values.Length == 0)
-			{
-				return 0;
-			}
-			int result = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] > result)
-				{
-					result = values[i];
-				}
-			}
-			return result;
-		}
-
-		// Unity's Sign answers 1 for zero.
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-
-		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		// Rounds half to even, as Unity (System.Math.Round) does.
 		public static float Round(float f) { return (float)Math.Round(f); }
@@ -149,147 +67,9 @@ namespace UnityEngine
 			return a + (b - a) * Clamp01(t);
 		}
 
-		public static float LerpUnclamped(float a, float b, float t)
-		{
-			return a + (b - a) * t;
-		}
-
-		public static float LerpAngle(float a, float b, float t)
-		{
-			return a + DeltaAngle(a, b) * Clamp01(t);
-		}
-
-		public static float InverseLerp(float a, float b, float value)
-		{
-			if (a == b)
-			{
-				return 0f;
-			}
-			return Clamp01((value - a) / (b - a));
-		}
-
-		public static float MoveTowards(float current, float target, float maxDelta)
-		{
-			if (Abs(target - current) <= maxDelta)
-			{
-				return target;
-			}
-			return current + Sign(target - current) * maxDelta;
-		}
-
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta)
-			{
-				return target;
-			}
-			return MoveTowards(current, current + delta, maxDelta);
-		}
-
 		public static bool Approximately(float a, float b)
 		{
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
-
-		public static float Repeat(float t, float length)
-		{
-			return Clamp(t - Floor(t / length) * length, 0f, length);
-		}
-
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Abs(t - length);
-		}
-
-		// Shortest signed difference between two angles in degrees, in (-180, 180].
-		public static float DeltaAngle(float current, float target)
-		{
-			float delta = Repeat(target - current, 360f);
-			if (delta > 180f)
-			{
-				delta -= 360f;
-			}
-			return delta;
-		}
-
-		// Hermite ease (3t^2 - 2t^3) between from and to.
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = t * t * (3f - 2f * t);
-			return from + (to - from) * t;
-		}
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-
-		// Critically damped spring towards target, never overshooting it.
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target;
-			float originalTarget = target;
-			float maxChange = maxSpeed * smoothTime;
-			change = Clamp(change, -maxChange, maxChange);
-			target = current - change;
-			float temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * decay;
-			float result = target + (change + temp) * decay;
-			if ((originalTarget - current > 0f) == (result > originalTarget))
-			{
-				result = originalTarget;
-				currentVelocity = 0f;
-			}
-			return result;
-		}
-
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-		}
-
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
-		public static int NextPowerOfTwo(int value)
-		{
-			int result = 1;
-			while (result < value)
-			{
-				result <<= 1;
-			}
-			return result;
-		}
-
-		public static int ClosestPowerOfTwo(int value)
-		{
-			int next = NextPowerOfTwo(value);
-			int previous = next >> 1;
-			if (previous > 0 && value - previous < next - value)
-			{
-				return previous;
-			}
-			return next;
 		}
 	}
 }

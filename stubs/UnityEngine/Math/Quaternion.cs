@@ -23,32 +23,6 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
 		// Euler angles in degrees, each in [0, 360).
@@ -58,46 +32,9 @@ namespace UnityEngine
 			set { this = Euler(value); }
 		}
 
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-			w = newW;
-		}
-
 		public void SetLookRotation(Vector3 view)
 		{
 			this = LookRotation(view, Vector3.up);
-		}
-
-		public void SetLookRotation(Vector3 view, Vector3 up)
-		{
-			this = LookRotation(view, up);
-		}
-
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-		{
-			this = FromToRotation(fromDirection, toDirection);
-		}
-
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			if (q.w < 0f)
-			{
-				q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			}
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(Math.Max(0.0, 1.0 - q.w * q.w));
-			if (s < 1E-04f)
-			{
-				axis = Vector3.right;
-			}
-			else
-			{
-				axis = new Vector3(q.x / s, q.y / s, q.z / s);
-			}
 		}
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -215,71 +152,6 @@ namespace UnityEngine
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
 
-		// Angle in degrees between two rotations.
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			// From the relative rotation inverse(a) * b: atan2 keeps small angles precise where acos(dot) would not.
-			Quaternion d = Inverse(a) * b;
-			double sin = Math.Sqrt((double)d.x * d.x + (double)d.y * d.y + (double)d.z * d.z);
-			return (float)(2.0 * Math.Atan2(sin, Math.Abs((double)d.w)) * (180.0 / Math.PI));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		// Spherical interpolation along the shorter arc.
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float cos = Dot(a, b);
-			if (cos < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-				cos = -cos;
-			}
-			float wa;
-			float wb;
-			if (cos > 0.9995f)
-			{
-				wa = 1f - t;
-				wb = t;
-			}
-			else
-			{
-				double theta = Math.Acos(cos);
-				double sin = Math.Sin(theta);
-				wa = (float)(Math.Sin((1.0 - t) * theta) / sin);
-				wb = (float)(Math.Sin(t * theta) / sin);
-			}
-			return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		// Normalised linear interpolation along the shorter arc.
-		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			if (Dot(a, b) < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f)
-			{
-				return to;
-			}
-			return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
-		}
-
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float mag = (float)Math.Sqrt(Dot(q, q));
@@ -288,13 +160,6 @@ namespace UnityEngine
 				return identity;
 			}
 			return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
-		}
-
-		public Quaternion normalized { get { return Normalize(this); } }
-
-		public void Normalize()
-		{
-			this = Normalize(this);
 		}
 
 		// Euler angles of q, read from its rotation matrix R = Ry * Rx * Rz:
@@ -354,17 +219,6 @@ namespace UnityEngine
 			Vector3 q = new Vector3(rotation.x, rotation.y, rotation.z);
 			Vector3 t = 2f * Vector3.Cross(q, point);
 			return point + rotation.w * t + Vector3.Cross(q, t);
-		}
-
-		// Same rotation (within about 0.08 degrees), as Unity compares.
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return Dot(lhs, rhs) > 0.999999f;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public override bool Equals(object other)

@@ -28,11 +28,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void InitState(int seed)
-		{
-			Random.seed = seed;
-		}
-
 		// In [0, 1], both ends included.
 		public static float value
 		{
@@ -69,37 +64,6 @@ namespace UnityEngine
 					if (p.sqrMagnitude <= 1f)
 					{
 						return p;
-					}
-				}
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					if (p.sqrMagnitude <= 1f)
-					{
-						return p;
-					}
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 p = insideUnitSphere;
-					float sqr = p.sqrMagnitude;
-					if (sqr > 1E-06f)
-					{
-						return p / Mathf.Sqrt(sqr);
 					}
 				}
 			}

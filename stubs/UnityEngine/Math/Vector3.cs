@@ -20,13 +20,6 @@ namespace UnityEngine
 			this.z = z;
 		}
 
-		public Vector3(float x, float y)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = 0f;
-		}
-
 		public float this[int index]
 		{
 			get
@@ -55,7 +48,6 @@ namespace UnityEngine
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
 		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
 		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
@@ -64,23 +56,9 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
-		public void Set(float newX, float newY, float newZ)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-		}
-
 		public void Normalize()
 		{
 			this = Normalize(this);
-		}
-
-		public void Scale(Vector3 scale)
-		{
-			x *= scale.x;
-			y *= scale.y;
-			z *= scale.z;
 		}
 
 		public static Vector3 Normalize(Vector3 value)
@@ -92,9 +70,6 @@ namespace UnityEngine
 			}
 			return zero;
 		}
-
-		public static float Magnitude(Vector3 a) { return a.magnitude; }
-		public static float SqrMagnitude(Vector3 a) { return a.sqrMagnitude; }
 
 		public static float Dot(Vector3 lhs, Vector3 rhs)
 		{
@@ -136,135 +111,6 @@ namespace UnityEngine
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
 
-		// Interpolates the direction along the great arc and the length linearly.
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float magA = a.magnitude;
-			float magB = b.magnitude;
-			if (magA < kEpsilon || magB < kEpsilon)
-			{
-				return LerpUnclamped(a, b, t);
-			}
-			Vector3 dirA = a / magA;
-			Vector3 dirB = b / magB;
-			float angle = Angle(dirA, dirB);
-			Vector3 axis = Cross(dirA, dirB);
-			if (axis.sqrMagnitude < kEpsilon * kEpsilon)
-			{
-				if (Dot(dirA, dirB) > 0f)
-				{
-					return LerpUnclamped(a, b, t);
-				}
-				axis = Cross(dirA, Mathf.Abs(dirA.x) < 0.9f ? right : up);
-			}
-			Vector3 dir = Quaternion.AngleAxis(angle * t, axis) * dirA;
-			return dir * (magA + (magB - magA) * t);
-		}
-
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 delta = target - current;
-			float mag = delta.magnitude;
-			if (mag <= maxDistanceDelta || mag == 0f)
-			{
-				return target;
-			}
-			return current + delta / mag * maxDistanceDelta;
-		}
-
-		// Rotates current towards target by at most maxRadiansDelta and changes its length by at most maxMagnitudeDelta.
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float magCur = current.magnitude;
-			float magTarget = target.magnitude;
-			if (magCur < kEpsilon || magTarget < kEpsilon)
-			{
-				return MoveTowards(current, target, maxMagnitudeDelta);
-			}
-			float angle = Angle(current, target) * Mathf.Deg2Rad;
-			float step = angle > 0f ? Mathf.Min(1f, maxRadiansDelta / angle) : 1f;
-			Vector3 dir = Slerp(current / magCur, target / magTarget, step).normalized;
-			return dir * Mathf.MoveTowards(magCur, magTarget, maxMagnitudeDelta);
-		}
-
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-		}
-
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-
-		// Critically damped spring towards target, the change limited to maxSpeed, never overshooting it.
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Mathf.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float k = omega * deltaTime;
-			float decay = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-			Vector3 change = ClampMagnitude(current - target, maxSpeed * smoothTime);
-			Vector3 originalTarget = target;
-			target = current - change;
-			Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * decay;
-			Vector3 result = target + (change + temp) * decay;
-			if (Dot(originalTarget - current, result - originalTarget) > 0f)
-			{
-				result = originalTarget;
-				currentVelocity = zero;
-			}
-			return result;
-		}
-
-		public static float Angle(Vector3 from, Vector3 to)
-		{
-			float dot = Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f);
-			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			if (vector.sqrMagnitude > maxLength * maxLength)
-			{
-				return vector.normalized * maxLength;
-			}
-			return vector;
-		}
-
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqr = Dot(onNormal, onNormal);
-			if (sqr < Mathf.Epsilon)
-			{
-				return zero;
-			}
-			return onNormal * (Dot(vector, onNormal) / sqr);
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
-
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
-		}
-
-		// Makes normal unit length and tangent unit length and perpendicular to it.
-		public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-		{
-			normal = Normalize(normal);
-			tangent = Normalize(ProjectOnPlane(tangent, normal));
-			if (tangent == zero)
-			{
-				tangent = Normalize(Cross(normal, Mathf.Abs(normal.x) < 0.9f ? right : up));
-			}
-		}
-
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -301,11 +147,6 @@ namespace UnityEngine
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-		}
-
-		public string ToString(string format)
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture), z.ToString(format, CultureInfo.InvariantCulture));
 		}
 	}
 }
