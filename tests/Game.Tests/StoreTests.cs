@@ -12,6 +12,7 @@ public class StoreTests
 		TestGame game = new TestGame();
 		game.Run("wait 3", "touch", "wait 1", "tap WorldMapUIController/AnchorRight/ButtonStore", "wait 1", "tap StoreMain/Filter/ButtonFilterBg", "wait 1");
 		Assert.Equal(GameManager.State.STORE, game.State);
+		Assert.Contains("StoreMain/LblSoftCurrency: \"" + Profile.CurrentSoftCurrency + "\"", game.Screen());
 		return game;
 	}
 

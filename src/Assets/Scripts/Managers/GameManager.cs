@@ -855,6 +855,7 @@ public class GameManager : MonoBehaviour
 		_storeInitialItem = null;
 
 		_storeController.Init(_playerProfile, _storeDatabase, WorldMapManager.Instance.GetNextEnemyScore());
+		_storeController.PlayerStatsChanged();
 
 		if (PlayHavenManagerWrapper.Instance != null)
 		{
