@@ -1,5 +1,5 @@
 // Issue 11: the fight's end (shared/jobs-combat.md A14-A17, A20): victory with its rewards and level up, defeat with the second
-// chance, restart and surrender from the pause overlay, the result saved. Each test reaches the first battle (Varro) from the map as
+// chance, restart and surrender from the pause overlay, its mini store, the back key, the result saved. Each test reaches the first battle (Varro) from the map as
 // FightTests does; the win is TestGame.WinFight's.
 using System;
 using System.Text.RegularExpressions;
@@ -165,6 +165,48 @@ public class FightEndTests
 			Assert.Equal(sc, Profile.CurrentSoftCurrency);
 			Assert.Equal(mastery, WorldMapManager.Instance.EventsList["Battle1"].MasteryLevel);
 			Assert.Equal(WorldMapEventData.WorldMapEventState.Completed, WorldMapManager.Instance.EventsList["Battle1"].State);
+		}
+	}
+
+	[Fact]
+	public void APotionPackBoughtInThePausesMiniStoreTakesItsPriceAndFillsThePotionMenu()
+	{
+		using (TestGame game = OnMap())
+		{
+			game.StartFight();
+			int sc = Profile.CurrentSoftCurrency;
+			Assert.Null(Profile.PlayerInventory["PotionHealth"]);
+			game.Run("tap UICamera/HUD/ButtonPause", "wait 0.5");
+			string item = "UICamera/PauseOverlay/MiniStore/Item0/";
+			Assert.Contains(item + "LblName: \"Health Potions x3\"", game.Screen());
+			Assert.Contains(item + "ButtonBuy/LblValue: \">100\"", game.Screen());
+			game.Run("tap " + item + "ButtonBuy", "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 0.5");
+			Assert.Equal(sc - 100, Profile.CurrentSoftCurrency);
+			Assert.Equal(3, Profile.PlayerInventory["PotionHealth"].Amount);
+			Assert.Contains("UICamera/PauseOverlay/SoftCurrency: \"" + (sc - 100) + "\"", game.Screen());
+			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 0.5", "tap UICamera/PauseOverlay/Resume", "wait 0.5");
+			game.Run("tap UICamera/HUD/ButtonPotions", "wait 0.5");
+			Assert.Contains("UICamera/HUD/PotionMenu/PotionHealth/Amount: \"3\"", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void TheBackKeyPausesAndResumesTheFightButNotTheIntro()
+	{
+		using (TestGame game = OnMap())
+		{
+			game.EnterFight();
+			Assert.True(Combat.Skippable);
+			game.Run("back", "wait 0.5");
+			Assert.DoesNotContain("UICamera/PauseOverlay/", game.Screen());
+			Assert.True(Combat.Skippable);
+			game.FightOnPrepareScreen();
+			game.Run("back", "wait 0.5");
+			Assert.Contains("UICamera/PauseOverlay/Resume\n", game.Screen());
+			Assert.Equal(0f, Combat.CombatTimeWrapper.DeltaTime);
+			game.Run("back", "wait 0.5");
+			Assert.DoesNotContain("UICamera/PauseOverlay/", game.Screen());
+			Assert.True(Combat.CombatTimeWrapper.DeltaTime > 0f);
 		}
 	}
 }
