@@ -21,7 +21,7 @@ public static partial class Prefabs
 	static GameObject ModelBody()
 	{
 		GameObject root = new GameObject("Model_Body");
-		Node(root, "body").AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		Node(root, "body").AddComponent<MeshRenderer>().material = DecalMaterial();
 		GameObject rootM = Node(root, "Root_M", 0f, 1f, 0f);
 		GameObject back = Node(rootM, "BackA_M", 0f, 0.4f, 0f);
 		GameObject helmet = Node(back, "pos_helmet", 0f, 0.5f, 0f);
@@ -37,6 +37,14 @@ public static partial class Prefabs
 		Node(root, "pos_R_item", 0.5f, 0f, 0.3f);
 		Node(root, "pos_bloodPool");
 		return root;
+	}
+
+	// The fighters' skin shader: its blood decal (_DecalMap) the fight sets as the wounds grow.
+	static Material DecalMaterial()
+	{
+		Material material = new Material((Shader)null);
+		material.SetTexture("_DecalMap", null);
+		return material;
 	}
 
 	// A weapon or shield: a renderer (its blood decal) and the spawners and trail ends found in the hand.

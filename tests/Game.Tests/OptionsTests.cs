@@ -178,4 +178,43 @@ public class OptionsTests
 			Assert.False(plain.activeSelf);
 		}
 	}
+
+	// The gore texture the enemy's body wears now (null or E_Blood0: clean).
+	static string EnemyBodyDecal()
+	{
+		Texture decal = TestGame.Enemy.EnemyModelSpawner.ModelBodyInstance.renderer.material.GetTexture("_DecalMap");
+		return decal == null ? null : decal.name;
+	}
+
+	[Fact]
+	public void ViolenceOffInThePrefsHidesTheGoreBonusAndTheBloodFromTheStart()
+	{
+		using (TestGame game = new TestGame())
+		{
+			// a player whose PlayerPrefs say no violence (2: not allowed)
+			PlayerPrefs.SetInt("ViolenceEnabled", 2);
+			PlayerPrefs.Save();
+			game.Restart();
+			string store = "tap WorldMapUIController/AnchorRight/ButtonStore";
+			game.Run("wait 3", "touch", "wait 1", store, "wait 1", "tap StoreMain/Filter/ButtonFilterBg", "wait 1");
+			Assert.Contains("LblBonus1: \"+5% critical\"", game.Screen());
+			Assert.DoesNotContain("Decapitation", game.Screen());
+
+			game.Run("tap StoreMain/buttonBackAnchor/ButtonBack", "wait 1", "touch", "wait 1");
+			game.StartFight();
+			EnemyController enemy = TestGame.Enemy;
+			for (int i = 0; i < 20 && enemy.CurrentHitPoints > 0.8f * enemy.InitialHitPoints; i++)
+				game.Run("swipe right", "wait 0.3");
+			Assert.True(enemy.CurrentHitPoints <= 0.8f * enemy.InitialHitPoints);
+			Assert.True(EnemyBodyDecal() == null || EnemyBodyDecal() == "E_Blood0", EnemyBodyDecal());
+
+			// allowed again: the wounds show, and after a restart the store shows the bonus
+			PlayerPrefs.SetInt("ViolenceEnabled", 1);
+			game.Run("wait 0.1");
+			Assert.Equal("E_Blood1", EnemyBodyDecal());
+			game.Restart();
+			game.Run("wait 3", "touch", "wait 1", store, "wait 1", "tap StoreMain/Filter/ButtonFilterBg", "wait 1");
+			Assert.Contains("LblBonus2: \"Decapitation\"", game.Screen());
+		}
+	}
 }
