@@ -1,4 +1,4 @@
-// The program: runs the game headless, feeding typed commands (shared/DESIGN.md) as a player's touches.
+// The program: runs the game headless, feeding typed commands as a player's touches.
 using System;
 using System.IO;
 

@@ -1,5 +1,5 @@
 // The host's part: the Combat scene (GameManager.SCENE_COMBAT), in its plainest form: the objects, names, tags,
-// components and fields that the fight's code looks up or reads (shared/jobs-combat.md B1-B5), nothing for looks.
+// components and fields that the fight's code looks up or reads, nothing for looks.
 using UnityEngine;
 
 public static partial class Scenes

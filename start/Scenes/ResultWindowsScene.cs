@@ -1,6 +1,6 @@
-// The host's part: the fight's end in the Combat scene (shared/jobs-combat.md A14-A17, B2-B5): "ResultWindows" with the victory,
+// The host's part: the fight's end in the Combat scene: "ResultWindows" with the victory,
 // defeat and second-chance windows' controllers (the victory window is a child, the others are prefabs WindowManager opens), and
-// the pause overlay with its mini store. The overlay starts inactive: its Awake needs the list CombatController.Start gives it (B7.4).
+// the pause overlay with its mini store. The overlay starts inactive: its Awake needs the list CombatController.Start gives it.
 using UnityEngine;
 
 public static partial class Scenes

@@ -1,4 +1,4 @@
-// Issue 15: achievements and leaderboards (shared/jobs-meta.md A15). The first battle (Varro) is fought from the map; the fight's
+// Achievements and leaderboards. The first battle (Varro) is fought from the map; the fight's
 // events count towards the achievements of src/Data/Achievements/Achievements.json, and what AchievementsManager reports reaches
 // the Game Center stand-in (ServiceLog, service "GameCenter").
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 20: the boot screen, the save across runs and the analytics (shared/jobs-meta.md A22, A23, A26).
+// The boot screen, the save across runs and the analytics.
 using System;
 using System.IO;
 using System.Net;

@@ -1,4 +1,4 @@
-// Issue 11: the fight's end (shared/jobs-combat.md A14-A17, A20): victory with its rewards and level up, defeat with the second
+// The fight's end: victory with its rewards and level up, defeat with the second
 // chance, restart and surrender from the pause overlay, its mini store, the back key, the result saved. Each test reaches the first battle (Varro) from the map as
 // FightTests does; the win is TestGame.WinFight's.
 using System;

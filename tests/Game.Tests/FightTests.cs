@@ -1,4 +1,4 @@
-// Issue 10: the fight, from Fight on the map to the blows (shared/jobs-combat.md A1, A3-A13). The first battle's enemy
+// The fight, from Fight on the map to the blows. The first battle's enemy
 // is Varro (sword and shield); each test reaches his fight from the map as a player does and plays one job with typed commands.
 using System;
 using System.Collections.Generic;
@@ -92,7 +92,7 @@ public class FightTests
 		return EnemyFsm().CurrentState;
 	}
 
-	// Issue 6: a finger's swipe reaches PlayerController.HandleGesture once, with its direction.
+	// A finger's swipe reaches PlayerController.HandleGesture once, with its direction.
 	[Fact]
 	public void ASwipeReachesThePlayerWithItsDirection()
 	{
@@ -105,7 +105,7 @@ public class FightTests
 		}
 	}
 
-	// Issue 6: the idle enemy's deferred change to attack happens at the next update, the state it left being the previous one.
+	// The idle enemy's deferred change to attack happens at the next update, the state it left being the previous one.
 	[Fact]
 	public void TheEnemyLeavesIdleForItsAttackAtTheNextUpdate()
 	{

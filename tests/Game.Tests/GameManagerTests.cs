@@ -1,4 +1,4 @@
-// Issue 8: GameManager steers the states and keeps the profile in the save file.
+// GameManager steers the states and keeps the profile in the save file.
 using System.Collections.Generic;
 using Xunit;
 

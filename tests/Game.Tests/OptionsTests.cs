@@ -1,4 +1,4 @@
-// Issue 17: the options screen, the graphics quality and the about text (shared/jobs-meta.md A18-A20).
+// The options screen, the graphics quality and the about text.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 18: popups, rate-me, local notifications and ads (shared/jobs-meta.md A21, A24, A25).
+// Popups, rate-me, local notifications and ads.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 14: quests and challenges (shared/jobs-meta.md A14): a victories quest completes and pays once, an items quest completes on
+// Quests and challenges: a victories quest completes and pays once, an items quest completes on
 // the purchase, the quest panel shows each challenge's progress, and quests with their progress survive a save and load.
 // The victories are won from the map against Varro by commands (TestGame.WinFight).
 using System;

@@ -1,4 +1,4 @@
-// Issue 13: levelling up, the player-stats screen and its points, the perks overlay's slots and perks (shared/jobs-meta.md A12-A13).
+// Levelling up, the player-stats screen and its points, the perks overlay's slots and perks.
 using UnityEngine;
 using Xunit;
 
@@ -20,7 +20,7 @@ public class StatsTests
 		get { return GameManager.Instance.PlayerProfile; }
 	}
 
-	// A won fight's XP (given as CombatController gives it on a win: the fight can't yet be won by commands) past the level's XP.
+	// A won fight's XP (given as CombatController gives it on a win) past the level's XP.
 	[Fact]
 	public void XpPastTheLevelRaisesTheLevelAndThePoints()
 	{

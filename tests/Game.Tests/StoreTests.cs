@@ -1,5 +1,4 @@
-// Issue 12: the store: buy, can't afford (currency suggestion, billing unpaid), equip, set details, and all of it kept over a restart
-// (shared/jobs-meta.md A5-A11).
+// The store: buy, can't afford (currency suggestion, billing unpaid), equip, set details, and all of it kept over a restart.
 using System;
 using UnityEngine;
 using Xunit;

@@ -1,6 +1,6 @@
-// Issue 19: the tutorials of a new player: the flag tutorial (the map locked, the hand on the first battle's panel), the combat tutorial
+// The tutorials of a new player: the flag tutorial (the map locked, the hand on the first battle's panel), the combat tutorial
 // of the first fight (paused until the taught action), the store tutorial (the Duellator bought), the combat tutorials of the later
-// fights (dodge, special attack and combo, potion, parry) and none for a player who finished them (shared/jobs-meta.md A27, jobs-combat.md A18).
+// fights (dodge, special attack and combo, potion, parry) and none for a player who finished them.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 16: the welcome-back and daily-bonus screen, the daily bonus day by day, and the server's timed events (shared/jobs-meta.md A16-A17).
+// The welcome-back and daily-bonus screen, the daily bonus day by day, and the server's timed events.
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 9: the start reaches the world map; its flags, comics, caravan and buttons (shared/jobs-meta.md A1-A4).
+// The start reaches the world map; its flags, comics, caravan and buttons.
 using System;
 using UnityEngine;
 using Xunit;
@@ -122,7 +122,7 @@ public class WorldMapTests
 			game.Run("tap Options/ButtonOk", "wait 0.5");
 			Assert.DoesNotContain("Options/TabSettings", game.Screen());
 
-			// their screens come with their own issues: the map asks for them
+			// the daily bonus and achievements buttons: the map asks for their screens
 			WorldMapUIController hud = GameObject.Find("WorldMapUIController").GetComponent<WorldMapUIController>();
 			int asked = 0;
 			hud.EventGoToDailyBonus += delegate { asked++; };
