@@ -121,9 +121,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> _keysUp = new HashSet<KeyCode>();
 
-		public static bool multiTouchEnabled = true;
-		public static bool simulateMouseWithTouches = true;
-
 		// Host side: a finger touches, moves, lifts; a key is pressed (down for one frame). Each takes effect at the next frame(s), one finger change a frame.
 		public static void FingerDown(Vector2 screenPos) { Enqueue(Kind.Down, screenPos); }
 		public static void FingerMove(Vector2 screenPos) { Enqueue(Kind.Move, screenPos); }

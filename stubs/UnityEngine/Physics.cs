@@ -116,7 +116,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		// Every enabled collider on an active object whose layer is in the mask, hit by the ray, nearest first.
 		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)

@@ -33,8 +33,6 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-		public static int targetFrameRate = 30;
-		public static bool runInBackground;
 
 		// The setting GAME_DATA_DIR: where the save file and PlayerPrefs live (default: a folder under the user's home).
 		public static string persistentDataPath

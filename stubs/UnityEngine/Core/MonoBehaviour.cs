@@ -12,8 +12,6 @@ namespace UnityEngine
 		[NonSerialized] internal List<Coroutine> _coroutines = new List<Coroutine>();
 		[NonSerialized] internal List<EngineHost.Invocation> _invokes = new List<EngineHost.Invocation>();
 
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null)

@@ -16,6 +16,5 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get { return _realtime; } }
 		public static int frameCount { get { return _frameCount; } }
 		public static float timeScale { get { return _timeScale; } set { _timeScale = value < 0f ? 0f : value; } }
-		public static float fixedDeltaTime = 0.02f;
 	}
 }
