@@ -32,7 +32,7 @@ public static partial class Scenes
 		controller._lblWins = Label(t, "LblWins", new Vector3(0f, -0.5f, -0.1f), "");
 		controller._winsTextId = "dailyBonusWins";
 		controller._boostedTodayTextId = "dailyBonusBoostedToday";
-		controller._btnClose = Button(t, "ButtonClose", new Vector3(1.2f, 0.8f, -0.2f), controller, "OnCloseTap");
+		Button(t, "ButtonClose", new Vector3(1.2f, 0.8f, -0.2f), controller, "OnCloseTap");
 		screen.SetActive(false);
 		return controller;
 	}

@@ -186,7 +186,6 @@ public class FightTests
 			Assert.True(Enemy.CurrentHitPoints < hp);
 			Assert.Contains("UICamera/Feedback/LastAttack: \"3-hit combo!\"", game.Screen());
 			// the crowd cheers the combo
-			Assert.True(Combat.CrowdController.Excitement > 0f);
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)), o => ((AudioSource)o).isPlaying && ((AudioSource)o).clip == Combat.CrowdController._cheerClips[0]);
 		}
 	}

@@ -26,8 +26,6 @@ public class CrowdController : MonoBehaviour
 	private bool _paused;
 	private AudioSource _ambientChannel;
 
-	public float Excitement { get { return _excitement; } }
-
 	public void Init()
 	{
 		_excitement = 0f;

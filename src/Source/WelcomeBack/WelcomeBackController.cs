@@ -30,19 +30,11 @@ public class WelcomeBackController : MonoBehaviour
 	[TextId]
 	public string _boostedTodayTextId;
 
-	public UIButton _btnClose;
-
 	public Action<string> EventGoToItemInStore;
 	public Action<string> EventGoToStoreCategory;
-	public Action EventClosed;
 
 	private DailyBonusCardController[] _cards = new DailyBonusCardController[0];
 	private bool _bannerInitialized = false;
-
-	public bool IsShown
-	{
-		get { return _screen != null && _screen.activeSelf; }
-	}
 
 	void Start()
 	{
@@ -85,10 +77,6 @@ public class WelcomeBackController : MonoBehaviour
 	public void OnCloseTap()
 	{
 		Hide();
-		if (EventClosed != null)
-		{
-			EventClosed();
-		}
 	}
 
 	private void Hide()

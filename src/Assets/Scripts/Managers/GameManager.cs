@@ -224,12 +224,6 @@ public class GameManager : MonoBehaviour
 		set { _storeOpeningBattleCounter = value; }
 	}
 
-	// true once the save is loaded (or the new profile made): saving before would overwrite it
-	public bool IsProfileReady
-	{
-		get { return _profileReady; }
-	}
-
 	private string SavePath
 	{
 		get { return Path.Combine(Application.persistentDataPath, SAVE_FILE_NAME); }
