@@ -424,6 +424,7 @@ public class StoreController : MonoBehaviour
 		if (EventGoToWorldMap != null)
 		{
 			_list.ClearList(true);
+			FlurryManager.Instance.Caller.StoreSession();
 			EventGoToWorldMap();
 		}
 	}
