@@ -30,7 +30,7 @@ public class AchievementTests
 	}
 
 	// The value reported to Game Center for each report of this call and id.
-	static List<string> Reports(string call, string id)
+	internal static List<string> Reports(string call, string id)
 	{
 		List<string> values = new List<string>();
 		foreach (ServiceCall c in ServiceLog.Calls)
@@ -46,7 +46,7 @@ public class AchievementTests
 	}
 
 	[Fact]
-	public void WonFightReportsTheVictoryCountersToTheLeaderboards()
+	public void WonFightReportsTheLeaderboardsAndTheAchievementsTheVictoryWindowShows()
 	{
 		using (TestGame game = TestGame.OnMap())
 		{
@@ -59,18 +59,7 @@ public class AchievementTests
 			Assert.True(int.Parse(Reports("ReportScore", "leaderboard.glory")[0]) > 0);
 			// an achievement not reached yet is reported with its share: 1 of 10 victories
 			Assert.Equal(new[] { "10" }, Reports("ReportAchievement", "achievement.victories10"));
-		}
-	}
-
-	// The fight's own achievements: the first victory, a 3-hit combo (last attack of size 3) in the fight, a special attack.
-	[Fact]
-	public void AchievementsReachedInTheFightAreReportedOnceAt100AndShownInTheVictoryWindow()
-	{
-		using (TestGame game = TestGame.OnMap())
-		{
-			game.StartFight();
-			ServiceLog.Clear();
-			Win(game);
+			// the fight's own achievements, reported once at 100: the first victory, a 3-hit combo (last attack of size 3), a special attack
 			string screen = game.Screen();
 			foreach (string id in new[] { "first_victory", "combo3", "special_first" })
 				Assert.Equal(new[] { "100" }, Reports("ReportAchievement", "achievement." + id));
@@ -91,28 +80,6 @@ public class AchievementTests
 			Assert.Equal(2, GameManager.Instance.PlayerProfile.CurrentLevel);
 			Assert.Equal(new[] { "100" }, Reports("ReportAchievement", "achievement.level2"));
 			Assert.Empty(Reports("ReportAchievement", "achievement.level5"));
-		}
-	}
-
-	// A replay of a battle already won is a victory but not a new one; the counters come back from the save.
-	[Fact]
-	public void CountersSurviveASaveAndLoad()
-	{
-		using (TestGame game = TestGame.OnMap())
-		{
-			game.StartFight();
-			Win(game);
-			game.Run("tap UICamera/ResultWindows/ResultVictoryWindow/AnchoRight/buttonBack", "wait 2");
-			ServiceLog.Clear();
-			game.Restart();
-			game.Run("wait 3", "touch", "wait 1");
-			// on load, the unlocked achievements are reported again
-			Assert.Equal(new[] { "100" }, Reports("ReportAchievement", "achievement.first_victory"));
-			game.StartFight();
-			Win(game);
-			Assert.Equal(new[] { "2" }, Reports("ReportScore", "leaderboard.victories"));
-			Assert.Equal(new[] { "1" }, Reports("ReportScore", "leaderboard.unique_victories"));
-			Assert.Equal(new[] { "20" }, Reports("ReportAchievement", "achievement.victories10"));
 		}
 	}
 }

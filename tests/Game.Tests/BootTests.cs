@@ -87,6 +87,9 @@ public class BootTests
 		{
 			game.BackToMap();
 			PlayerProfile profile = GameManager.Instance.PlayerProfile;
+			Assert.Equal(1, profile.LaunchTime);
+			WorldMapActData.CombatData.EventMasteryLevel mastery = WorldMapManager.Instance.EventsList["Battle1"].MasteryLevel;
+			Assert.NotEqual(WorldMapActData.CombatData.EventMasteryLevel.None, mastery);
 
 			// bought (and equipped) as the store buys it
 			StoreData weapon = null;
@@ -103,21 +106,33 @@ public class BootTests
 
 			int softCurrency = profile.CurrentSoftCurrency;
 			int xp = profile.CurrentXp;
+			float attack = profile.PlayerConfig.Stats.TotalAttackPower;
 			// the player quits from the map: back, then yes
 			game.Run("back", "wait 1", "tap PopupSmall(Clone)/ButtonOne", "wait 0.5");
 			Assert.True(EngineHost.QuitRequested);
 
+			ServiceLog.Clear();
 			game.Restart();
 			game.Run("wait 2");
 			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
 			profile = GameManager.Instance.PlayerProfile;
+			Assert.Equal(2, profile.LaunchTime);
 			Assert.Equal(softCurrency, profile.CurrentSoftCurrency);
 			Assert.Equal(xp, profile.CurrentXp);
 			Assert.True(profile.PlayerInventory.HasEquippableItem(weapon.ItemData));
 			Assert.True(profile.IsEquipped(GameManager.Instance.ItemDatabase[weapon.ItemData.Id]));
+			Assert.Equal(attack, profile.PlayerConfig.Stats.TotalAttackPower);
+			Assert.Equal(mastery, WorldMapManager.Instance.EventsList["Battle1"].MasteryLevel);
 			Assert.Equal(WorldMapEventData.WorldMapEventState.Completed, WorldMapManager.Instance.EventsList["Battle1"].State);
 			Assert.Equal(WorldMapEventData.WorldMapEventState.Enabled, WorldMapManager.Instance.EventsList["Battle2"].State);
 			Assert.False(SettingsManager.Instance.SFXEnabled);
+			// the achievements' counters: the unlocked ones are reported again on load; a replay is a victory but not a new one
+			Assert.Equal(new[] { "100" }, AchievementTests.Reports("ReportAchievement", "achievement.first_victory"));
+			game.Run("touch", "wait 1");
+			game.WinFight();
+			Assert.Equal(new[] { "2" }, AchievementTests.Reports("ReportScore", "leaderboard.victories"));
+			Assert.Equal(new[] { "1" }, AchievementTests.Reports("ReportScore", "leaderboard.unique_victories"));
+			Assert.Equal(new[] { "20" }, AchievementTests.Reports("ReportAchievement", "achievement.victories10"));
 		}
 	}
 

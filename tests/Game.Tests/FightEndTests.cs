@@ -1,5 +1,5 @@
 // The fight's end: victory with its rewards and level up, defeat with the second
-// chance, restart and surrender from the pause overlay, its mini store, the back key, the result saved. Each test reaches the first battle (Varro) from the map as
+// chance, restart and surrender from the pause overlay, its mini store, the back key. Each test reaches the first battle (Varro) from the map as
 // FightTests does; the win is TestGame.WinFight's.
 using System;
 using System.Text.RegularExpressions;
@@ -146,25 +146,6 @@ public class FightEndTests
 			Assert.Contains("PopupSmall(Clone)/Message: \"Leave the fight? It counts as a defeat.\"", game.Screen());
 			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 1");
 			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
-		}
-	}
-
-	[Fact]
-	public void TheResultIsSavedAcrossARestartOfTheProgram()
-	{
-		using (TestGame game = WinFirstFight())
-		{
-			game.Run("tap " + VictoryWindow + "AnchoRight/buttonBack", "wait 1");
-			int xp = Profile.CurrentXp;
-			int sc = Profile.CurrentSoftCurrency;
-			WorldMapActData.CombatData.EventMasteryLevel mastery = WorldMapManager.Instance.EventsList["Battle1"].MasteryLevel;
-			Assert.NotEqual(WorldMapActData.CombatData.EventMasteryLevel.None, mastery);
-			game.Restart();
-			game.Run("wait 3", "touch", "wait 1");
-			Assert.Equal(xp, Profile.CurrentXp);
-			Assert.Equal(sc, Profile.CurrentSoftCurrency);
-			Assert.Equal(mastery, WorldMapManager.Instance.EventsList["Battle1"].MasteryLevel);
-			Assert.Equal(WorldMapEventData.WorldMapEventState.Completed, WorldMapManager.Instance.EventsList["Battle1"].State);
 		}
 	}
 

@@ -1,4 +1,4 @@
-// GameManager steers the states and keeps the profile in the save file.
+// GameManager steers the states.
 using System.Collections.Generic;
 using Xunit;
 
@@ -16,25 +16,6 @@ public class GameManagerTests
 			GameManager.Instance.EventOnEnterState += s => events.Add("enter " + s);
 			game.Run("tap WorldMapUIController/AnchorLeft/ButtonStats", "wait 0.5");
 			Assert.Equal(new[] { "before PLAYER_STATS", "exit WORLD_MAP", "enter PLAYER_STATS" }, events);
-		}
-	}
-
-	[Fact]
-	public void NewProfileIsSavedAndLoadedBackOnTheNextStart()
-	{
-		using (TestGame game = new TestGame())
-		{
-			game.Run("wait 3");
-			PlayerProfile profile = GameManager.Instance.PlayerProfile;
-			Assert.Equal(1, profile.LaunchTime);
-			profile.AddSoftCurrency(123);
-			GameManager.Instance.SaveImmediately();
-			int softCurrency = profile.CurrentSoftCurrency;
-
-			game.Restart();
-			game.Run("wait 3");
-			Assert.Equal(2, GameManager.Instance.PlayerProfile.LaunchTime);
-			Assert.Equal(softCurrency, GameManager.Instance.PlayerProfile.CurrentSoftCurrency);
 		}
 	}
 }
