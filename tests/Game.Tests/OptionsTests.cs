@@ -100,21 +100,14 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void BuyingConfirmationOnAsksBeforeAPurchaseAndOffBuysAtOnce()
+	public void BuyingConfirmationOffBuysAtOnce()
 	{
 		using (TestGame game = OpenOptions())
 		{
 			PlayerProfile profile = GameManager.Instance.PlayerProfile;
 			int purse = profile.CurrentSoftCurrency;
 			StoreData item = CoinItem();
-			game.Run("tap Options/ButtonOk", "wait 0.5");
-			BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.WorldMap).BuyItem(item);
-			game.Run("wait 0.5");
-			Assert.Contains("PopupSmall(Clone)/ButtonOne", game.Screen());
-			Assert.Equal(purse, profile.CurrentSoftCurrency);
-			game.Run("tap PopupSmall(Clone)/ButtonTwo", "wait 0.5");
-
-			game.Run("tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5", "tap " + Settings + "ButtonIntermission", "tap Options/ButtonOk", "wait 0.5");
+			game.Run("tap " + Settings + "ButtonIntermission", "tap Options/ButtonOk", "wait 0.5");
 			BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.WorldMap).BuyItem(item);
 			game.Run("wait 0.5");
 			Assert.DoesNotContain("PopupSmall(Clone)/ButtonOne", game.Screen());

@@ -7,40 +7,6 @@ using Xunit;
 
 public class PopupTests
 {
-	// A purchase paid in coins, as the store's buy button starts it; its results are added to the list.
-	static StoreData BuyCoinItem(List<BuyHelper.BuyResult> results)
-	{
-		int purse = GameManager.Instance.PlayerProfile.CurrentSoftCurrency;
-		StoreData item = GameManager.Instance.StoreDatabase.First(s => !s.IapCost.IsValid() && !s.OneTimeConsumable && s.BuyCost.HardCurrency == 0
-			&& s.BuyCost.SoftCurrency > 0 && s.BuyCost.SoftCurrency <= purse);
-		BuyHelper buy = BuyHelperFactory.Instance.Create(BuyHelper.ScreenID.WorldMap);
-		buy.EventBuyProcessCompleted = delegate(StoreData data, BuyHelper.BuyResult result) { results.Add(result); };
-		buy.BuyItem(item);
-		return item;
-	}
-
-	[Fact]
-	public void TheConfirmationPopupsOkAndCancelReachTheirHandlers()
-	{
-		using (TestGame game = TestGame.OnMap())
-		{
-			PlayerProfile profile = GameManager.Instance.PlayerProfile;
-			int purse = profile.CurrentSoftCurrency;
-			List<BuyHelper.BuyResult> results = new List<BuyHelper.BuyResult>();
-			BuyCoinItem(results);
-			game.Run("wait 0.5", "tap PopupSmall(Clone)/ButtonTwo", "wait 0.5");
-			Assert.Equal(new BuyHelper.BuyResult[] { BuyHelper.BuyResult.FailedCancel }, results);
-			Assert.Equal(purse, profile.CurrentSoftCurrency);
-			Assert.DoesNotContain("PopupSmall(Clone)", game.Screen());
-
-			results.Clear();
-			StoreData item = BuyCoinItem(results);
-			game.Run("wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 0.5");
-			Assert.Equal(new BuyHelper.BuyResult[] { BuyHelper.BuyResult.Success }, results);
-			Assert.Equal(purse - item.BuyCost.SoftCurrency, profile.CurrentSoftCurrency);
-		}
-	}
-
 	[Fact]
 	public void APopupOpenedByAConfirmHandlerStaysAndASameTitledOneIsRefused()
 	{
@@ -82,14 +48,10 @@ public class PopupTests
 			ServiceLog.Clear();
 			game.Run("resume");
 			Assert.Contains(ServiceLog.Calls, c => c.Service == "LocalNotifications" && c.Call == "cancelAllLocalNotifications");
-		}
-	}
 
-	[Fact]
-	public void WithNotificationsOffPauseSchedulesNone()
-	{
-		using (TestGame game = TestGame.OnMap())
-		{
+			// notifications switched off in the options: a pause schedules none
+			game.Run("tap WorldMapUIController/AnchorLeft/ButtonOptions", "wait 0.5", "tap Options/List/Settings/ButtonGame", "tap Options/ButtonOk", "wait 0.5");
+			Assert.False(SettingsManager.Instance.PushNotificationsEnabled);
 			ServiceLog.Clear();
 			game.Run("pause", "resume");
 			Assert.DoesNotContain(ServiceLog.Calls, c => c.Call == "scheduleLocalNotification");

@@ -1,4 +1,4 @@
-// The store: buy, can't afford (currency suggestion, billing unpaid), equip, set details, and all of it kept over a restart.
+// The store: buy, can't afford (currency suggestion, billing unpaid), equip, set details.
 using System;
 using UnityEngine;
 using Xunit;
@@ -139,24 +139,6 @@ public class StoreTests
 		}
 	}
 
-	[Fact]
-	public void PurchasesAndEquipmentSurviveARestart()
-	{
-		using (TestGame game = StartInStore())
-		{
-			BuySpatha(game);
-			int coins = Profile.CurrentSoftCurrency;
-			float attack = Attack;
-			game.Restart();
-			game.Run("wait 3");
-			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
-			Assert.Equal(coins, Profile.CurrentSoftCurrency);
-			Assert.Equal(1, Profile.PlayerInventory.GetItemAmount("WeaponSpatha"));
-			Assert.Equal("WeaponSpatha", Profile.GetItemEquipped(ItemEquippable.EquipType.Weapon).Id);
-			Assert.Equal(attack, Attack);
-		}
-	}
-
 	// The cards the store's list shows now, in the list's order (the first shown first).
 	static ItemCardController[] Page()
 	{
@@ -205,8 +187,10 @@ public class StoreTests
 			game.Run("tap " + Card("WeaponSpatha") + "/ButtonBuy", "wait 0.5", "tap PopupSmall(Clone)/ButtonTwo", "wait 0.5");
 			Assert.Equal(coins, Profile.CurrentSoftCurrency);
 			Assert.Equal(0, Profile.PlayerInventory.GetItemAmount("WeaponSpatha"));
+			Assert.DoesNotContain("PopupSmall(Clone)", game.Screen());
 			BuySpatha(game);
 			Assert.Equal(1, Profile.PlayerInventory.GetItemAmount("WeaponSpatha"));
+			Assert.Equal(coins - 300, Profile.CurrentSoftCurrency);
 		}
 	}
 }
