@@ -86,7 +86,7 @@ public class TutorialTests
 	// Swipes until the enemy falls (the player's attack raised on the map first): the fight's end is recorded.
 	static void WinTheFight(TestGame game)
 	{
-		for (int i = 0; i < 40 && TestGame.Enemy.CurrentHitPoints > 0; i++)
+		for (int i = 0; i < 60 && TestGame.Enemy.CurrentHitPoints > 0; i++)
 			game.Run("swipe right", "wait 0.3");
 		game.Until(() => game.Screen().Contains("ResultVictoryWindow/AnchoRight/buttonBack\n"), 20f);
 	}
@@ -262,6 +262,38 @@ public class TutorialTests
 			game.Run("wait 1.2", "touch", "wait 0.5");
 			Assert.False(CombatPaused);
 			Assert.DoesNotContain("Tutorial", game.Screen());
+		}
+	}
+
+	// Both first fights won by commands, each with a level-up: the stats screen leads on to the comic, which plays again after a
+	// restart; then the store tutorial, and the flag tutorial leads to the boss.
+	[Fact]
+	public void ANewPlayerWhoLevelsUpReachesTheComicThenTheBossAcrossARestart()
+	{
+		using (TestGame game = NewPlayerOnMap())
+		{
+			System.Action wonWithLevelUp = () =>
+			{
+				WinTheFight(game);
+				game.Run("wait 2", "tap UICamera/ResultWindows/ResultVictoryWindow/AnchoRight/buttonBack", "wait 1", "tap CombatLevelUpWindow(Clone)/ButtonContinue", "wait 1");
+				Assert.Equal(GameManager.State.PLAYER_STATS, game.State);
+				game.Run("tap StatsController/ButtonBack", "wait 3");
+			};
+			Fight(game, "InfoBattle", "TutorialBlock1");
+			game.Run("wait 1.2", "touch", "wait 4", "hold UICamera/HUD/ButtonShield", "wait 0.2", "release UICamera/HUD/ButtonShield", "wait 6.2", "touch");
+			wonWithLevelUp();
+			Fight(game, "InfoBattle", "TutorialDodge1");
+			game.Run("wait 1.2", "touch", "wait 3", "tap UICamera/HUD/ButtonLeft", "wait 3", "tap UICamera/HUD/ButtonRight", "wait 3", "swipe left");
+			wonWithLevelUp();
+			Assert.Equal(GameManager.State.CINEMATIC, game.State);
+			game.Restart();
+			game.Run("wait 0.5", "tap Popup(Clone)/ButtonTwo", "wait 3");
+			Assert.Equal(GameManager.State.CINEMATIC, game.State);
+			game.Run("touch", "wait 3", "tap WorldMapUIController/AnchorRight/ButtonStore", "wait 4");
+			game.Run("tap " + Card("WeaponDuellator") + "/ButtonBuy", "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 2", "touch", "wait 1", "tap StoreMain/buttonBackAnchor/ButtonBack", "wait 3");
+			Assert.Contains("TutorialFlag(Clone)", game.Screen());
+			Fight(game, "InfoBoss", "TutorialCombo1");
+			Assert.Equal("Boss1", WorldMapManager.Instance.CurrentEventData.Id);
 		}
 	}
 

@@ -6,7 +6,8 @@ using UnityEngine;
 /// added to HP, attack or stamina through PlayerProfile.AddPoints* (which keep the caps) and taken from
 /// StatPointsBuffer when it was spent. The points given back by a respec tome (bought in the store, which
 /// then comes here) show up as points to spend. The perk slots open the perks overlay; the equipped items
-/// are shown on their cards. Back (button or device key, sent by GameManager) returns to the world map.
+/// are shown on their cards. Back (button or device key, sent by GameManager) returns to the world map (through the comic
+/// that follows the won battle, when it is still to be watched).
 /// </summary>
 public class StatsController : MonoBehaviour
 {
@@ -265,6 +266,11 @@ public class StatsController : MonoBehaviour
 			FlurryManager.Instance.Caller.StatsPerks(_perkOverlayController.GetSlotPerks());
 		}
 		GameManager.Instance.SaveImmediately();
+		if (state == GameManager.State.WORLD_MAP && WorldMapManager.Instance.IsNextEventCinematic())
+		{
+			// after a fight's level-up: the comic that follows the won battle plays first, as the victory window's Continue plays it
+			state = GameManager.State.CINEMATIC;
+		}
 		GameManager.Instance.ChangeState(state);
 	}
 	#endregion

@@ -448,6 +448,12 @@ public class GameManager : MonoBehaviour
 			// a new player's map opens on the first fight (the flag tutorial leads there)
 			WorldMapManager.Instance.SetInitialEvent();
 		}
+		else if (WorldMapManager.Instance.IsNextEventCinematic())
+		{
+			// the program quit before the comic that follows the last won battle was watched: it plays first
+			ChangeState(State.CINEMATIC);
+			return;
+		}
 		ChangeState(State.WORLD_MAP);
 	}
 
