@@ -43,7 +43,7 @@ public static partial class Scenes
 		store._inputBlocker = Collider(Child(main, "InputBlocker", new Vector3(0f, 0f, -1f)), 4f);
 		store._inputBlocker.enabled = false;
 
-		UIPageScrollList list = Child(main, "List", new Vector3(-0.3f, 0.1f, 0.5f)).AddComponent<UIPageScrollList>();
+		UIPageScrollList list = Child(main, "List", new Vector3(-0.37f, 0.1f, 0.5f)).AddComponent<UIPageScrollList>();
 		list._itemPrefab = Asset<GameObject>(Prefabs.ItemCard);
 		list._itemsPerPage = 4;
 		store._list = list;
