@@ -137,6 +137,7 @@ public class StoreTests
 			Assert.Equal("ArmorCenturion", Profile.GetItemEquipped(ItemEquippable.EquipType.Armor).Id);
 			Assert.Equal("HelmetCenturion", Profile.GetItemEquipped(ItemEquippable.EquipType.Helmet).Id);
 			Assert.DoesNotContain("SetDetailsWindow(Clone)/LblName", game.Screen());
+			Assert.Contains("StoreMain/LblHardCurrency: \"" + (gems - 8) + "\"", game.Screen());
 			// a swipe the other way pages back
 			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 0.5", "swipe right", "wait 1");
 			Assert.False(OnPage("SetCenturion"));

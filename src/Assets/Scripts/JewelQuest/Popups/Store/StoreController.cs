@@ -400,6 +400,7 @@ public class StoreController : MonoBehaviour
 			WindowManager.Instance.CloseAllWindows();
 			_setDetailsWindowVisible = false;
 			_list.RefreshListItems();
+			PlayerStatsChanged();
 		}
 	}
 
