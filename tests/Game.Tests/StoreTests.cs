@@ -144,6 +144,27 @@ public class StoreTests
 		}
 	}
 
+	// The spent point comes back; the popup's window closes with Yes, so the stats screen and the store take taps again.
+	[Fact]
+	public void TheTomeOfRebirthGivesBackThePointsAndLeavesTheScreensFreeToTap()
+	{
+		using (TestGame game = TestGame.OnMap())
+		{
+			Profile.AddXP(150);
+			const string ToStore = "tap WorldMapUIController/AnchorRight/ButtonStore";
+			game.Run("tap WorldMapUIController/AnchorLeft/ButtonStats", "wait 0.5", "tap StatsController/Stats/ButtonAddAttack", "tap StatsController/ButtonBack",
+				"wait 1", "touch", "wait 1", ToStore, "wait 1", "tap StoreMain/Filter/Tabs/Stats/ButtonTab", "wait 4.5");
+			game.Run("tap " + Card("TomeRespec") + "/ButtonBuy", "wait 0.5", "tap PopupBigIcon(Clone)/ButtonOne", "wait 1");
+			Assert.Equal(GameManager.State.PLAYER_STATS, game.State);
+			Assert.Equal(3, Profile.StatPointsBuffer);
+			game.Run("tap StatsController/Stats/ButtonAddAttack", "tap StatsController/ButtonBack", "wait 1", "touch", "wait 1", ToStore, "wait 1",
+				"tap StoreMain/Filter/ButtonFilterBg", "wait 1");
+			Assert.Equal(2, Profile.StatPointsBuffer);
+			BuySpatha(game);
+			Assert.Equal(1, Profile.PlayerInventory.GetItemAmount("WeaponSpatha"));
+		}
+	}
+
 	[Fact]
 	public void PurchasesAndEquipmentSurviveARestart()
 	{

@@ -334,6 +334,7 @@ public class StoreController : MonoBehaviour
 
 	private void ConfirmBuyRespecTome()
 	{
+		WindowManager.Instance.CloseWindow();
 		if (_storeDataBuffer != null)
 		{
 			_buyHelper.BuyItem(_storeDataBuffer, true);
