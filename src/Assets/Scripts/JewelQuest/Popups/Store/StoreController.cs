@@ -334,6 +334,7 @@ public class StoreController : MonoBehaviour
 
 	private void ConfirmBuyRespecTome()
 	{
+		WindowManager.Instance.CloseWindow();
 		if (_storeDataBuffer != null)
 		{
 			_buyHelper.BuyItem(_storeDataBuffer, true);
@@ -400,6 +401,7 @@ public class StoreController : MonoBehaviour
 			WindowManager.Instance.CloseAllWindows();
 			_setDetailsWindowVisible = false;
 			_list.RefreshListItems();
+			PlayerStatsChanged();
 		}
 	}
 
