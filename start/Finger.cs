@@ -85,9 +85,14 @@ public static class Finger
 	}
 
 	// The object at a scene path ("root/child/child"): the first shown one. Where shown objects share a path (a flag of the map, a row of
-	// a list), a label's text in brackets after the path picks the one that shows it: "UICamera/FlagBattle(Clone)[Battle2]".
+	// a list), a label's text in brackets after the path picks the one that shows it: "UICamera/FlagBattle(Clone)[Battle2]"; where they
+	// show no label, "#N" after the path picks the N-th shown one: "WorldMapUIController/Waypoints/MapWaypointButton(Clone)#2".
 	public static GameObject Find(string path)
 	{
+		int index = 0;
+		int hash = path.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out index))
+			path = path.Substring(0, hash);
 		string text = null;
 		int open = path.LastIndexOf('[');
 		if (open > 0 && path.EndsWith("]"))
@@ -109,6 +114,8 @@ public static class Finger
 						next.Add(child);
 			found = next;
 		}
+		if (index > 0)
+			return index <= found.Count ? found[index - 1].gameObject : null;
 		foreach (Transform t in found)
 		{
 			if (text == null)

@@ -1,6 +1,6 @@
 // The host's part: the world map's prefabs. The flags an event shows in each of its states (named by WorldMapEventViewDataPrefab in
 // src/Data/WorldMap), the five info panels WorldMapController opens over a flag (battle, comics, caravan, boss, side battle), the
-// dotted line between battles and the HUD's waypoint button.
+// dotted line between battles, the HUD's waypoint button and its store badges.
 using UnityEngine;
 
 public static partial class Prefabs
@@ -12,6 +12,9 @@ public static partial class Prefabs
 	public const string InfoSideBattle = "InfoSideBattle";
 	public const string MapTraceLine = "MapTraceLine";
 	public const string MapWaypointButton = "MapWaypointButton";
+	public const string BadgeGift = "BadgeGift";
+	public const string BadgeNewSale = "BadgeNewSale";
+	public const string BadgeNewItem = "BadgeNewItem";
 
 	static void WorldMap()
 	{
@@ -47,6 +50,20 @@ public static partial class Prefabs
 			waypoint._animNameDeselect = "Deselect";
 			return button.gameObject;
 		});
+		// the HUD's store badges; a tap on the gift's or the sale's opens its store category, the new item's the item
+		Register(BadgeGift, delegate { return Badge(BadgeGift, "Gift"); });
+		Register(BadgeNewSale, delegate { return Badge(BadgeNewSale, "Featured"); });
+		Register(BadgeNewItem, delegate { return Badge(BadgeNewItem, null); });
+	}
+
+	// A store badge: the offer (ButtonOffer) with its button as the hit area.
+	static GameObject Badge(string name, string category)
+	{
+		UIButton button = Scenes.Button(null, name, Vector3.zero, null, null);
+		ButtonOffer offer = button.gameObject.AddComponent<ButtonOffer>();
+		offer._hitArea = button;
+		offer._promoCategory = category;
+		return button.gameObject;
 	}
 
 	// A flag: a 3D button with its label (the event's id or title, the caravan's timer), the banner panel that pops up on it,

@@ -28,8 +28,9 @@ public static partial class Scenes
 		game._ratemeData = rateme.Length > 0 ? rateme[0] : null;
 		game._qualitySettingsConfig = Asset<QualitySettingsConfig>("QualitySettings");
 		game._worldMapMusic = Asset<BGMData>("WorldMapMusic");
-		game._GGNCollection = Collection(root.transform, "GGNCollection", "ButtonVIP");
-		game._ALVEVELCollection = Collection(root.transform, "ALVEVELCollection", "ButtonALVEVEL");
+		game._GGNCollection = Collection(root.transform, "GGNCollection", "ButtonVIP", Vector3.zero);
+		// on the map's left anchor, below the daily bonus
+		game._ALVEVELCollection = Collection(root.transform, "ALVEVELCollection", "ButtonALVEVEL", new Vector3(0f, -0.2f, 0f));
 		game._initialSoftCurrency = 500;
 		game._initialHardCurrency = 10;
 		game._softCurrencyValueToRestore = 0;
@@ -105,12 +106,12 @@ public static partial class Scenes
 		return list.Items != null && list.Items.Length > 0 && list.Items[0] is ItemSubscription;
 	}
 
-	// A hidden holder of a template button that a screen clones by its name.
-	static GameObject Collection(Transform parent, string name, string buttonName)
+	// A hidden holder of a template button that a screen clones by its name, at the button's place on the screen's anchor.
+	static GameObject Collection(Transform parent, string name, string buttonName, Vector3 place)
 	{
 		GameObject collection = Child(parent, name, Vector3.zero);
 		collection.layer = UILayer;
-		Button(collection.transform, buttonName, Vector3.zero, null, null);
+		Button(collection.transform, buttonName, place, null, null);
 		collection.SetActive(false);
 		return collection;
 	}

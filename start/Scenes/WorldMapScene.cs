@@ -92,6 +92,9 @@ public static partial class Scenes
 		c._storeBadges = new WorldMapUIController.UIComponents.StoreBadges();
 		c._storeBadges._anchor = new Transform[] { Child(right, "Badge1", new Vector3(-0.15f, 0.6f, 0f)).transform,
 			Child(right, "Badge2", new Vector3(-0.15f, 0.45f, 0f)).transform, Child(right, "Badge3", new Vector3(-0.15f, 0.3f, 0f)).transform };
+		c._storeBadges._giftPrefab = Asset<GameObject>(Prefabs.BadgeGift);
+		c._storeBadges._newSalePrefab = Asset<GameObject>(Prefabs.BadgeNewSale);
+		c._storeBadges._newItemPrefab = Asset<GameObject>(Prefabs.BadgeNewItem);
 
 		// one waypoint button for each act, centred on the bar
 		c._btnWaypointPrefab = Asset<GameObject>(Prefabs.MapWaypointButton);

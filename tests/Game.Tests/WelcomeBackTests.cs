@@ -179,7 +179,7 @@ public class WelcomeBackTests
 		{
 			TestGame game = served.Game;
 			Assert.True(GameManager.Instance.PlayerProfile.IsGiftAvaliable());
-			game.Run("touch", "tap WorldMapUIController/AnchorRight/ButtonStore", "wait 1");
+			game.Run("touch", "tap WorldMapUIController/AnchorRight/Badge1/BadgeGift(Clone)", "wait 1");
 			Assert.Equal(GameManager.State.STORE, game.State);
 			// the store opens on its gift category, with the gift's card
 			string screen = game.Screen();

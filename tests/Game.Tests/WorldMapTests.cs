@@ -113,7 +113,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void TheOptionsDailyBonusAndAchievementsButtonsOpenTheirScreens()
+	public void TheHudButtonsOpenTheirScreensAndTheSecondWaypointMovesTheMap()
 	{
 		using (TestGame game = TestGame.OnMap())
 		{
@@ -122,13 +122,29 @@ public class WorldMapTests
 			game.Run("tap Options/ButtonOk", "wait 0.5");
 			Assert.DoesNotContain("Options/TabSettings", game.Screen());
 
-			// their screens come with their own issues: the map asks for them
-			WorldMapUIController hud = GameObject.Find("WorldMapUIController").GetComponent<WorldMapUIController>();
-			int asked = 0;
-			hud.EventGoToDailyBonus += delegate { asked++; };
-			hud.EventGoToAchievements += delegate { asked++; };
-			game.Run("tap WorldMapUIController/AnchorLeft/ButtonDailyBonus", "tap WorldMapUIController/AnchorLeft/ButtonAchievements");
-			Assert.Equal(2, asked);
+			// the platform's achievements and friends screens; the act-level button is not the daily bonus
+			ServiceLog.Clear();
+			game.Run("tap WorldMapUIController/AnchorLeft/ButtonAchievements", "tap WorldMapUIController/AnchorRight/ButtonFriends",
+				"tap WorldMapUIController/AnchorLeft/ButtonALVEVEL(Clone)", "wait 0.5");
+			Assert.Equal(new string[] { "ShowAchievements", "ShowFriends" },
+				ServiceLog.Calls.FindAll(c => c.Service == "GameCenter").ConvertAll(c => c.Call));
+			Assert.DoesNotContain("WelcomeBackController/Screen", game.Screen());
+
+			game.Run("tap WorldMapUIController/Waypoints/MapWaypointButton(Clone)#2", "wait 3");
+			Assert.True(Camera.main.transform.position.x > 40f);
+		}
+	}
+
+	// A level-up that unlocks an item (the Trident, at level 4) shows the new-item badge; its tap opens the store on the item.
+	[Fact]
+	public void ALevelUpThatUnlocksAnItemShowsItsBadgeOnTheMap()
+	{
+		using (TestGame game = TestGame.WinFirstFight(p => p.AddXP(1050)))
+		{
+			game.BackToMap();
+			game.Run("tap WorldMapUIController/AnchorRight/Badge1/BadgeNewItem(Clone)", "wait 1");
+			Assert.Equal(GameManager.State.STORE, game.State);
+			Assert.Contains("LblName: \"Trident\"", game.Screen());
 		}
 	}
 }

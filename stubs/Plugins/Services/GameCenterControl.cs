@@ -1,5 +1,5 @@
 // Stand-in for the game's Game Center wrapper GameCenterControl (achievements, leaderboards, friends).
-// No Game Center is reached: reports are recorded in ServiceLog (service "GameCenter") and printed; the
+// No Game Center is reached: reports and the screens asked for are recorded in ServiceLog (service "GameCenter") and printed; the
 // player is never signed in, so no friend who plays the game is known.
 using UnityEngine;
 
@@ -38,5 +38,16 @@ public class GameCenterControl : MonoBehaviour
 	public void ReportScore(long score, string leaderboardId)
 	{
 		ServiceLog.Record("GameCenter", "ReportScore", score, leaderboardId);
+	}
+
+	// the platform's own screens, over the game
+	public void ShowAchievements()
+	{
+		ServiceLog.Record("GameCenter", "ShowAchievements");
+	}
+
+	public void ShowFriends()
+	{
+		ServiceLog.Record("GameCenter", "ShowFriends");
 	}
 }

@@ -746,6 +746,8 @@ public class GameManager : MonoBehaviour
 			_worldMapUIController.EventGoToItemInStore += GoToItemInStore;
 			_worldMapUIController.EventGoToCategoryInStore += GoToCategoryInStore;
 			_worldMapUIController.EventGoToPlayerStats += GoToPlayerStats;
+			_worldMapUIController.EventGoToAchievements += GameCenterControl.Instance.ShowAchievements;
+			_worldMapUIController.EventGoToFriends += GameCenterControl.Instance.ShowFriends;
 			if (_worldMapController != null)
 			{
 				_worldMapUIController.EventOnGoToWaypoint += _worldMapController.FocusOnWaypoint;
