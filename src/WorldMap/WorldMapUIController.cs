@@ -231,7 +231,7 @@ public class WorldMapUIController : MonoBehaviour {
 	}
 	
     #region update UI elements functions
-	private void UpdateCurrencies() {
+	public void UpdateCurrencies() {
 		GuiPlayerStats.UpdateCurrencies(_playerProfile, _uiComponents.LblSoftCurrency, _uiComponents.LblHardCurrency, false);		
 	}
 	

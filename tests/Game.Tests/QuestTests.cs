@@ -139,6 +139,7 @@ public class QuestTests
 			game.Run("tap ButtonQuests", "wait 2");
 			Assert.Equal(QuestData.QuestState.Completed, challenge.State);
 			Assert.Equal(sc + challenge.RandomReward.SoftCurrency, profile.CurrentSoftCurrency);
+			Assert.Contains("WorldMapUIController/Top/LblSoftCurrency: \"" + profile.CurrentSoftCurrency + "\"", game.Screen());
 			// (its XP may bring a level, which pays hard currency too)
 			Assert.True(profile.CurrentHardCurrency >= hc + challenge.RandomReward.HardCurrency);
 			Assert.True(challenge.Rewarded);

@@ -67,6 +67,10 @@ public class WelcomeBackTests
 			// the screen again the same day grants nothing more
 			game.Run("tap WelcomeBackController/Screen/ButtonClose", "tap " + DailyBonusButton, "wait 0.5");
 			Assert.Equal(600, GameManager.Instance.PlayerProfile.CurrentSoftCurrency);
+			// back closes the screen, not the game
+			game.Run("back", "wait 0.5");
+			Assert.DoesNotContain("WelcomeBackController/Screen", game.Screen());
+			Assert.DoesNotContain("Popup", game.Screen());
 		}
 	}
 
@@ -86,6 +90,7 @@ public class WelcomeBackTests
 			// shown by itself: day 1 received, day 2 today
 			string screen = game.Screen();
 			Assert.Contains("WelcomeBackController/Screen", screen);
+			Assert.Contains("WorldMapUIController/Top/LblSoftCurrency: \"800\"", screen);
 			Assert.Contains("WelcomeBackController/Screen/Days/DailyBonusCard(Clone)/LblDone: \"Received\"", screen);
 			Assert.Single(Occurrences(screen, "LblDone: \"Received\""));
 			Assert.Single(Occurrences(screen, "TagRegular: \"Received today\""));

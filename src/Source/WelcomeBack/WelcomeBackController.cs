@@ -170,6 +170,7 @@ public class WelcomeBackController : MonoBehaviour
 		PlayerPrefs.SetInt(WelcomeBackManager.PLAYERPREFS_WINS_DAILYBONUS_KEY_TARGET, manager._numberOfWinsToBoostedBonus);
 		PlayerPrefs.Save();
 		GameManager.Instance.SaveImmediately();
+		GameManager.Instance.UpdateWorldMapCurrencies();
 
 		if (PlayHavenManagerWrapper.Instance != null)
 		{

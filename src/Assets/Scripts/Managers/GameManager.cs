@@ -610,6 +610,15 @@ public class GameManager : MonoBehaviour
 			_welcomeBackController.Show();
 		}
 	}
+
+	/// <summary>The map's coin and gem labels again, after a reward paid while the map shows (the daily bonus, a quest's).</summary>
+	public void UpdateWorldMapCurrencies()
+	{
+		if (_worldMapUIController != null)
+		{
+			_worldMapUIController.UpdateCurrencies();
+		}
+	}
 	#endregion
 
 	#region States
@@ -1035,6 +1044,10 @@ public class GameManager : MonoBehaviour
 				&& _worldMapUIController.OptionsController.gameObject.active)
 			{
 				_worldMapUIController.OptionsController.BackKey();
+			}
+			else if (_welcomeBackController != null && _welcomeBackController.IsShown)
+			{
+				_welcomeBackController.OnCloseTap();
 			}
 			else
 			{

@@ -878,6 +878,7 @@ public class QuestsManager : MonoBehaviour
             }
         }
         GameManager.Instance.SaveImmediately();
+        GameManager.Instance.UpdateWorldMapCurrencies();
     }
 
     private void RemoveObjectivesFromLists(Quest quest)
