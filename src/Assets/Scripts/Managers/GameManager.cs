@@ -610,6 +610,15 @@ public class GameManager : MonoBehaviour
 			_welcomeBackController.Show();
 		}
 	}
+
+	/// <summary>The map's coin and gem labels again, after a reward paid while the map shows (the daily bonus, a quest's).</summary>
+	public void UpdateWorldMapCurrencies()
+	{
+		if (_worldMapUIController != null)
+		{
+			_worldMapUIController.UpdateCurrencies();
+		}
+	}
 	#endregion
 
 	#region States
@@ -746,6 +755,8 @@ public class GameManager : MonoBehaviour
 			_worldMapUIController.EventGoToItemInStore += GoToItemInStore;
 			_worldMapUIController.EventGoToCategoryInStore += GoToCategoryInStore;
 			_worldMapUIController.EventGoToPlayerStats += GoToPlayerStats;
+			_worldMapUIController.EventGoToAchievements += GameCenterControl.Instance.ShowAchievements;
+			_worldMapUIController.EventGoToFriends += GameCenterControl.Instance.ShowFriends;
 			if (_worldMapController != null)
 			{
 				_worldMapUIController.EventOnGoToWaypoint += _worldMapController.FocusOnWaypoint;
@@ -1033,6 +1044,10 @@ public class GameManager : MonoBehaviour
 				&& _worldMapUIController.OptionsController.gameObject.active)
 			{
 				_worldMapUIController.OptionsController.BackKey();
+			}
+			else if (_welcomeBackController != null && _welcomeBackController.IsShown)
+			{
+				_welcomeBackController.OnCloseTap();
 			}
 			else
 			{
