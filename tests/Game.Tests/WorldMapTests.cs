@@ -122,15 +122,6 @@ public class WorldMapTests
 			game.Run("tap Options/ButtonOk", "wait 0.5");
 			Assert.DoesNotContain("Options/TabSettings", game.Screen());
 
-<<<<<<< ours
-			// the daily bonus and achievements buttons: the map asks for their screens
-			WorldMapUIController hud = GameObject.Find("WorldMapUIController").GetComponent<WorldMapUIController>();
-			int asked = 0;
-			hud.EventGoToDailyBonus += delegate { asked++; };
-			hud.EventGoToAchievements += delegate { asked++; };
-			game.Run("tap WorldMapUIController/AnchorLeft/ButtonDailyBonus", "tap WorldMapUIController/AnchorLeft/ButtonAchievements");
-			Assert.Equal(2, asked);
-=======
 			// the platform's achievements and friends screens; the act-level button is not the daily bonus
 			ServiceLog.Clear();
 			game.Run("tap WorldMapUIController/AnchorLeft/ButtonAchievements", "tap WorldMapUIController/AnchorRight/ButtonFriends",
@@ -154,7 +145,6 @@ public class WorldMapTests
 			game.Run("tap WorldMapUIController/AnchorRight/Badge1/BadgeNewItem(Clone)", "wait 1");
 			Assert.Equal(GameManager.State.STORE, game.State);
 			Assert.Contains("LblName: \"Trident\"", game.Screen());
->>>>>>> theirs
 		}
 	}
 }

@@ -36,6 +36,11 @@ public class WelcomeBackController : MonoBehaviour
 	private DailyBonusCardController[] _cards = new DailyBonusCardController[0];
 	private bool _bannerInitialized = false;
 
+	public bool IsShown
+	{
+		get { return _screen != null && _screen.activeSelf; }
+	}
+
 	void Start()
 	{
 		if (_banner != null)
