@@ -176,6 +176,29 @@ public class BootTests
 		}
 	}
 
+	// The cancel button is gone once the version request is over: the update question stays and its answer leads on.
+	[Fact]
+	public void AnUpdateQuestionCantBeCancelledAwayAndLaterPlaysOnWithTheBundleVersionLogged()
+	{
+		string server = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(server);
+		File.WriteAllText(Path.Combine(server, "version_" + AppManager.BUILD_ID), "version=9.0\nbundles=1\n");
+		ServiceLog.Clear();
+		using (TestGame game = new TestGame(new Uri(server).AbsoluteUri, false))
+		{
+			game.Run("wait 0.5", "tap DownloadController/ButtonCancel", "wait 0.5");
+			Assert.Contains("Popup(Clone)/Title: \"Update available\"", game.Screen());
+			game.Run("tap Popup(Clone)/ButtonTwo", "wait 0.5", "tap Popup(Clone)/ButtonTwo", "wait 2");
+			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+			Assert.Empty(EngineHost.OpenedUrls);
+		}
+		Directory.Delete(server, true);
+		foreach (ServiceCall call in ServiceLog.Calls)
+			if (call.Service == "Flurry" && call.Parameters[0] == "Checking_Version_Screen")
+				Assert.Equal("1", call.Parameters[Array.IndexOf(call.Parameters, "Next Data bundle version") + 1]);
+		Assert.True(Logged("Checking_Version_Screen"));
+	}
+
 	static bool Logged(string eventName)
 	{
 		return Count(eventName) > 0;

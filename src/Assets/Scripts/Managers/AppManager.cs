@@ -257,7 +257,13 @@ public class AppManager : MonoBehaviour
 				else
 				{
 					versionInfo = ParseVersionFile(www.text);
+					versionInfo.TryGetValue(BUNDLES_KEY, out _latestAssetBundlesId);
 				}
+			}
+			// the request is over: the boot screen no longer offers to cancel it
+			if (CheckingVersion != null)
+			{
+				CheckingVersion();
 			}
 		}
 
@@ -283,12 +289,6 @@ public class AppManager : MonoBehaviour
 
 		if (versionInfo != null)
 		{
-			string value;
-			if (versionInfo.TryGetValue(BUNDLES_KEY, out value))
-			{
-				_latestAssetBundlesId = value;
-			}
-
 			string latestVersion;
 			string requiredVersion;
 			string updateUrl;

@@ -225,10 +225,7 @@ public class DownloadController : MonoBehaviour
 		_text.Text = "";
         _desc.Text = "";
 
-		if (AppManager.Instance.CanCancelDownload)
-		{
-		    _cancelButton.Hide(false);
-		}
+		_cancelButton.Hide(!AppManager.Instance.CanCancelDownload);
 	}
 
 	private void MissingFiles()
