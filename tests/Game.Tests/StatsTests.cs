@@ -6,7 +6,7 @@ public class StatsTests
 {
 	const string Slot0 = "StatsController/PerkSlots/Slot0/Button";
 	const string Slot2 = "StatsController/PerkSlots/Slot2/Button";
-	const string LeechCard = "PerksOverlay(Clone)/PerkList/PerkCard(Clone)[perkLeech]";
+	const string LeechCard = "PerksOverlay(Clone)/PerkList/PerkCard(Clone)[Leech]";
 	const string OverlaySlot0 = "PerksOverlay(Clone)/SlotGroup/Slot0/Frame/Button";
 
 	static void GoToStats(TestGame game)
@@ -67,7 +67,7 @@ public class StatsTests
 			GoToStats(game);
 			game.Run("tap " + Slot0, "wait 0.5", "tap " + LeechCard, "tap " + OverlaySlot0, "tap PerksOverlay(Clone)/ButtonBack");
 			Assert.Equal(PerkSlotType.leech, Profile.PlayerPerks.PerkSlot[0]);
-			Assert.Contains("StatsController/PerkSlots/Slot0/Name: \"perkLeech\"", game.Screen());
+			Assert.Contains("StatsController/PerkSlots/Slot0/Name: \"Leech\"", game.Screen());
 
 			game.Run("tap StatsController/ButtonBack", "wait 1", "touch", "wait 1",
 				"tap UICamera/FlagBattle(Clone)[Battle1]", "wait 1", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 2");
@@ -95,7 +95,7 @@ public class StatsTests
 			game.Run("tap PopupPurchase(Clone)/ButtonTwo", "wait 0.5");
 			Assert.Equal(PerkSlotType.locked, Profile.PlayerPerks.PerkSlot[2]);
 			Assert.Equal(hc, Profile.CurrentHardCurrency);
-			Assert.Contains("StatsController/PerkSlots/Slot2/Name: \"perkLocked\"", game.Screen());
+			Assert.Contains("StatsController/PerkSlots/Slot2/Name: \"Locked\"", game.Screen());
 		}
 	}
 
@@ -122,8 +122,8 @@ public class StatsTests
 			Assert.Equal(PerkSlotType.none, Profile.PlayerPerks.PerkSlot[2]);
 			GoToStats(game);
 			string screen = game.Screen();
-			Assert.Contains("StatsController/PerkSlots/Slot0/Name: \"perkLeech\"", screen);
-			Assert.Contains("StatsController/PerkSlots/Slot2/Name: \"perkEmpty\"", screen);
+			Assert.Contains("StatsController/PerkSlots/Slot0/Name: \"Leech\"", screen);
+			Assert.Contains("StatsController/PerkSlots/Slot2/Name: \"Empty\"", screen);
 		}
 	}
 }
