@@ -188,6 +188,22 @@ public class WelcomeBackTests
 		}
 	}
 
+	// An item-visibility event hides its item's card; the store opens with the others.
+	[Fact]
+	public void AnOpenVisibilityEventHidesItsItemInTheStore()
+	{
+		string events = "ITEM_VISIBILITY,noPugio," + Date(DateTime.UtcNow.AddHours(-1)) + "," + Date(DateTime.UtcNow.AddHours(1)) + ",WeaponPugio,Store,false\n";
+		using (ServedGame served = new ServedGame(events))
+		{
+			TestGame game = served.Game;
+			game.Run("touch", "tap WorldMapUIController/AnchorRight/ButtonStore", "wait 1", "tap StoreMain/Filter/Tabs/Weapon/ButtonTab", "wait 4.5");
+			Assert.Equal(GameManager.State.STORE, game.State);
+			Assert.Contains("StoreMain/Filter/LblCategory: \"Weapons\"", game.Screen());
+			Assert.Contains("StoreMain/List/Item1/LblName: \"Spatha\"", game.Screen());
+			Assert.DoesNotContain("Pugio", game.Screen());
+		}
+	}
+
 	// The message's banner, once its image is loaded, opens the store on the message's category.
 	[Fact]
 	public void TheBannerOpensTheStoreOnTheMessagesCategory()

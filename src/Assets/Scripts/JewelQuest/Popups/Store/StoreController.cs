@@ -620,7 +620,7 @@ public class StoreController : MonoBehaviour
 		{
 			foreach(var storeData in database)
 			{
-				if(item.ItemId == storeData.ItemData.Id && storeData.Id == item.StoreDataId)
+				if(storeData.ItemData != null && item.ItemId == storeData.ItemData.Id && storeData.Id == item.StoreDataId)
 				{
 					storeData.VisibleOnStore = item.Visible;
 				}
