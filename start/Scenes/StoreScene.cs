@@ -38,6 +38,7 @@ public static partial class Scenes
 		Button(main, "ButtonStats", new Vector3(-1f, 0.9f, 0f), store, "PlayerStats");
 		Button(main, "ButtonAddSC", new Vector3(0.55f, 0.9f, 0f), store, "OnAddSCDown");
 		Button(main, "ButtonAddHC", new Vector3(0.95f, 0.9f, 0f), store, "OnAddHCDown");
+		Button(main, "ButtonOffers", new Vector3(-0.6f, 0.9f, 0f), store, "ShowOffers");
 		store._leftArrow = Sprite<PackedSprite>(main, "ArrowLeft", new Vector3(-1.3f, 0f, 0f)).gameObject;
 		store._righArrow = Sprite<PackedSprite>(main, "ArrowRight", new Vector3(1.3f, 0f, 0f)).gameObject;
 		store._inputBlocker = Collider(Child(main, "InputBlocker", new Vector3(0f, 0f, -1f)), 4f);

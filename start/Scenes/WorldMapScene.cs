@@ -86,6 +86,8 @@ public static partial class Scenes
 		Button(right, "ButtonAddHC", new Vector3(0f, 0.4f, 0f), hud, "OnAddHCDown");
 		Button(right, "ButtonAddSC", new Vector3(0f, 0.2f, 0f), hud, "OnAddSCDown");
 		c._friendsBtn = Button(right, "ButtonFriends", new Vector3(0f, 0f, 0f), hud, "OnFriendsDown").gameObject;
+		Button(right, "ButtonOffers", new Vector3(0f, -0.2f, 0f), hud, "TapJoyShowOffers");
+		Button(right, "ButtonMoreGames", new Vector3(0f, -0.4f, 0f), hud, "PlayHavenMoreGames");
 		c._statsPointsAvaliable = new GameObject[] { Sprite<SimpleSprite>(left, "StatPointsBadge", new Vector3(0.05f, 0.45f, -0.1f)).gameObject };
 
 		// the store badges (gift, new sale, new item) go on these anchors when there is one to show

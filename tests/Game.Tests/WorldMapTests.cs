@@ -131,4 +131,19 @@ public class WorldMapTests
 			Assert.Equal(2, asked);
 		}
 	}
+
+	// The map's offer wall and more games buttons and the store's offer wall button reach the ad services.
+	[Fact]
+	public void TheMapsAndTheStoresOfferButtonsReachTheOfferWallAndMoreGames()
+	{
+		using (TestGame game = TestGame.OnMap())
+		{
+			ServiceLog.Clear();
+			game.Run("tap WorldMapUIController/AnchorRight/ButtonOffers", "wait 2", "tap WorldMapUIController/AnchorRight/ButtonMoreGames", "wait 0.5",
+				"tap WorldMapUIController/AnchorRight/ButtonStore", "wait 1", "tap StoreMain/Filter/ButtonFilterBg", "wait 1", "tap StoreMain/ButtonOffers");
+			Assert.Equal(2, ServiceLog.Calls.FindAll(c => c.Call == "ShowOffers").Count);
+			Assert.Contains(ServiceLog.Calls, c => c.Call == "ShowFeaturedApp");
+			Assert.Contains(ServiceLog.Calls, c => c.Call == "Show" && c.Parameters[0] == "more_games");
+		}
+	}
 }
