@@ -2,6 +2,7 @@
 // chance, restart and surrender from the pause overlay, its mini store, the back key, the result saved. Each test reaches the first battle (Varro) from the map as
 // FightTests does; the win is TestGame.WinFight's.
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -62,6 +63,21 @@ public class FightEndTests
 			Assert.Equal(sc + scShown, Profile.CurrentSoftCurrency);
 			Assert.Contains(VictoryWindow + "AnchoRight/coinLabel: \"" + Profile.CurrentSoftCurrency + "\"", screen);
 			Assert.Contains(VictoryWindow + "iconXP/XPAmountLabel: \"" + Profile.CurrentXp + "/300 XP\"", screen);
+		}
+	}
+
+	// A battle's first win shows its ad placements whose conditions hold: no perk in a slot, no perfect break, no equipment bought.
+	[Fact]
+	public void ABattlesFirstWinShowsItsAdPlacements()
+	{
+		ServiceLog.Clear();
+		using (TestGame game = WinFirstFight())
+		{
+			List<string> shown = ServiceLog.Calls.FindAll(c => c.Call == "Show").ConvertAll(c => c.Parameters[0]);
+			Assert.Contains("battle_completed_1", shown);
+			Assert.Contains("no_trinkets_battle_1", shown);
+			Assert.Contains("no_glorious_strike_battle_1", shown);
+			Assert.Contains("no_equippment_battle_1", shown);
 		}
 	}
 

@@ -122,6 +122,8 @@ public class GameManager : MonoBehaviour
 	private bool _lifeRestoredWithTutorialPotion = false;
 
 	private bool _launchAdsShown = false;
+	private int _sessionVictories = 0;
+	private int _tutorialDefeats = 0;
 	private bool _welcomeBackDownloaded = false;
 	private bool _rateMeRequestPending = false;
 	private bool _reviewAppOpened = false;
@@ -981,6 +983,7 @@ public class GameManager : MonoBehaviour
 
 	private void OnCombatEnd(WorldMapActData.CombatData.EventMasteryLevel mastery, bool victory)
 	{
+		ShowCombatEndAds(victory);
 		if (victory)
 		{
 			WorldMapManager.Instance.PlayerVictory(mastery);
@@ -1193,6 +1196,66 @@ public class GameManager : MonoBehaviour
 			return;
 		}
 		Debug.Log("GameManager: gWallet notifications " + type);
+	}
+
+	// the ad placements of the fight just played: tutorial defeats, wins this session, and on a battle's first win its own ones
+	private void ShowCombatEndAds(bool victory)
+	{
+		PlayHavenManagerWrapper ads = PlayHavenManagerWrapper.Instance;
+		if (ads == null)
+		{
+			return;
+		}
+		if (!victory)
+		{
+			if (IsTutorialCombat(WorldMapManager.Instance.GetCombatData()) && ++_tutorialDefeats == ads.DefeatsInTutorialToShow)
+			{
+				ads.ShowOnTutorialDefeats(false);
+			}
+			return;
+		}
+
+		_sessionVictories++;
+		if (_sessionVictories == ads.VictoriesPerSession5)
+		{
+			ads.ShowOnBattles5(false);
+		}
+		else if (_sessionVictories == ads.VictoriesPerSession10)
+		{
+			ads.ShowOnBattles10(false);
+		}
+		else if (_sessionVictories == ads.VictoriesPerSession20)
+		{
+			ads.ShowOnBattles20(false);
+		}
+		else if (_sessionVictories == ads.VictoriesPerSession30)
+		{
+			ads.ShowOnBattles30(false);
+		}
+
+		WorldMapBattleEventData battle = WorldMapManager.Instance.CurrentEventData as WorldMapBattleEventData;
+		WorldMapEvent mapEvent;
+		if (battle == null || !WorldMapManager.Instance.EventsList.TryGetValue(battle.Id, out mapEvent)
+			|| mapEvent.State == WorldMapEventData.WorldMapEventState.Completed)
+		{
+			return;
+		}
+		int number = battle.GeneralNumber;
+		PlayerConfig.PlayerStats stats = _playerProfile.PlayerConfig.Stats;
+		ads.ShowBattleCompleted(number, false);
+		ads.ShowPlayerHealthAfterBattle(number, stats.CurrentHp / stats.TotalHp, false);
+		if (Array.TrueForAll(_playerProfile.PlayerPerks.PerkSlot, slot => slot == PerkSlotType.none || slot == PerkSlotType.locked))
+		{
+			ads.ShowOnNotUsedPerks(number, false);
+		}
+		if (_combatController != null && _combatController.GetNumberOfPerfectBreak == 0)
+		{
+			ads.ShowOnNoPerfectBreak(number, false);
+		}
+		if (!ads.HadBoughtEquipment())
+		{
+			ads.ShowOnNoEquipmentBought(number, false);
+		}
 	}
 
 	// after a win over the rate-me enemy, or after the retrigger count of wins, the review request shows on the map
