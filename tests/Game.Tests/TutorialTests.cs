@@ -63,6 +63,9 @@ public class TutorialTests
 				WorldMapManager.Instance.PlayerVictory(WorldMapActData.CombatData.EventMasteryLevel.LevelTwo);
 		}
 		LoadTutorialFlags(game, true, combatBeforeStore, store, flag);
+		// through the map's tutorials, the map shows the server's message first: its button closes it (and the battle's panel)
+		if (store && flag)
+			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 0.5");
 		Profile.AddPointsAttack(85);
 		return game;
 	}
@@ -244,6 +247,7 @@ public class TutorialTests
 	{
 		using (TestGame game = PlayerWhoWon(true, true, true, "Battle1", "Battle2", "Comic1", "Boss1"))
 		{
+			game.Run("tap UICamera/FlagBattle(Clone)[Battle3]", "wait 1");
 			Fight(game, "InfoBattle", "TutorialParry1(Clone)/tutorialText: \"Strike back when he attacks. Tap to continue.\"");
 			game.Run("wait 1.2", "touch");
 			// a blow from the left is parried by a swipe to the left, one from above by a swipe up (the tutorial's filter: up-right)

@@ -788,6 +788,7 @@ public class GameManager : MonoBehaviour
 				OnShowWelcomeScreen();
 			}
 		}
+		ShowTimedMessages();
 
 		if (!_launchAdsShown && PlayHavenManagerWrapper.Instance != null)
 		{
@@ -1196,6 +1197,24 @@ public class GameManager : MonoBehaviour
 			return;
 		}
 		Debug.Log("GameManager: gWallet notifications " + type);
+	}
+
+	// the server's open messages, each once, in the game's popup, once the player is through the map's tutorials (flag and store)
+	private void ShowTimedMessages()
+	{
+		if (PopupManager.Instance == null || (_tutorialManager != null
+			&& (!_tutorialManager.FinishedFlagTutorial || !_tutorialManager.FinishedStoreTutorial)))
+		{
+			return;
+		}
+		foreach (TimedMessage message in _timedEventManager.GetValidMessages())
+		{
+			if (!_timedEventManager.MessageWasDisplayed(message.Id))
+			{
+				_timedEventManager.MarkMessageAsDisplayed(message.Id);
+				PopupManager.Instance.ShowSimplePopup(LocaleManager.GetString("popupMessageTitle"), message.Message, PopupManager.PopupType.Small);
+			}
+		}
 	}
 
 	// the ad placements of the fight just played: tutorial defeats, wins this session, and on a battle's first win its own ones
