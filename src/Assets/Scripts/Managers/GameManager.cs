@@ -1199,7 +1199,8 @@ public class GameManager : MonoBehaviour
 		Debug.Log("GameManager: gWallet notifications " + type);
 	}
 
-	// the server's open messages, each once, in the game's popup, once the player is through the map's tutorials (flag and store)
+	// the server's open messages, each once and one a visit (popups of one title show one at a time), in the game's popup, once the
+	// player is through the map's tutorials (flag and store)
 	private void ShowTimedMessages()
 	{
 		if (PopupManager.Instance == null || (_tutorialManager != null
@@ -1213,6 +1214,7 @@ public class GameManager : MonoBehaviour
 			{
 				_timedEventManager.MarkMessageAsDisplayed(message.Id);
 				PopupManager.Instance.ShowSimplePopup(LocaleManager.GetString("popupMessageTitle"), message.Message, PopupManager.PopupType.Small);
+				return;
 			}
 		}
 	}
