@@ -122,6 +122,8 @@ public class GameManager : MonoBehaviour
 	private bool _lifeRestoredWithTutorialPotion = false;
 
 	private bool _launchAdsShown = false;
+	private int _sessionVictories = 0;
+	private int _tutorialDefeats = 0;
 	private bool _welcomeBackDownloaded = false;
 	private bool _rateMeRequestPending = false;
 	private bool _reviewAppOpened = false;
@@ -797,6 +799,7 @@ public class GameManager : MonoBehaviour
 				OnShowWelcomeScreen();
 			}
 		}
+		ShowTimedMessages();
 
 		if (!_launchAdsShown && PlayHavenManagerWrapper.Instance != null)
 		{
@@ -992,6 +995,7 @@ public class GameManager : MonoBehaviour
 
 	private void OnCombatEnd(WorldMapActData.CombatData.EventMasteryLevel mastery, bool victory)
 	{
+		ShowCombatEndAds(victory);
 		if (victory)
 		{
 			WorldMapManager.Instance.PlayerVictory(mastery);
@@ -1208,6 +1212,86 @@ public class GameManager : MonoBehaviour
 			return;
 		}
 		Debug.Log("GameManager: gWallet notifications " + type);
+	}
+
+	// the server's open messages, each once and one a visit (popups of one title show one at a time), in the game's popup, once the
+	// player is through the map's tutorials (flag and store)
+	private void ShowTimedMessages()
+	{
+		if (PopupManager.Instance == null || (_tutorialManager != null
+			&& (!_tutorialManager.FinishedFlagTutorial || !_tutorialManager.FinishedStoreTutorial)))
+		{
+			return;
+		}
+		foreach (TimedMessage message in _timedEventManager.GetValidMessages())
+		{
+			if (!_timedEventManager.MessageWasDisplayed(message.Id))
+			{
+				_timedEventManager.MarkMessageAsDisplayed(message.Id);
+				PopupManager.Instance.ShowSimplePopup(LocaleManager.GetString("popupMessageTitle"), message.Message, PopupManager.PopupType.Small);
+				return;
+			}
+		}
+	}
+
+	// the ad placements of the fight just played: tutorial defeats, wins this session, and on a battle's first win its own ones
+	private void ShowCombatEndAds(bool victory)
+	{
+		PlayHavenManagerWrapper ads = PlayHavenManagerWrapper.Instance;
+		if (ads == null)
+		{
+			return;
+		}
+		if (!victory)
+		{
+			if (IsTutorialCombat(WorldMapManager.Instance.GetCombatData()) && ++_tutorialDefeats == ads.DefeatsInTutorialToShow)
+			{
+				ads.ShowOnTutorialDefeats(false);
+			}
+			return;
+		}
+
+		_sessionVictories++;
+		if (_sessionVictories == ads.VictoriesPerSession5)
+		{
+			ads.ShowOnBattles5(false);
+		}
+		else if (_sessionVictories == ads.VictoriesPerSession10)
+		{
+			ads.ShowOnBattles10(false);
+		}
+		else if (_sessionVictories == ads.VictoriesPerSession20)
+		{
+			ads.ShowOnBattles20(false);
+		}
+		else if (_sessionVictories == ads.VictoriesPerSession30)
+		{
+			ads.ShowOnBattles30(false);
+		}
+
+		WorldMapBattleEventData battle = WorldMapManager.Instance.CurrentEventData as WorldMapBattleEventData;
+		WorldMapEvent mapEvent;
+		if (battle == null || !WorldMapManager.Instance.EventsList.TryGetValue(battle.Id, out mapEvent)
+			|| mapEvent.State == WorldMapEventData.WorldMapEventState.Completed)
+		{
+			return;
+		}
+		int number = battle.GeneralNumber;
+		PlayerConfig.PlayerStats stats = _playerProfile.PlayerConfig.Stats;
+		ads.ShowBattleCompleted(number, false);
+		ads.ShowPlayerHealthAfterBattle(number, stats.CurrentHp / stats.TotalHp, false);
+		if (Array.TrueForAll(_playerProfile.PlayerPerks.PerkSlot, slot => slot == PerkSlotType.none || slot == PerkSlotType.locked))
+		{
+			ads.ShowOnNotUsedPerks(number, false);
+		}
+		if (_combatController != null && _combatController.GetNumberOfPerfectBreak == 0)
+		{
+			ads.ShowOnNoPerfectBreak(number, false);
+		}
+		if (!ads.HadBoughtEquipment())
+		{
+			ads.ShowOnNoEquipmentBought(number, false);
+		}
 	}
 
 	// after a win over the rate-me enemy, or after the retrigger count of wins, the review request shows on the map
