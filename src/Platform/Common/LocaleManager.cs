@@ -89,7 +89,7 @@ public static class LocaleManager
 	{
 		if(string.IsNullOrEmpty(id))
 		{
-			return string.Empty;
+			return id;
 		}
 		
 		if(!Initialized)
@@ -145,7 +145,7 @@ public static class LocaleManager
 	// turns the escapes \n, \t and \\ into their characters
 	private static string Unescape(string text)
 	{
-		if(text.IndexOf('\\') < 0)
+		if(text == null || text.IndexOf('\\') < 0)
 		{
 			return text;
 		}
