@@ -356,6 +356,8 @@ public class FightTests
 			Assert.Same(Enemy.StateVulnerable, EnemyState());
 			Assert.False(Enemy.IsOpenForPerfectBreak);
 			Assert.Equal(90f, Math.Abs(Player.PlayerDegAngle - angle));
+			// the camera turns with him
+			Assert.Equal(90f, Math.Abs(Player.CurrentPerfectBreakAngle()));
 			game.Run("wait 1");
 			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
 			Assert.Equal(hp - stats.CurrentAttackPower * stats.CriticalAttackPowerFactor, Enemy.CurrentHitPoints);
