@@ -247,6 +247,8 @@ public class FightTests
 		{
 			potion = Resources.Load<ItemPotion>("PotionHealth");
 			profile.AddRewardItem(potion);
+			profile.AddRewardItem(Resources.Load<ItemPotion>("PotionAttack"));
+			profile.AddRewardItem(Resources.Load<ItemPotion>("PotionStamina"));
 		}))
 		{
 			Assert.Equal(1, profile().PlayerInventory[potion.Id].Amount);
@@ -260,6 +262,11 @@ public class FightTests
 			Assert.Equal(stats.TotalHp * potion.Benefit, stats.CurrentHp);
 			Assert.Null(profile().PlayerInventory[potion.Id]);
 			Assert.Contains("UICamera/Feedback/HealthPotion: \"Health potion\"", game.Screen());
+			// the rage potion strengthens the hits, the stamina potion makes the blocks cost less
+			game.Run("wait 1", "tap UICamera/HUD/ButtonPotions", "wait 0.5", "tap UICamera/HUD/PotionMenu/PotionAttack");
+			game.Run("wait 1", "tap UICamera/HUD/ButtonPotions", "wait 0.5", "tap UICamera/HUD/PotionMenu/PotionStamina");
+			Assert.True(stats.CurrentAttackPower > stats.TotalAttackPower);
+			Assert.True(stats.StaminaDrainBuff > 1f);
 		}
 	}
 
