@@ -282,6 +282,28 @@ public static partial class Scenes
 		prepare._lifeBarsButton = HudButton(go, "LifeBars", 4f, 1f, out sprite);
 		prepare._potionsLabel = FightLabel(go, "Potions", "");
 		prepare._showDelay = 0.5f;
+
+		// the enemy's name, rank and threat; the upgrade the store suggests against him: its button and the store card it slides out
+		EnemyInfoUI info = FightChild(go, "EnemyInfo", 4f * Unit, 4f * Unit).AddComponent<EnemyInfoUI>();
+		info._threat = Asset<ThreatLevelData>("ThreatLevels");
+		info._lblEnemyName = FightLabel(info.gameObject, "Name", "");
+		info._lblEnemyRank = FightLabel(info.gameObject, "Rank", "");
+		info._lblEnemyThreat = FightLabel(info.gameObject, "Threat", "");
+		prepare._enemyInfo = info;
+		UpgradeButtonController upgrade = HudButton(go, "Upgrade", -4f, 1f, out sprite, "Armor", "Helmet", "Shield", "Weapon").gameObject.AddComponent<UpgradeButtonController>();
+		upgrade._buttonIcon = sprite;
+		upgrade._skullImage = FightSprite(upgrade.gameObject, "Skull");
+		upgrade._skullText = FightLabel(upgrade.gameObject, "Warning", "");
+		upgrade._upgradeInfoText = FightLabel(upgrade.gameObject, "Description", "");
+		upgrade._lblItemType = FightLabel(upgrade.gameObject, "ItemType", "");
+		prepare._upgradeButton = upgrade;
+		// the card rests beside the button, behind the screen's controls, until the button slides it out
+		GameObject card = (GameObject)Object.Instantiate(Asset<GameObject>(Prefabs.ItemCard));
+		card.transform.parent = FightChild(go, "StoreCard", -2f * Unit, 1f * Unit, 0.5f).transform;
+		card.transform.localPosition = Vector3.zero;
+		prepare._storeCard = card.GetComponent<ItemCardController>();
+		prepare._showCardAnim = prepare._hideCardAnim = Asset<AnimationClip>("UI_TextFeedback");
+		card.AddComponent<Animation>().AddClip(prepare._showCardAnim, prepare._showCardAnim.name);
 		return prepare;
 	}
 

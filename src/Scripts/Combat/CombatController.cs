@@ -777,6 +777,10 @@ public class CombatController : MonoBehaviour {
 		yield return new WaitForSeconds(showDelay);		
 		_combatPrepareController.Show(_cinematicsSkiped);
 		_combatPrepareController.SetUpgradeButtonPositions(_playerController.ModelSpawner);
+		if (!_firstPlay)
+		{
+			_perkController.ShowPerkSlots();
+		}
 
         _guiController.SetPotionButtonVisible(ItemPotion.PotionType.Health, true);
         _guiController.SetPotionButtonVisible(ItemPotion.PotionType.AttackPowerBuff, true);

@@ -381,6 +381,11 @@ public class CombatPrepareController : MonoBehaviour
 		{
 			_upgradeButton.gameObject.SetActiveRecursively(active);
 		}
+		// the card shows and hides with its button
+		if (_storeCard != null)
+		{
+			_storeCard.gameObject.active = active;
+		}
 	}
 
 	private static void ShowButton(UIButton button, bool show)

@@ -103,6 +103,9 @@ public class PerkController : MonoBehaviour
         if (_perksOverlayController != null) {
             _perksOverlayController.ShowPerkSlotGroup();
         }
+        foreach (var perkFrameController in _perkCombatPrepareSlots) {
+            perkFrameController.gameObject.SetActiveRecursively(true);
+        }
     }
     
     private void OnDestroy()
