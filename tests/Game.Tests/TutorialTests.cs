@@ -155,6 +155,8 @@ public class TutorialTests
 	{
 		using (TestGame game = PlayerWhoWon(false, false, false, "Battle1"))
 		{
+			Profile.PlayerPerks.PerkSlot[0] = PerkSlotType.leech;
+			PerksSet perks = Resources.Load<PerksSet>("PerksSet");
 			Fight(game, "InfoBattle", "TutorialDodge1(Clone)/tutorialText: \"Your enemy is quick. Tap to continue.\"");
 			game.Run("wait 1.2", "touch");
 			HeldWith(game, "TutorialDodge2(Clone)/tutorialText: \"Tap the left dodge!\"");
@@ -164,9 +166,12 @@ public class TutorialTests
 			game.Run("tap UICamera/HUD/ButtonRight");
 			Assert.False(CombatPaused);
 			HeldWith(game, "TutorialDodge4(Clone)/tutorialText: \"He is open: swipe to attack!\"");
+			Assert.False(perks.PerkLeech.Enabled);
 			game.Run("swipe left");
 			Assert.False(CombatPaused);
 			Assert.DoesNotContain("Tutorial", game.Screen());
+			// the perk acts once the tutorial is over
+			Assert.True(perks.PerkLeech.Enabled);
 			// the victory records it: back on the map the store tutorial begins
 			WinTheFight(game);
 			Assert.False(Tutorial.FirstPlay);

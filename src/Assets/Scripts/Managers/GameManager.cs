@@ -829,7 +829,7 @@ public class GameManager : MonoBehaviour
 			secondTutorialFirstTime = _tutorialManager.SecondTutorialFirstTime;
 			finishedStoreTutorial = _tutorialManager.FinishedStoreTutorial;
 		}
-		_combatController.Init(_playerProfile, combatData, firstPlay, secondTutorialFirstTime, finishedStoreTutorial, IsTutorialCombat(combatData));
+		_combatController.Init(_playerProfile, combatData, firstPlay, secondTutorialFirstTime, finishedStoreTutorial, false);
 	}
 
 	private void SetUpStore()
@@ -909,22 +909,6 @@ public class GameManager : MonoBehaviour
 		return controller;
 	}
 
-	private bool IsTutorialCombat(WorldMapActData.CombatData combatData)
-	{
-		if (_tutorialManager == null || !_tutorialManager._enableTutorial || _tutorialManager.TutorialData == null
-			|| _tutorialManager.TutorialData.Combat == null || combatData == null || combatData.EnemyData == null)
-		{
-			return false;
-		}
-		foreach (TutorialData.CombatTutorialData tutorialCombat in _tutorialManager.TutorialData.Combat)
-		{
-			if (tutorialCombat != null && tutorialCombat.EnemyID == combatData.EnemyData.Id)
-			{
-				return true;
-			}
-		}
-		return false;
-	}
 	#endregion
 
 	#region Screen events
