@@ -246,6 +246,8 @@ public class FightTests
 		{
 			potion = Resources.Load<ItemPotion>("PotionHealth");
 			profile.AddRewardItem(potion);
+			profile.AddRewardItem(Resources.Load<ItemPotion>("PotionAttack"));
+			profile.AddRewardItem(Resources.Load<ItemPotion>("PotionStamina"));
 		}))
 		{
 			Assert.Equal(1, profile().PlayerInventory[potion.Id].Amount);
@@ -259,6 +261,47 @@ public class FightTests
 			Assert.Equal(stats.TotalHp * potion.Benefit, stats.CurrentHp);
 			Assert.Null(profile().PlayerInventory[potion.Id]);
 			Assert.Contains("UICamera/Feedback/HealthPotion: \"Health potion\"", game.Screen());
+			// the rage potion strengthens the hits, the stamina potion makes the blocks cost less
+			game.Run("wait 1", "tap UICamera/HUD/ButtonPotions", "wait 0.5", "tap UICamera/HUD/PotionMenu/PotionAttack");
+			game.Run("wait 1", "tap UICamera/HUD/ButtonPotions", "wait 0.5", "tap UICamera/HUD/PotionMenu/PotionStamina");
+			Assert.True(stats.CurrentAttackPower > stats.TotalAttackPower);
+			Assert.True(stats.StaminaDrainBuff > 1f);
+		}
+	}
+
+	// After the first victory (the shield's tutorial played) the prepare screen tells who the enemy is and offers the store's upgrade
+	// against him (a weapon better than the player's own, its card sliding out of the button), and the perk slots, which open the perks
+	// overlay; Fight takes them away.
+	[Fact]
+	public void ThePrepareScreenOffersAnUpgradeAndThePerkSlots()
+	{
+		using (TestGame game = new TestGame(true))
+		{
+			game.Run("wait 3", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 4", "tap UICamera/CombatPrepare/Fight", "wait 3", "touch", "wait 4");
+			game.Run("hold UICamera/HUD/ButtonShield", "wait 0.2", "release UICamera/HUD/ButtonShield", "wait 6.2", "touch", "wait 0.5");
+			profile().AddPointsAttack(85);
+			for (int i = 0; i < 30 && Enemy.CurrentHitPoints > 0; i++)
+				game.Run("swipe right", "wait 0.3");
+			game.Until(() => game.Screen().Contains(VictoryWindow + "AnchoRight/buttonBack\n"), 20f);
+			game.Run("wait 2");
+			game.BackToMap();
+			profile().AddRewardItem(Resources.Load<ItemData>("WeaponDuellator"));
+			game.Run("tap WorldMapController/InfoBattle(Clone)/ButtonFight");
+			string prepare = "UICamera/CombatPrepare/";
+			game.Until(() => game.Screen().Contains(prepare + "PerkSlots/Slot0/Button"), 6f);
+			string screen = game.Screen();
+			Assert.Contains(prepare + "EnemyInfo/Name: \"Crixus\"\n  " + prepare + "EnemyInfo/Rank: \"Tiro\"\n  " + prepare + "EnemyInfo/Threat: \"Dangerous\"", screen);
+			Assert.Contains(prepare + "Upgrade/ItemType: \"Upgrade your weapon\"", screen);
+			Assert.Contains(prepare + "StoreCard/ItemCard(Clone)/LblName: \"Falx\"", screen);
+			Transform card = GameObject.Find(prepare + "StoreCard/ItemCard(Clone)").transform;
+			float x = card.position.x;
+			game.Run("tap " + prepare + "Upgrade", "wait 1");
+			Assert.True(card.position.x > x);
+			game.Run("touch", "wait 1", "tap " + prepare + "PerkSlots/Slot0/Button", "wait 0.5");
+			Assert.Equal(x, card.position.x);
+			Assert.Contains("PerksOverlay(Clone)/Title: \"Perks\"", game.Screen());
+			game.Run("tap PerksOverlay(Clone)/ButtonBack", "wait 0.5", "tap " + prepare + "Fight", "wait 1");
+			Assert.DoesNotContain(prepare, game.Screen());
 		}
 	}
 
@@ -355,6 +398,8 @@ public class FightTests
 			Assert.Same(Enemy.StateVulnerable, EnemyState());
 			Assert.False(Enemy.IsOpenForPerfectBreak);
 			Assert.Equal(90f, Math.Abs(Player.PlayerDegAngle - angle));
+			// the camera turns with him
+			Assert.Equal(90f, Math.Abs(Player.CurrentPerfectBreakAngle()));
 			game.Run("wait 1");
 			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
 			Assert.Equal(hp - stats.CurrentAttackPower * stats.CriticalAttackPowerFactor, Enemy.CurrentHitPoints);
