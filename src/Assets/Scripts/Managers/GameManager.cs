@@ -923,6 +923,22 @@ public class GameManager : MonoBehaviour
 		return controller;
 	}
 
+	private bool IsTutorialCombat(WorldMapActData.CombatData combatData)
+	{
+		if (_tutorialManager == null || !_tutorialManager._enableTutorial || _tutorialManager.TutorialData == null
+			|| _tutorialManager.TutorialData.Combat == null || combatData == null || combatData.EnemyData == null)
+		{
+			return false;
+		}
+		foreach (TutorialData.CombatTutorialData tutorialCombat in _tutorialManager.TutorialData.Combat)
+		{
+			if (tutorialCombat != null && tutorialCombat.EnemyID == combatData.EnemyData.Id)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
 	#endregion
 
 	#region Screen events
