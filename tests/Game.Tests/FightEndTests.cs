@@ -135,6 +135,26 @@ public class FightEndTests
 	}
 
 	[Fact]
+	public void RestartFromThePauseReplaysTheFightFromItsIntroWithTheLifeItHadAndAWorkingHud()
+	{
+		using (TestGame game = OnMap())
+		{
+			game.StartFight();
+			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
+			game.Until(() => stats.CurrentHp < stats.TotalHp, 20f);
+			float hp = stats.CurrentHp;
+			game.Run("tap UICamera/HUD/ButtonPause", "wait 0.5", "tap UICamera/PauseOverlay/Restart", "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 1");
+			Assert.Equal("PlayerStateCinematics", Player.GetCurrentStateName());
+			Assert.False(Combat.CombatStarted);
+			Assert.Equal(hp, stats.CurrentHp);
+			game.FightOnPrepareScreen();
+			game.Until(() => game.Screen().Contains("UICamera/HUD/PlayerLife/Value: \"" + hp + "\""), 2f);
+			game.Run("swipe right");
+			Assert.Equal("PlayerStateAttack", Player.GetCurrentStateName());
+		}
+	}
+
+	[Fact]
 	public void SurrenderFromThePauseReturnsToTheMap()
 	{
 		// the first fight, until won, offers to quit the game instead (TutorialManager.FirstPlay): won once, then fought again

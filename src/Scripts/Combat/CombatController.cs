@@ -1199,7 +1199,9 @@ public class CombatController : MonoBehaviour {
 		
 		#region player/enemy properties
 		// Restart player and enemy
+		_playerController.Resume();
 		_playerController.Restart();
+		_enemyController.Resume();
 		_enemyController.Restart();
 		
 		#endregion player/enemy properties
