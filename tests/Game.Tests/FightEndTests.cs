@@ -155,6 +155,26 @@ public class FightEndTests
 	}
 
 	[Fact]
+	public void DoubleRewardDoublesTheXpAndCoinsShownForItsPriceOnce()
+	{
+		using (TestGame game = WinFirstFight())
+		{
+			int xp = Profile.CurrentXp, sc = Profile.CurrentSoftCurrency, hc = Profile.CurrentHardCurrency;
+			int xpShown = SumOfCards(game.Screen(), k => k == RewardCard.RewardCardType.Xp);
+			int scShown = SumOfCards(game.Screen(), k => k == RewardCard.RewardCardType.Sc);
+			game.Run("tap " + VictoryWindow + "DoubleReward/buttonBoost", "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 2");
+			string screen = game.Screen();
+			Assert.Equal(2 * xpShown, SumOfCards(screen, k => k == RewardCard.RewardCardType.Xp));
+			Assert.Equal(2 * scShown, SumOfCards(screen, k => k == RewardCard.RewardCardType.Sc));
+			Assert.Equal(xp + xpShown, Profile.CurrentXp);
+			Assert.Equal(sc + scShown, Profile.CurrentSoftCurrency);
+			Assert.Equal(hc - 3, Profile.CurrentHardCurrency);
+			Assert.Contains(VictoryWindow + "AnchoRight/coinLabel: \"" + Profile.CurrentSoftCurrency + "\"", screen);
+			Assert.DoesNotContain(VictoryWindow + "DoubleReward/buttonBoost\n", screen);
+		}
+	}
+
+	[Fact]
 	public void SurrenderFromThePauseReturnsToTheMap()
 	{
 		// the first fight, until won, offers to quit the game instead (TutorialManager.FirstPlay): won once, then fought again
