@@ -17,7 +17,7 @@ public static partial class Scenes
 		secondChance._secondChanceTimmer = 10f;
 		secondChance._secondChanceOffer = Asset<Offer>("OfferSecondChance");
 		secondChance._secondChanceTitleId = "secondChanceTitle";
-		secondChance._remotePurchaseSuccessfulTitleTextId = "storeRemotePurchaseSuccessfulTitle";
+		secondChance._remotePurchaseSuccessfulTitleTextId = "secondChanceTitle";
 		secondChance._remotePurchaseSuccessfulTextId = "secondChancePurchaseSuccessful";
 		secondChance._remotePurchaseFailTitleTextId = "storeRemotePurchaseFailTitle";
 		secondChance._remotePurchaseFailTextId = "storeRemotePurchaseFail";

@@ -115,6 +115,22 @@ public class FightEndTests
 	}
 
 	[Fact]
+	public void APaidSecondChanceRevivesThePlayerWithFullLife()
+	{
+		using (TestGame game = LoseFight())
+		{
+			AInAppPurchase.PayNextPurchase();
+			game.Run("tap SecondChanceWindow(Clone)/ButtonSecondChance", "wait 1.5");
+			Assert.Contains("PopupSmall(Clone)/Message: \"You are back on your feet!\"", game.Screen());
+			game.Run("tap PopupSmall(Clone)/ButtonOne");
+			game.Until(() => Player.GetCurrentStateName() == "PlayerStateIdle", 10f);
+			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
+			Assert.Equal(stats.TotalHp, stats.CurrentHp);
+			Assert.DoesNotContain("SecondChanceWindow(Clone)", game.Screen());
+		}
+	}
+
+	[Fact]
 	public void RestartFromTheDefeatWindowReplaysTheFightFromItsIntroWithFullLife()
 	{
 		using (TestGame game = LoseFight())

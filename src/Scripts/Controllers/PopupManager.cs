@@ -325,6 +325,9 @@ public class PopupManager : MonoBehaviour
         }
 		
 		PopupControl popupController = (PopupControl)_currentPopup.GetComponent(typeof(PopupControl));
+		// the window on top is no popup: the popup was closed already (a confirmation closes before its handler runs)
+		if (popupController == null)
+			return;
 		if (	popupController.HasTransitionAnimation &&
 				popupController.AnimatedPanels.GetLength(0) > 0)
 		{
