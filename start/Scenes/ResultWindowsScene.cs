@@ -41,6 +41,8 @@ public static partial class Scenes
 		defeat._resultDefeatWindowPrefab = Asset<GameObject>(Prefabs.ResultDefeatWindow);
 		defeat._itemCardPrefab = Asset<GameObject>(Prefabs.ItemCard);
 		defeat._consolationPrizeId = "defeatConsolationPrize";
+		defeat._potionSugestionItemData = Asset<ItemData>("PackHealthPotions");
+		defeat._fallbackSugestionItemData = Asset<ItemData>("TomeStrength");
 	}
 
 	// The effects' motion blur (the perfect break's; a restart resets it): the image effect on the main camera, eased in and out

@@ -109,6 +109,7 @@ public class FightEndTests
 			game.Run("tap SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp");
 			game.Until(() => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
 			Assert.Contains("ResultDefeatWindow(Clone)/AnchorLeft/currency_tab/ConsolationPrizeLabel: \"Consolation prize\"", game.Screen());
+			Assert.Contains("ResultDefeatWindow(Clone)/AnchoRight/PotionAnchor/ItemCard(Clone)/LblName: \"Health Potions x3\"", game.Screen());
 			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/buttonQuitTournament", "wait 1");
 			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
 		}
