@@ -17,7 +17,7 @@ public static partial class Scenes
 		secondChance._secondChanceTimmer = 10f;
 		secondChance._secondChanceOffer = Asset<Offer>("OfferSecondChance");
 		secondChance._secondChanceTitleId = "secondChanceTitle";
-		secondChance._remotePurchaseSuccessfulTitleTextId = "storeRemotePurchaseSuccessfulTitle";
+		secondChance._remotePurchaseSuccessfulTitleTextId = "secondChanceTitle";
 		secondChance._remotePurchaseSuccessfulTextId = "secondChancePurchaseSuccessful";
 		secondChance._remotePurchaseFailTitleTextId = "storeRemotePurchaseFailTitle";
 		secondChance._remotePurchaseFailTextId = "storeRemotePurchaseFail";
@@ -41,6 +41,8 @@ public static partial class Scenes
 		defeat._resultDefeatWindowPrefab = Asset<GameObject>(Prefabs.ResultDefeatWindow);
 		defeat._itemCardPrefab = Asset<GameObject>(Prefabs.ItemCard);
 		defeat._consolationPrizeId = "defeatConsolationPrize";
+		defeat._potionSugestionItemData = Asset<ItemData>("PackHealthPotions");
+		defeat._fallbackSugestionItemData = Asset<ItemData>("TomeStrength");
 	}
 
 	// The effects' motion blur (the perfect break's; a restart resets it): the image effect on the main camera, eased in and out

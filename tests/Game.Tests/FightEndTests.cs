@@ -125,8 +125,25 @@ public class FightEndTests
 			game.Run("tap SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp");
 			game.Until(() => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
 			Assert.Contains("ResultDefeatWindow(Clone)/AnchorLeft/currency_tab/ConsolationPrizeLabel: \"Consolation prize\"", game.Screen());
+			Assert.Contains("ResultDefeatWindow(Clone)/AnchoRight/PotionAnchor/ItemCard(Clone)/LblName: \"Health Potions x3\"", game.Screen());
 			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/buttonQuitTournament", "wait 1");
 			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+		}
+	}
+
+	[Fact]
+	public void APaidSecondChanceRevivesThePlayerWithFullLife()
+	{
+		using (TestGame game = LoseFight())
+		{
+			AInAppPurchase.PayNextPurchase();
+			game.Run("tap SecondChanceWindow(Clone)/ButtonSecondChance", "wait 1.5");
+			Assert.Contains("PopupSmall(Clone)/Message: \"You are back on your feet!\"", game.Screen());
+			game.Run("tap PopupSmall(Clone)/ButtonOne");
+			game.Until(() => Player.GetCurrentStateName() == "PlayerStateIdle", 10f);
+			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
+			Assert.Equal(stats.TotalHp, stats.CurrentHp);
+			Assert.DoesNotContain("SecondChanceWindow(Clone)", game.Screen());
 		}
 	}
 
@@ -147,6 +164,46 @@ public class FightEndTests
 			game.FightOnPrepareScreen();
 			game.Until(() => game.Screen().Contains("UICamera/HUD/EnemyLife/Value: \"300\""), 2f);
 			Assert.Contains("UICamera/HUD/PlayerLife/Value: \"" + stats.TotalHp + "\"", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void RestartFromThePauseReplaysTheFightFromItsIntroWithTheLifeItHadAndAWorkingHud()
+	{
+		using (TestGame game = OnMap())
+		{
+			game.StartFight();
+			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
+			game.Until(() => stats.CurrentHp < stats.TotalHp, 20f);
+			float hp = stats.CurrentHp;
+			game.Run("tap UICamera/HUD/ButtonPause", "wait 0.5", "tap UICamera/PauseOverlay/Restart", "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 1");
+			Assert.Equal("PlayerStateCinematics", Player.GetCurrentStateName());
+			Assert.False(Combat.CombatStarted);
+			Assert.Equal(hp, stats.CurrentHp);
+			game.FightOnPrepareScreen();
+			game.Until(() => game.Screen().Contains("UICamera/HUD/PlayerLife/Value: \"" + hp + "\""), 2f);
+			game.Run("swipe right");
+			Assert.Equal("PlayerStateAttack", Player.GetCurrentStateName());
+		}
+	}
+
+	[Fact]
+	public void DoubleRewardDoublesTheXpAndCoinsShownForItsPriceOnce()
+	{
+		using (TestGame game = WinFirstFight())
+		{
+			int xp = Profile.CurrentXp, sc = Profile.CurrentSoftCurrency, hc = Profile.CurrentHardCurrency;
+			int xpShown = SumOfCards(game.Screen(), k => k == RewardCard.RewardCardType.Xp);
+			int scShown = SumOfCards(game.Screen(), k => k == RewardCard.RewardCardType.Sc);
+			game.Run("tap " + VictoryWindow + "DoubleReward/buttonBoost", "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 2");
+			string screen = game.Screen();
+			Assert.Equal(2 * xpShown, SumOfCards(screen, k => k == RewardCard.RewardCardType.Xp));
+			Assert.Equal(2 * scShown, SumOfCards(screen, k => k == RewardCard.RewardCardType.Sc));
+			Assert.Equal(xp + xpShown, Profile.CurrentXp);
+			Assert.Equal(sc + scShown, Profile.CurrentSoftCurrency);
+			Assert.Equal(hc - 3, Profile.CurrentHardCurrency);
+			Assert.Contains(VictoryWindow + "AnchoRight/coinLabel: \"" + Profile.CurrentSoftCurrency + "\"", screen);
+			Assert.DoesNotContain(VictoryWindow + "DoubleReward/buttonBoost\n", screen);
 		}
 	}
 
