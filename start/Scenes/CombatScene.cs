@@ -258,11 +258,22 @@ public static partial class Scenes
 		UIProgressBar bar = FightBar(group, "Bar");
 		LifeBar life = bar.gameObject.AddComponent<LifeBar>();
 		life._yellowBar = FightBar(group, "BackBar").gameObject;
-		life._textFeedBack = FightText(group, "Feedback").gameObject;
-		life._bigTextFeedBack = FightText(group, "BigFeedback").gameObject;
+		life._textFeedBack = LifeBarText("Feedback");
+		life._bigTextFeedBack = LifeBarText("BigFeedback");
 		life._mainColor = life._currentColor = Color.green;
 		FightLabel(group, "Value", "");
 		return group;
+	}
+
+	// The prefab of a life bar's change: its text hides itself, then destroys its copy (the text's parent).
+	static GameObject LifeBarText(string name)
+	{
+		return EngineHost.BuildPrefab(delegate
+		{
+			GameObject root = new GameObject(name);
+			FightText(root, "Text")._autoDestroy = true;
+			return root;
+		});
 	}
 
 	#endregion

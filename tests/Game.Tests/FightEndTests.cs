@@ -182,6 +182,8 @@ public class FightEndTests
 			Assert.Equal(hp, stats.CurrentHp);
 			game.FightOnPrepareScreen();
 			game.Until(() => game.Screen().Contains("UICamera/HUD/PlayerLife/Value: \"" + hp + "\""), 2f);
+			// the last fight's blows show no more
+			Assert.DoesNotContain("Feedback(Clone)", game.Screen());
 			game.Run("swipe right");
 			Assert.Equal("PlayerStateAttack", Player.GetCurrentStateName());
 		}
