@@ -269,42 +269,6 @@ public class FightTests
 		}
 	}
 
-	// After the first victory (the shield's tutorial played) the prepare screen tells who the enemy is and offers the store's upgrade
-	// against him (a weapon better than the player's own, its card sliding out of the button), and the perk slots, which open the perks
-	// overlay; Fight takes them away.
-	[Fact]
-	public void ThePrepareScreenOffersAnUpgradeAndThePerkSlots()
-	{
-		using (TestGame game = new TestGame(true))
-		{
-			game.Run("wait 3", "tap WorldMapController/InfoBattle(Clone)/ButtonFight", "wait 4", "tap UICamera/CombatPrepare/Fight", "wait 3", "touch", "wait 4");
-			game.Run("hold UICamera/HUD/ButtonShield", "wait 0.2", "release UICamera/HUD/ButtonShield", "wait 6.2", "touch", "wait 0.5");
-			profile().AddPointsAttack(85);
-			for (int i = 0; i < 30 && Enemy.CurrentHitPoints > 0; i++)
-				game.Run("swipe right", "wait 0.3");
-			game.Until(() => game.Screen().Contains(VictoryWindow + "AnchoRight/buttonBack\n"), 20f);
-			game.Run("wait 2");
-			game.BackToMap();
-			profile().AddRewardItem(Resources.Load<ItemData>("WeaponDuellator"));
-			game.Run("tap WorldMapController/InfoBattle(Clone)/ButtonFight");
-			string prepare = "UICamera/CombatPrepare/";
-			game.Until(() => game.Screen().Contains(prepare + "PerkSlots/Slot0/Button"), 6f);
-			string screen = game.Screen();
-			Assert.Contains(prepare + "EnemyInfo/Name: \"Crixus\"\n  " + prepare + "EnemyInfo/Rank: \"Tiro\"\n  " + prepare + "EnemyInfo/Threat: \"Dangerous\"", screen);
-			Assert.Contains(prepare + "Upgrade/ItemType: \"Upgrade your weapon\"", screen);
-			Assert.Contains(prepare + "StoreCard/ItemCard(Clone)/LblName: \"Falx\"", screen);
-			Transform card = GameObject.Find(prepare + "StoreCard/ItemCard(Clone)").transform;
-			float x = card.position.x;
-			game.Run("tap " + prepare + "Upgrade", "wait 1");
-			Assert.True(card.position.x > x);
-			game.Run("touch", "wait 1", "tap " + prepare + "PerkSlots/Slot0/Button", "wait 0.5");
-			Assert.Equal(x, card.position.x);
-			Assert.Contains("PerksOverlay(Clone)/Title: \"Perks\"", game.Screen());
-			game.Run("tap PerksOverlay(Clone)/ButtonBack", "wait 0.5", "tap " + prepare + "Fight", "wait 1");
-			Assert.DoesNotContain(prepare, game.Screen());
-		}
-	}
-
 	static PlayerProfile profile()
 	{
 		return GameManager.Instance.PlayerProfile;

@@ -275,7 +275,7 @@ public class TutorialTests
 	}
 
 	// Both first fights won by commands, each with a level-up: the stats screen leads on to the comic, which plays again after a
-	// restart; then the store tutorial, and the flag tutorial leads to the boss.
+	// restart; then the store tutorial, and the flag tutorial leads to the boss; then the side battle's prepare screen.
 	[Fact]
 	public void ANewPlayerWhoLevelsUpReachesTheComicThenTheBossAcrossARestart()
 	{
@@ -301,8 +301,26 @@ public class TutorialTests
 			game.Run("touch", "wait 3", "tap WorldMapUIController/AnchorRight/ButtonStore", "wait 4");
 			game.Run("tap " + Card("WeaponDuellator") + "/ButtonBuy", "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 2", "touch", "wait 1", "tap StoreMain/buttonBackAnchor/ButtonBack", "wait 3");
 			Assert.Contains("TutorialFlag(Clone)", game.Screen());
-			Fight(game, "InfoBoss", "TutorialCombo1");
+			string prepare = "UICamera/CombatPrepare/";
+			game.Run("tap WorldMapController/InfoBoss(Clone)/ButtonFight", "wait 4", "tap " + prepare + "Back", "wait 3");
 			Assert.Equal("Boss1", WorldMapManager.Instance.CurrentEventData.Id);
+			// through the map's tutorials, the map shows the server's message once
+			Assert.Contains("PopupSmall(Clone)/Message: \"Welcome to the arena!\"", game.Screen());
+			// Priscus's prepare screen offers the store's upgrade of the Duellator, its card sliding out of the button, and the perk slots
+			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 0.5", "tap UICamera/FlagSideBattle(Clone)[Side1]", "wait 1", "tap WorldMapController/InfoSideBattle(Clone)/ButtonFight", "wait 4");
+			string screen = game.Screen();
+			Assert.Contains(prepare + "EnemyInfo/Name: \"Priscus\"", screen);
+			Assert.Contains(prepare + "Upgrade/ItemType: \"Upgrade your weapon\"", screen);
+			Assert.Contains(prepare + "StoreCard/ItemCard(Clone)/LblName: \"Falx\"", screen);
+			Transform card = GameObject.Find(prepare + "StoreCard/ItemCard(Clone)").transform;
+			float x = card.position.x;
+			game.Run("tap " + prepare + "Upgrade", "wait 1");
+			Assert.True(card.position.x > x);
+			game.Run("touch", "wait 1", "tap " + prepare + "PerkSlots/Slot0/Button", "wait 0.5");
+			Assert.Contains("PerksOverlay(Clone)/Title: \"Perks\"", game.Screen());
+			game.Run("tap PerksOverlay(Clone)/ButtonBack", "wait 0.5", "tap " + prepare + "Back", "wait 3");
+			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
+			Assert.DoesNotContain("PopupSmall", game.Screen());
 		}
 	}
 

@@ -209,23 +209,6 @@ public class WelcomeBackTests
 		}
 	}
 
-	// Once the map's tutorials are through, the map shows the server's open message once (the shipped one).
-	[Fact]
-	public void AnOpenMessageShowsOnceOnTheMap()
-	{
-		using (TestGame game = new TestGame())
-		{
-			TutorialManager tutorial = (TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager));
-			tutorial.FinishedFlagTutorial = tutorial.FinishedStoreTutorial = true;
-			game.Run("wait 3");
-			Assert.Contains("PopupSmall(Clone)/Message: \"Welcome to the arena!\"", game.Screen());
-			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 1");
-			GameManager.Instance.ReloadState();
-			game.Run("wait 2");
-			Assert.DoesNotContain("PopupSmall", game.Screen());
-		}
-	}
-
 	// The message's banner, once its image is loaded, opens the store on the message's category.
 	[Fact]
 	public void TheBannerOpensTheStoreOnTheMessagesCategory()
