@@ -275,7 +275,7 @@ public class TutorialTests
 	}
 
 	// Both first fights won by commands, each with a level-up: the stats screen leads on to the comic, which plays again after a
-	// restart; then the store tutorial, and the flag tutorial leads to the boss; then the side battle's prepare screen.
+	// restart; then the store tutorial, and the flag tutorial leads to the boss; then the side battle's prepare screen and its upgrade bought.
 	[Fact]
 	public void ANewPlayerWhoLevelsUpReachesTheComicThenTheBossAcrossARestart()
 	{
@@ -318,7 +318,17 @@ public class TutorialTests
 			Assert.True(card.position.x > x);
 			game.Run("touch", "wait 1", "tap " + prepare + "PerkSlots/Slot0/Button", "wait 0.5");
 			Assert.Contains("PerksOverlay(Clone)/Title: \"Perks\"", game.Screen());
-			game.Run("tap PerksOverlay(Clone)/ButtonBack", "wait 0.5", "tap " + prepare + "Back", "wait 3");
+			// the upgrade is refused for want of coins; bought, its popup's OK restarts the fight with it equipped
+			string buy = prepare + "StoreCard/ItemCard(Clone)/ButtonBuy";
+			game.Run("tap PerksOverlay(Clone)/ButtonBack", "wait 0.5", "tap " + prepare + "Upgrade", "wait 1", "tap " + buy, "wait 1");
+			Assert.Contains("PopupPurchase(Clone)/Title: \"Not enough currency\"", game.Screen());
+			Profile.AddSoftCurrency(50);
+			game.Run("tap PopupPurchase(Clone)/ButtonTwo", "wait 0.5", "tap " + buy, "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 1");
+			Assert.Contains("PopupSmall(Clone)/Message: \"Your purchase is ready. The fight will restart.\"", game.Screen());
+			game.Run("tap PopupSmall(Clone)/ButtonOne", "wait 4");
+			Assert.Equal("WeaponFalx", Profile.PlayerEquipment.Weapon.Id);
+			Assert.Contains(prepare + "EnemyInfo/Threat: \"Easy\"", game.Screen());
+			game.Run("tap " + prepare + "Back", "wait 3");
 			Assert.Equal(GameManager.State.WORLD_MAP, game.State);
 			Assert.DoesNotContain("PopupSmall", game.Screen());
 		}

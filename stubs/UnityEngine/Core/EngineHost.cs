@@ -27,6 +27,7 @@ namespace UnityEngine
 
 		static readonly List<GameObject> _objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+		static readonly List<MonoBehaviour> _invokers = new List<MonoBehaviour>();
 		static readonly List<Component> _pendingAwake = new List<Component>();
 		static readonly List<Pending> _destroyQueue = new List<Pending>();
 		static readonly List<string> _sceneNames = new List<string>();
@@ -125,7 +126,7 @@ namespace UnityEngine
 				if (!mb._destroyed && mb.gameObject.activeInHierarchy)
 					foreach (Coroutine c in mb._coroutines.ToArray())
 						c.Tick();
-			foreach (MonoBehaviour mb in _behaviours.ToArray())
+			foreach (MonoBehaviour mb in _invokers.ToArray())
 				RunInvokes(mb);
 			Animation.TickAll();
 			AudioSource.TickAll();
@@ -158,6 +159,7 @@ namespace UnityEngine
 					DestroyNow(go);
 			_objects.Clear();
 			_behaviours.Clear();
+			_invokers.Clear();
 			_pendingAwake.Clear();
 			_destroyQueue.Clear();
 			_pendingLevel = null;
@@ -194,10 +196,20 @@ namespace UnityEngine
 			}
 		}
 
+		// Unity runs an Invoke whatever the state of its behaviour's object.
+		internal static void QueueInvoke(MonoBehaviour mb)
+		{
+			if (!_invokers.Contains(mb))
+				_invokers.Add(mb);
+		}
+
 		static void RunInvokes(MonoBehaviour mb)
 		{
 			if (mb._destroyed || mb._invokes.Count == 0)
+			{
+				_invokers.Remove(mb);
 				return;
+			}
 			foreach (Invocation inv in mb._invokes.ToArray())
 			{
 				if (Time.time < inv.Due || !mb._invokes.Contains(inv))

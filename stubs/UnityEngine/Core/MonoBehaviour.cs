@@ -33,6 +33,7 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			_invokes.Add(new EngineHost.Invocation { Method = methodName, Due = Time.time + time, Rate = repeatRate });
+			EngineHost.QueueInvoke(this);
 		}
 	}
 }
