@@ -148,12 +148,14 @@ public class FightEndTests
 	}
 
 	[Fact]
-	public void RestartFromTheDefeatWindowReplaysTheFightFromItsIntroWithFullLife()
+	public void RestartFromTheDefeatWindowWithTheTomeBoughtThereReplaysTheFightFromItsIntroWithFullLife()
 	{
 		using (TestGame game = LoseFight())
 		{
 			game.Run("tap SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp");
 			game.Until(() => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle\n"), 15f);
+			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/ItemCardAnchor/ItemCard(Clone)/ButtonBuy", "wait 0.5", "tap PopupSmall(Clone)/ButtonOne", "wait 1");
+			Assert.Contains("ItemCardAnchor/ItemCard(Clone)/TextFeedback: \"Added\"", game.Screen());
 			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/buttonRestartBattle", "wait 1");
 			Assert.Equal(GameManager.State.COMBAT, game.State);
 			Assert.Equal("PlayerStateCinematics", Player.GetCurrentStateName());

@@ -251,6 +251,11 @@ public class CombatController : MonoBehaviour {
 	/// </summary>
 	public void SaveLifeInAcordanceWithProfile(WorldMapActData.CombatData.EventMasteryLevel data, bool victory)
 	{
+		if(_playerProfile.PlayerConfig.Stats.CurrentHp <= 0 && _playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndFixedLifeIfDied)
+			_playerController.RestoreMinimumLife();
+		if(_playerProfile.PlayerConfig.Stats.CurrentHp <= 0 && _playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndRestoreLastIfDied)
+			_playerController.RestoreLastValidLife();
+
 		if (_playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndFixedLifeIfDied
 			|| _playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndRestoreLastIfDied)
 		{

@@ -1119,29 +1119,12 @@ public class GameManager : MonoBehaviour
 		PlayerConfig.PlayerStats stats = profile.PlayerConfig.Stats;
 		PlayerLifeLossBehaviourConfig lifeLoss = profile.LifeLossProfile;
 
-		if (_lifeRestoredWithTutorialPotion || lifeLoss == null)
+		// the potion tutorial starts full and gives the life back itself; other profiles keep the life
+		// the last fight's end kept (restored by the profile after a death)
+		if (_lifeRestoredWithTutorialPotion || lifeLoss == null
+			|| lifeLoss.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.StartAlwaysWith100Percent)
 		{
-			// the potion tutorial starts full and gives the life back itself
 			stats.StartingHp = stats.TotalHp;
-		}
-		else
-		{
-			switch (lifeLoss.SelectedProfile)
-			{
-			case PlayerLifeLossBehaviourConfig.HealthLossProfile.StartAlwaysWith100Percent:
-				stats.StartingHp = stats.TotalHp;
-				break;
-			case PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndFixedLifeIfDied:
-				if (stats.CurrentHp < 1f)
-				{
-					// died last time: a fixed part (0..1) of the life comes back
-					stats.StartingHp = Mathf.Max(1f, Mathf.Round(stats.TotalHp * lifeLoss.PercentageLifeAfterDeath));
-				}
-				break;
-			default:
-				// the life kept by the last fight (the one before a death)
-				break;
-			}
 		}
 
 		if (stats.StartingHp < 1f || stats.StartingHp > stats.TotalHp)
