@@ -235,7 +235,7 @@ public class WorldMapUIController : MonoBehaviour {
 		GuiPlayerStats.UpdateCurrencies(_playerProfile, _uiComponents.LblSoftCurrency, _uiComponents.LblHardCurrency, false);		
 	}
 	
-	private void UpdateXp() {
+	public void UpdateXp() {
 		GuiPlayerStats.UpdateXpBar(_playerProfile, _uiComponents.LblLevel, _uiComponents.LblXpAmount, _uiComponents.XpProgressBar);
 	}
 	

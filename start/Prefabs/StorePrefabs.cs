@@ -116,12 +116,13 @@ public static partial class Prefabs
 		return root;
 	}
 
-	// A card's button with its title, subtitle, price and old price labels; the buy button plays an effect on a purchase.
+	// A card's button with its title (its name's word; the real-money button's says "Buy" too), subtitle, price and old price
+	// labels; the buy button plays an effect on a purchase.
 	static UIButton CardButton(Transform parent, string name, Vector3 localPosition, bool buyEffect)
 	{
 		UIButton button = Scenes.Button(parent, name, localPosition, null, null);
 		ButtonCard card = button.gameObject.AddComponent<ButtonCard>();
-		card._lblTitle = Scenes.Label(button.transform, "LblTitle", Vector3.zero, name.Substring("Button".Length));
+		card._lblTitle = Scenes.Label(button.transform, "LblTitle", Vector3.zero, name == "ButtonBuyIAP" ? "Buy" : name.Substring("Button".Length));
 		card._lblSubTitle = Scenes.Label(button.transform, "LblSubTitle", Vector3.zero, "Free");
 		card._lblValue = Scenes.Label(button.transform, "LblValue", Vector3.zero, "");
 		card._lblOldValue = Scenes.Label(button.transform, "LblOldValue", Vector3.zero, "");

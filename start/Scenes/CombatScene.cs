@@ -223,7 +223,7 @@ public static partial class Scenes
 		input._objectSpecialAttackButton = HudButton(hud, "ButtonSpecial", 0f, -4f, out specialSprite, "enable", "disable");
 		GameObject special = input._objectSpecialAttackButton.gameObject;
 		SpecialAttackButtonController specialController = special.AddComponent<SpecialAttackButtonController>();
-		specialController._progressBarObject = FightBar(special, "Bar").gameObject;
+		specialController._progressBarObject = FightBar(special, "Bar", "level1", "level2", "level3").gameObject;
 		specialController._progressBarNumberObject = FightLabel(special, "Level", "0").gameObject;
 		specialController._focusObject = FightSprite(special, "Focus").gameObject;
 		specialController._blinkObject = FightSprite(special, "Blink").gameObject;
@@ -425,12 +425,13 @@ public static partial class Scenes
 		return label;
 	}
 
-	static UIProgressBar FightBar(GameObject parent, string name)
+	// the filled sprite's animations: a life bar's "normal" and "buffed" unless others are named (the special bar's levels)
+	static UIProgressBar FightBar(GameObject parent, string name, params string[] filledStates)
 	{
 		GameObject go = FightChild(parent, name);
 		go.layer = UILayer;
 		UIProgressBar bar = go.AddComponent<UIProgressBar>();
-		bar.filledLayers = new SpriteRoot[] { FightSprite(go, "Filled", "normal", "buffed") };
+		bar.filledLayers = new SpriteRoot[] { FightSprite(go, "Filled", filledStates.Length > 0 ? filledStates : new[] { "normal", "buffed" }) };
 		bar.emptyLayers = new SpriteRoot[] { FightSprite(go, "Empty") };
 		return bar;
 	}

@@ -270,6 +270,7 @@ public class StatsController : MonoBehaviour
 		{
 			// after a fight's level-up: the comic that follows the won battle plays first, as the victory window's Continue plays it
 			state = GameManager.State.CINEMATIC;
+			FlurryManager.Instance.Caller.ComicsPlayback(true, ((WorldMapComicStripEventData)WorldMapManager.Instance.CurrentEventData).Id);
 		}
 		GameManager.Instance.ChangeState(state);
 	}

@@ -447,6 +447,7 @@ public class GameManager : MonoBehaviour
 		else if (WorldMapManager.Instance.IsNextEventCinematic())
 		{
 			// the program quit before the comic that follows the last won battle was watched: it plays first
+			FlurryManager.Instance.Caller.ComicsPlayback(true, ((WorldMapComicStripEventData)WorldMapManager.Instance.CurrentEventData).Id);
 			ChangeState(State.CINEMATIC);
 			return;
 		}
@@ -613,12 +614,13 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>The map's coin and gem labels again, after a reward paid while the map shows (the daily bonus, a quest's).</summary>
+	/// <summary>The map's coin, gem, level and XP labels again, after a reward paid while the map shows (the daily bonus, a quest's).</summary>
 	public void UpdateWorldMapCurrencies()
 	{
 		if (_worldMapUIController != null)
 		{
 			_worldMapUIController.UpdateCurrencies();
+			_worldMapUIController.UpdateXp();
 		}
 	}
 	#endregion
