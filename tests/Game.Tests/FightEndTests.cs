@@ -94,7 +94,7 @@ public class FightEndTests
 	[Fact]
 	public void VictoryPastALevelsXpOpensTheLevelUpWindow()
 	{
-		// the first fight's rewards cross level 1's 100 XP
+		// the first fight's rewards reach level 1's 100 XP exactly, none of it left over
 		using (TestGame game = WinFirstFight())
 		{
 			Assert.Equal(2, Profile.CurrentLevel);
@@ -106,6 +106,7 @@ public class FightEndTests
 			Assert.Contains("CombatLevelUpWindow(Clone)/StatsPoints/LblStatsPoints: \"+3\"", screen.Replace("TwoRewards0/", ""));
 			game.Run("tap CombatLevelUpWindow(Clone)/ButtonContinue", "wait 1");
 			Assert.Equal(GameManager.State.PLAYER_STATS, game.State);
+			Assert.Contains("StatsController/Top/LblXp: \"0/300 XP\"", game.Screen());
 		}
 	}
 

@@ -461,7 +461,7 @@ public class PlayerProfile
 
         int initialLevel = _currentLevel;
         
-        while( remainingXp > 0 ) 
+        while( remainingXp >= 0 ) 
         {
             requiredXp = _levelTable.Table[_currentLevel].RequiredXP;
             remainingXp -= requiredXp;
