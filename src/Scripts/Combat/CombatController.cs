@@ -251,14 +251,17 @@ public class CombatController : MonoBehaviour {
 	/// </summary>
 	public void SaveLifeInAcordanceWithProfile(WorldMapActData.CombatData.EventMasteryLevel data, bool victory)
 	{
-		if(_playerProfile.PlayerConfig.Stats.CurrentHp <= 0 && _playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndFixedLifeIfDied)
-			_playerController.RestoreMinimumLife();
-		if(_playerProfile.PlayerConfig.Stats.CurrentHp <= 0 && _playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndRestoreLastIfDied)
-			_playerController.RestoreLastValidLife();
-
 		if (_playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndFixedLifeIfDied
 			|| _playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndRestoreLastIfDied)
 		{
+			// a death: the profile gives back a fixed part of the life, or the life before the fight
+			if(_playerProfile.PlayerConfig.Stats.CurrentHp <= 0)
+			{
+				if(_playerProfile.LifeLossProfile.SelectedProfile == PlayerLifeLossBehaviourConfig.HealthLossProfile.LoseLifeByExitButtonOrWinAndFixedLifeIfDied)
+					_playerController.RestoreMinimumLife();
+				else
+					_playerController.RestoreLastValidLife();
+			}
 			if(_playerProfile.PlayerConfig.Stats.CurrentHp > 0 && !_guiController.IsPotionTutorial)
 			{
 				_playerProfile.PlayerConfig.Stats.StartingHp = _playerProfile.PlayerConfig.Stats.CurrentHp;
