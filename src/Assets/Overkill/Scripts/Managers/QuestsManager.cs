@@ -1518,7 +1518,7 @@ public class QuestsManager : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < storyQuestsSaved.Count; ++i)
+        for (int i = 0; storyQuestsSaved != null && i < storyQuestsSaved.Count; ++i)
         {
             SaveArray questSaved = (SaveArray)storyQuestsSaved[i];
             string questId = (string)questSaved[0];
@@ -1548,7 +1548,7 @@ public class QuestsManager : MonoBehaviour
         
         SaveArray storyQuestsProgress = (SaveArray)saveObject[SAVE_STORY_QUEST_PROGRESS];
         _savedStoryDatabase = new Dictionary<string, int>();
-        for (int i = 0; i < storyQuestsProgress.Count; ++i)
+        for (int i = 0; storyQuestsProgress != null && i < storyQuestsProgress.Count; ++i)
         {
             SaveArray questSaved = (SaveArray)storyQuestsProgress[i];
             _savedStoryDatabase.Add((string)questSaved[0], (int)questSaved[1]);
@@ -1558,7 +1558,7 @@ public class QuestsManager : MonoBehaviour
 
         SaveArray randomQuestsSaved = (SaveArray)saveObject[SAVE_RANDOM_QUEST];
 
-        for (int i = 0; i < randomQuestsSaved.Count; ++i)
+        for (int i = 0; randomQuestsSaved != null && i < randomQuestsSaved.Count; ++i)
         {
             SaveArray questSaved = (SaveArray)randomQuestsSaved[i];
             string questId = (string)questSaved[0];
@@ -1592,7 +1592,7 @@ public class QuestsManager : MonoBehaviour
 
         SaveArray randomQuestsGroupRewardSave = (SaveArray)saveObject[SAVE_RANDOM_QUEST_GROUP_REWARD];
         _randomQuestGroupReward = new Reward();
-        if (randomQuestsGroupRewardSave.Count >= 3)
+        if (randomQuestsGroupRewardSave != null && randomQuestsGroupRewardSave.Count >= 3)
         {
             _randomQuestGroupReward.HardCurrency = (int)randomQuestsGroupRewardSave[0];
             _randomQuestGroupReward.SoftCurrency = (int)randomQuestsGroupRewardSave[1];
@@ -1746,7 +1746,7 @@ public class QuestsManager : MonoBehaviour
             bool finishedQuest = true;
             foreach (Quest quest in quests)
             {
-                if (quest != null && quest.State != QuestData.QuestState.Completed && quest.State != QuestData.QuestState.CompletedInBattle)
+                if (quest != null && quest.State != QuestData.QuestState.Completed && quest.State != QuestData.QuestState.CompletedInBattle && quest.State != QuestData.QuestState.PendingComplete)
                 {
                     finishedQuest = true;
                     foreach (QuestObjective questObjective in quest.Objectives)
