@@ -294,6 +294,9 @@ public class AnimationTest : MonoBehaviour
                                     float animTime = nextEnemyAttack.GetAnimLinkTime(attackLinkPart, prevAttackData, nextAttackData);
                                     _enemyAnimUtil.Play(prevAttackData.AnimPreparation, animTime);
                                     _animState = AnimState.Execution;
+                                    _executionTimeElapsed = 0;
+                                    _damageApplied = false;
+                                    _applyDamagePercentage = GetCurrentDificultyAttackData(nextEnemyAttack).ApplyDamageTime;
                                 }
                                 else  //continua por el preparation normal del siguiente ataque.
                                 {
