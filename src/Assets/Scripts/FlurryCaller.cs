@@ -368,6 +368,8 @@ public class FlurryCaller
 		_gameCombatPlayerScratchAttempts = 0;
 		_gameCombatPlayerScratchesSuccessful = 0;
 		_gameCombatPlayerAttacksBlocked = 0;
+		_gameCombatPlayerPerfectBreakAttempts = 0;
+		_gameCombatPlayerPerfectBreaksSuccessful = 0;
 		_gameCombatPauseMenu = false;
 		
 		for(int i=0; i<_gameCombatPlayerLastAttacks.Length; i++) {
