@@ -246,6 +246,9 @@ public class LifeBar : MonoBehaviour
 
     public void UpdateBleed()
     {
+        if (Time.timeScale == 0f) {
+            return;
+        }
         if (_isBleeding) {
             if (_bleedTime == 0f) { // first bleed cycle
                 _myBar.Value = (_amountOfLife - _bleedDamage) / _maxHitPoints; //Apply the damage
