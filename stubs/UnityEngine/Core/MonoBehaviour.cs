@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -20,6 +21,24 @@ namespace UnityEngine
 			_coroutines.Add(c);
 			c.Advance();
 			return c;
+		}
+
+		// Starts the behaviour's coroutine method of that name with one argument; StopCoroutine stops it by the name.
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			Coroutine c = new Coroutine(this, (IEnumerator)method.Invoke(this, new object[] { value }));
+			c._methodName = methodName;
+			_coroutines.Add(c);
+			c.Advance();
+			return c;
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			foreach (Coroutine c in _coroutines.ToArray())
+				if (c._methodName == methodName)
+					c.Stop();
 		}
 
 		public void StopAllCoroutines()

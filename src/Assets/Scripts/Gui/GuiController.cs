@@ -547,7 +547,8 @@ public class GuiController : MonoBehaviour
         
         _objectsQteArrow.Value = 0;
 
-        StartCoroutine(AnimateQteArrow(duration));
+        StopCoroutine("AnimateQteArrow");
+        StartCoroutine("AnimateQteArrow", duration);
 
         _qteOngoing = true;
     }
@@ -581,6 +582,7 @@ public class GuiController : MonoBehaviour
 
     public void EndPerfectBreakQte()
     {
+        StopCoroutine("AnimateQteArrow");
         _objectsQteArrow.gameObject.SetActiveRecursively(false);
         _qteOngoing = false;
     }
