@@ -447,7 +447,10 @@ public class GameManager : MonoBehaviour
 		else if (WorldMapManager.Instance.IsNextEventCinematic())
 		{
 			// the program quit before the comic that follows the last won battle was watched: it plays first
-			FlurryManager.Instance.Caller.ComicsPlayback(true, ((WorldMapComicStripEventData)WorldMapManager.Instance.CurrentEventData).Id);
+			if (FlurryManager.Instance != null)
+			{
+				FlurryManager.Instance.Caller.ComicsPlayback(true, ((WorldMapComicStripEventData)WorldMapManager.Instance.CurrentEventData).Id);
+			}
 			ChangeState(State.CINEMATIC);
 			return;
 		}
