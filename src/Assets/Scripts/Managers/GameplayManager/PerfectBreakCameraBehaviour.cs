@@ -483,7 +483,7 @@ public class PerfectBreakCameraBehaviour : ICameraBehaviour
 
 	public float Interpolation(float time, float deltaTime)
 	{
-		float ret = InterpolationBackOut(time, 0.0f, deltaTime, _config.PerfectBreakTime);
+		float ret = InterpolationBackOut(time, 0.0f, time, 1.0f);
 		return ret;
 	}
 
