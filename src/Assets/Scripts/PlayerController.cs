@@ -1905,7 +1905,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
         if (idealSlash >= 0)
         {
-            if(inputSlash > (idealSlash - margin) && inputSlash < (idealSlash + margin))
+            if (Mathf.Abs(Mathf.DeltaAngle(inputSlash, idealSlash)) < margin)
             {
                 isValidSlash = true;
             }

@@ -67,6 +67,17 @@ namespace UnityEngine
 			return a + (b - a) * Clamp01(t);
 		}
 
+		// The shortest turn in degrees from current to target, in [-180, 180].
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = (target - current) % 360f;
+			if (delta > 180f)
+				delta -= 360f;
+			else if (delta < -180f)
+				delta += 360f;
+			return delta;
+		}
+
 		public static bool Approximately(float a, float b)
 		{
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
