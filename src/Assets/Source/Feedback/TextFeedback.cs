@@ -67,6 +67,8 @@ public class TextFeedback : MonoBehaviour
     public void HideNow()
     {
         _isPlaying = false;
+        _showing = false;
+        _countWaitTime = false;
 
         _animUtil.Stop();
         DisableRender();
