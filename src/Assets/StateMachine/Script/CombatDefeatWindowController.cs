@@ -204,7 +204,7 @@ public class CombatDefeatWindowController : CombatWindowController
         // Select randomly the item type
         ItemEquippable.EquipType minValue = ItemEquippable.EquipType.Helmet;
         ItemEquippable.EquipType maxValue = ItemEquippable.EquipType.Weapon;
-        ItemEquippable.EquipType selectedType = (ItemEquippable.EquipType) UnityEngine.Random.Range((int) minValue, (int) maxValue);
+        ItemEquippable.EquipType selectedType = (ItemEquippable.EquipType) UnityEngine.Random.Range((int) minValue, (int) maxValue + 1);
         ArrayList sugestions = new ArrayList();
 
         // Get a list of suggested items, to avoid getting the best one everytime
