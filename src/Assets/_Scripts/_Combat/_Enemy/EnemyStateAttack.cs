@@ -774,6 +774,7 @@ public class EnemyStateAttack : EnemyController.EnemyState
             _owner.OpenPerfectBreakOpportunity();
         }
 
+        _playerAvoidancePercentage = _playerAvoidanceCounter / _comboData.ComboAttacks.Length;
         _owner.StateVulnerable.SetVulnerableCause(CombatEnums.VulnerableCause.Parry, _playerAvoidancePercentage);
         _fsm.SetNextState(_owner.StateVulnerable);
     }
