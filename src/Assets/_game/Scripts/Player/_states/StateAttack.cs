@@ -347,6 +347,7 @@ public class PlayerStateAttack : PlayerController.State
 		
 		_applydamage = true;
 		_applyDamageCurTime = 0.0f;
+		_attackLinkCurTime = 0.0f;
 		_timeOut = false;
 		_overrideCurTime = 0.0f;
 		_slowDownCurtime = 0.0f;
