@@ -604,6 +604,7 @@ public class AchievementsManager : MonoBehaviour
 					{
 						for(int i = archiev.AttackLevel.Length, j = 0; j < i; j++)
 						{
+							oneOfThem = 0;
 							for(int w = 0; w < _nonRegularAttackData.Length; w++)
 							{
 								oneOfThem += _nonRegularAttackData[w].AttackCounterFinisher[archiev.AttackLevel[j]];
