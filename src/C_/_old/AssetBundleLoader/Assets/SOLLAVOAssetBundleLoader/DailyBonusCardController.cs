@@ -174,7 +174,10 @@ public class DailyBonusCardController : MonoBehaviour
 
     public void Reset()
     {
-        _dayAwarded.Hide(true);
+        if (_dayAwarded != null)
+        {
+            _dayAwarded.Hide(true);
+        }
         _iconSoftCurrencyRegular.Hide(true);
         _iconHardCurrencyRegular.Hide(true);
 		_iconSoftCurrencyBoosted.Hide(true);
