@@ -63,6 +63,12 @@ public class GUIComponentList
     {
         switch (_type)
         {
+            case ComponentType.SimpleSprite:
+                {
+                    if (null != component)
+                        _componentList.Add(component);
+                    break;
+                }
             case ComponentType.Sprite:
                 {
                     GUISpriteSubComponent sprite = component as GUISpriteSubComponent;
