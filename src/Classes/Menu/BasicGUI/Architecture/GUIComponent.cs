@@ -71,7 +71,7 @@ public class GUIComponent
                 }
             }
         }
-        this._allGUIElements.Clear();
+        if (this._allGUIElements != null) this._allGUIElements.Clear();
         yield return null;
         this.SetUpAllGUIElementsArray();
     }
@@ -99,7 +99,7 @@ public class GUIComponent
             this.SetUpAllGUIElementsArray();
         }
         GUIComponentList list = this.GetListOfType(type);
-        for (int i = 0; i < list.ComponentList.Count; i++)
+        for (int i = 0; list != null && i < list.ComponentList.Count; i++)
         {
             GUISubComponent element = (GUISubComponent)list.ComponentList[i];
             Renderer elementRenderer = element.GUIObject.GetComponent<Renderer>();
@@ -378,7 +378,7 @@ public class GUIComponent
     {
         SpriteText tooltipText = null;
         GUIComponentList textList = this.GetListOfType(GUIComponentList.ComponentType.Text);
-        for (int i = 0; i < textList.ComponentList.Count; i++)
+        for (int i = 0; textList != null && i < textList.ComponentList.Count; i++)
         {
             GUITextSubComponent textComponent = (GUITextSubComponent)textList.ComponentList[i];
             tooltipText = textComponent.SpriteText;
