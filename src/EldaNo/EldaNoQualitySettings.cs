@@ -78,7 +78,7 @@ static public class GfxQualitySettings
 	
 	private static void NotifyListeners()
 	{
-		foreach(IGfxQualityListener listener in _listeners)
+		foreach(IGfxQualityListener listener in _listeners.ToArray())
 		{
 			listener.ChangeGfxQuality(Quality);
 		}
