@@ -354,6 +354,8 @@ public class ItemCardController : MonoBehaviour {
 
     private void SetupStoreItem() {
         this.HideComponents(true);
+        this.HasPromo = false;
+        this.IsWithinPromoWindow = false;
         this.SetBgVisibile(true);
 
         this._firstBonus = false;
@@ -431,6 +433,8 @@ public class ItemCardController : MonoBehaviour {
 
     private void SetupItemEquipped() {
         this.HideComponents(true);
+        this.HasPromo = false;
+        this.IsWithinPromoWindow = false;
         this.SetBgVisibile(true);
 
         this._firstBonus = false;
@@ -796,10 +800,7 @@ public class ItemCardController : MonoBehaviour {
                 this._btnBuy.renderer.enabled = true;
                 this._btnBuy.collider.enabled = true;
 
-                if (this._playerProfile.CurrentHardCurrency < this._storeItemData.BuyCost.HardCurrency) {
-                    this._currencyDelta = this._storeItemData.BuyCost.HardCurrency - this._playerProfile.CurrentHardCurrency;
-                    this._currencyTypeNeeded = CurrencyType.HardCurrency;
-                }
+                this.UpdateCurrencyDelta();
             } else if (this._storeItemData.BuyCost.SoftCurrency > 0) {
                 if (this.IsWithinPromoWindow) {
                     this._btnBuy.GetComponent<ButtonCard>().Setup(false, this._storeItemData.PromoBuyCost.SoftCurrency, this._storeItemData.BuyCost.SoftCurrency);
@@ -809,10 +810,7 @@ public class ItemCardController : MonoBehaviour {
                 this._btnBuy.renderer.enabled = true;
                 this._btnBuy.collider.enabled = true;
 
-                if (this._playerProfile.CurrentSoftCurrency < this._storeItemData.BuyCost.SoftCurrency) {
-                    this._currencyDelta = (this._storeItemData.BuyCost.SoftCurrency - this._playerProfile.CurrentSoftCurrency);
-                    this._currencyTypeNeeded = CurrencyType.SoftCurrency;
-                }
+                this.UpdateCurrencyDelta();
             } else {
                 this._btnBuy.GetComponent<ButtonCard>().Setup(false, 0);
                 this._btnBuy.renderer.enabled = true;
@@ -823,6 +821,24 @@ public class ItemCardController : MonoBehaviour {
 
     private bool IsConsumed(StoreData storeItemData) {
         return this._playerProfile.PlayerInventory.IsItemUsed(storeItemData);
+    }
+
+    private void UpdateCurrencyDelta() {
+        this._currencyDelta = 0;
+        this._currencyTypeNeeded = CurrencyType.NONE;
+        if (this._storeItemData.BuyCost.HardCurrency > 0) {
+            int cost = this.IsWithinPromoWindow ? this._storeItemData.PromoBuyCost.HardCurrency : this._storeItemData.BuyCost.HardCurrency;
+            if (this._playerProfile.CurrentHardCurrency < cost) {
+                this._currencyDelta = cost - this._playerProfile.CurrentHardCurrency;
+                this._currencyTypeNeeded = CurrencyType.HardCurrency;
+            }
+        } else if (this._storeItemData.BuyCost.SoftCurrency > 0) {
+            int cost = this.IsWithinPromoWindow ? this._storeItemData.PromoBuyCost.SoftCurrency : this._storeItemData.BuyCost.SoftCurrency;
+            if (this._playerProfile.CurrentSoftCurrency < cost) {
+                this._currencyDelta = cost - this._playerProfile.CurrentSoftCurrency;
+                this._currencyTypeNeeded = CurrencyType.SoftCurrency;
+            }
+        }
     }
 
     private string SetStatsArrow(float eqItemStat, float cardItemStat) {
@@ -938,6 +954,7 @@ public class ItemCardController : MonoBehaviour {
                         } else if (this._storeItemData.BuyCost.SoftCurrency > 0) {
                             this._btnBuy.GetComponent<ButtonCard>().Setup(false, this._storeItemData.PromoBuyCost.SoftCurrency, this._storeItemData.BuyCost.SoftCurrency);
                         }
+                        this.UpdateCurrencyDelta();
                     } else {
                         this.UpdateTimer();
                     }
@@ -954,6 +971,7 @@ public class ItemCardController : MonoBehaviour {
                     } else if (this._storeItemData.BuyCost.SoftCurrency > 0) {
                         this._btnBuy.GetComponent<ButtonCard>().Setup(false, this._storeItemData.BuyCost.SoftCurrency);
                     }
+                    this.UpdateCurrencyDelta();
                 }
             }
         }
