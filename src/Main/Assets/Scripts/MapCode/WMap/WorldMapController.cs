@@ -657,7 +657,7 @@ public class WorldMapController : MonoBehaviour
                         WorldMapEventView depEvent;
                         
                         // find the dependency
-                        if (_eventsList.TryGetValue(it.Id, out depEvent))
+                        if (it != null && _eventsList.TryGetValue(it.Id, out depEvent))
                         {
 							if  (depEvent.State != WorldMapEventData.WorldMapEventState.Completed && depEvent.State != WorldMapEventData.WorldMapEventState.Closed)
 							{
