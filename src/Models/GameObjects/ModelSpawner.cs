@@ -142,11 +142,11 @@ public class ModelSpawner : MonoBehaviour
 				}
 			}
 
-			if (player)
+			if (player && _modelBodyInstance != null)
 			{
 				SetRenderQueue(_modelBodyInstance.transform, _playerBodyRenderQueue);
 			}
-			else
+			else if (_modelBodyInstance != null)
 			{
 				SetRenderQueue(_modelBodyInstance.transform, _enemyBodyRenderQueue);
 			}
