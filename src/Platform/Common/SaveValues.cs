@@ -155,7 +155,7 @@ public class SaveObject : SaveValue, IEnumerable<KeyValuePair<string, SaveValue>
 	public void WriteBinary(BinaryWriter writer)
 	{
 		writer.Write((byte) Types.Object);
-		writer.Write(_items.Count);
+		writer.Write(_items.Count(kv => kv.Value is IBinarizable));
 		
 		foreach(KeyValuePair<string, SaveValue> kv in _items)
 		{
@@ -256,7 +256,7 @@ public class SaveArray : SaveValue, IEnumerable<SaveValue>, IBinarizable
 	public void WriteBinary(BinaryWriter writer)
 	{
 		writer.Write((byte) Types.Array);
-		writer.Write(_items.Count);
+		writer.Write(_items.Count(v => v is IBinarizable));
 		
 		foreach(SaveValue val in _items)
 		{
