@@ -93,6 +93,8 @@ public class PlayerConfig
 			_totalAttackPower = stats.TotalAttackPower;
 			_currentStamina = stats.CurrentStamina;
 			_totalStamina = stats.TotalStamina;
+			_scratchAttackPowerFactor = stats.ScratchAttackPowerFactor;
+			_criticalAttackPowerFactor = stats.CriticalAttackPowerFactor;
 			_criticalAttackChanceFactor = stats.CriticalAttackChanceFactor;
 			_xpBonusFactor = stats.XpBonusFactor;
 			_softCurrencyBonusFactor = stats.SoftCurrencyBonusFactor;
