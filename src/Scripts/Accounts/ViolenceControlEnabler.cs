@@ -10,7 +10,7 @@ public class ViolenceControlEnabler : MonoBehaviour
 	{
 		//Init Colors
 		_redColor = new Color(160.0f/256.0f,0f,0f);
-		_grayColor = new Color(160.0f/256.0f,0f,0f);
+		_grayColor = Color.gray;
 		
 		//Component opt
 		SpriteText label = GetComponent<SpriteText>();
