@@ -309,8 +309,15 @@ public class PopupManager : MonoBehaviour
 	
 	IEnumerator CloseInSec(float time)
 	{
+		GameObject popup = _currentPopup;
 		yield return new WaitForSeconds(time);
-		ClosePopup();	
+		while (popup != null && popup != WindowManager.Instance.Window)
+			yield return null;
+		if (popup != null)
+		{
+			_currentPopup = popup;
+			ClosePopup();	
+		}
 	}
 #endregion
 
@@ -339,12 +346,12 @@ public class PopupManager : MonoBehaviour
 			
 			if(EventPopupClosed != null)
 				EventPopupClosed((PopupType)popupController.PopupID);
+			EventPopupClosed = null;
 		}
 		SoundManager.Instance.PlaySoundEffect(_closePopupSfx);
 		_currentPopup = WindowManager.Instance.Window;
 		
 		// Clear events
-		EventPopupClosed = null;
 		EventPopupConfirmed = null;
 		EventPopupNotConfirmed = null;
 		popupController.ClearMemory();
@@ -354,10 +361,12 @@ public class PopupManager : MonoBehaviour
 	{
 		WindowManager.Instance.CloseWindow();
 		
-		if(EventPopupClosed != null && _currentPopup != null)
+		System.Action<PopupType> closed = EventPopupClosed;
+		EventPopupClosed = null;
+		if(closed != null && _currentPopup != null)
 		{
 			PopupControl popupController = (PopupControl)_currentPopup.GetComponent(typeof(PopupControl));
-			EventPopupClosed((PopupType)popupController.PopupID);
+			closed((PopupType)popupController.PopupID);
 		}
 		
 		_currentPopup = WindowManager.Instance.Window;
