@@ -95,10 +95,10 @@ public class HudBlood : MonoBehaviour
 		//For each direction i check if its visible, if so, it fades his alpha and diables it if its totally transparent.
 		//I wanted this to be done in each direction because each one can fade in fired at diferent times
 		for (int dir = 0; dir<numDirections; dir++) {
-			if(_blood[dir].renderer.enabled && SettingsManager.Instance.ViolenceEnabled) {
+			if(_blood[dir].renderer.enabled) {
 				_currentTime[dir] += Time.deltaTime;
 				float alpha = 1.0f - _currentTime[dir] / _lifeTime;
-				if (alpha < 0.0f) {
+				if (alpha < 0.0f || !SettingsManager.Instance.ViolenceEnabled) {
 					_blood [dir].renderer.enabled = false;
 				} else {
 					color.a = alpha;
