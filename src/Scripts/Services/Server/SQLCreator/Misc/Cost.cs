@@ -92,7 +92,8 @@ public class Cost
     /// <returns></returns>
     public static Cost operator+(Cost c1, Cost c2)
     {
-        c1.Add(c2);
-        return c1;
+        Cost result = new Cost { _softCurrency = c1._softCurrency, _hardCurrency = c1._hardCurrency };
+        result.Add(c2);
+        return result;
     }
 }
