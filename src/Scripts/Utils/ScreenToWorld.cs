@@ -35,7 +35,7 @@ public class ScreenToWorld : MonoBehaviour
 		
 		if(Input.touchCount > 0)
 		{	
-			_ray = Camera.main.ViewportPointToRay(new Vector3(Input.GetTouch(0).position.x / Screen.width, 1 - Input.GetTouch(0).position.y / Screen.height, 0));
+			_ray = Camera.main.ViewportPointToRay(new Vector3(Input.GetTouch(0).position.x / Screen.width, Input.GetTouch(0).position.y / Screen.height, 0));
             Physics.Raycast(_ray, out _hit, 1000);
 			_rayShooted = true;
 		}
