@@ -232,6 +232,7 @@ public class TutorialStateCombatDodge : TutorialManager.TutorialState
 
 	void ProcessWaitPlayerFirstAttack()
 	{
+		_waitPlayerFirstAttack = false;
 		_owner.ResumeCombat();
 		Object.Destroy(_currentTutorialScreen);
 		_currentTutorialScreen = null;
