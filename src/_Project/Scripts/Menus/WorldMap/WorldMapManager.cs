@@ -120,7 +120,7 @@ public class WorldMapManager : MonoBehaviour
 			else
 			{
 				Debug.LogWarning("WorldMapManager: (" + id + ") - EventID not found!");
-				return false;
+				continue;
 			}
 		}
 		return true;
