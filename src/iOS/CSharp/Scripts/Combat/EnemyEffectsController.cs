@@ -89,6 +89,9 @@ public class EnemyEffectsController : MonoBehaviour, IEnemyEffectsController {
 			case EffectType.Dodge:
 				tempEffect = Instantiate(_dodgelessEffect, initialPos, initialRot) as GameObject;
 				break;
+			case EffectType.Common:
+				tempEffect = Instantiate(_commonEffect, initialPos, initialRot) as GameObject;
+				break;
 		}
 
 		tempEffect.transform.parent = spawnerPosition;
