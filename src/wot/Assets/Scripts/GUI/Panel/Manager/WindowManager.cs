@@ -107,7 +107,10 @@ public class WindowManager : UIPanelManager
             data.Z = current;
             _listWindows[i] = data;
 
-            SetTransitionZOrder(_listWindows[i].Panel, _listWindows[i].Z);
+            if (_listWindows[i].Panel != null)
+            {
+                SetTransitionZOrder(_listWindows[i].Panel, _listWindows[i].Z);
+            }
             _currentZ = current;
 
             current = current - _offsetZ;
@@ -160,6 +163,10 @@ public class WindowManager : UIPanelManager
 
             _windowPanel.AddTempTransitionDelegate(DestroyWindowOnDismissDelegate);
             _windowPanel.StartTransition(SHOW_MODE.DismissForward); 
+		}
+		else
+		{
+			DestroyObject(_window);
 		}
 
         if (_listWindows.Count > 0)
