@@ -403,7 +403,7 @@ public class WorldMapManager : MonoBehaviour
 					{
 						foundCine = true;
 					}
-					else if ( _eventsList[dependency.Id].State != WorldMapEventData.WorldMapEventState.Completed && _eventsList[dependency.Id].State != WorldMapEventData.WorldMapEventState.Closed)
+					else if ( dependency != null && _eventsList[dependency.Id].State != WorldMapEventData.WorldMapEventState.Completed && _eventsList[dependency.Id].State != WorldMapEventData.WorldMapEventState.Closed)
 					{
 						complete = false;
                         break;
