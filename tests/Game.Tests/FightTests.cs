@@ -75,10 +75,10 @@ public class FightTests
 	}
 
 	// A 3-hit combo's swipes, the first not the QTE's slash (that one would perfectly break instead and close the combo).
-	string[] ThreeHitCombo()
+	string[] ThreeHitCombo(string gap = "0.2")
 	{
 		string a = _qteSlash == CombatEnums.Direction.Right ? "left" : "right", b = a == "right" ? "left" : "right";
-		return new string[] { "swipe " + a, "wait 0.2", "swipe " + b, "wait 0.2", "swipe " + a };
+		return new string[] { "swipe " + a, "wait " + gap, "swipe " + b, "wait " + gap, "swipe " + a };
 	}
 
 	static Fsm<EnemyController> EnemyFsm()
@@ -170,8 +170,11 @@ public class FightTests
 		}
 	}
 
-	[Fact]
-	public void ThreeSwipesInASequenceMakeALastAttack()
+	[Theory]
+	[InlineData("0.2")]
+	// a pause between the blows, shorter than the link time after each, keeps the combo going
+	[InlineData("1")]
+	public void ThreeSwipesInASequenceMakeALastAttack(string gap)
 	{
 		using (TestGame game = StartFight())
 		{
@@ -179,7 +182,7 @@ public class FightTests
 			Player.EventLastAttack += delegate (int size, int count, bool alive, bool critical) { lastAttack = size; };
 			DodgeALastAttack(game);
 			float hp = Enemy.CurrentHitPoints;
-			game.Run(ThreeHitCombo());
+			game.Run(ThreeHitCombo(gap));
 			game.Run("wait 0.3");
 			Assert.Same(Enemy.StateVulnerable, EnemyState());
 			Assert.Equal(3, lastAttack);
