@@ -93,6 +93,15 @@ public class QuestTests
 			Assert.Equal(1, ((QuestItemsObjective)quest.Objectives.Single()).CurItems);
 			Assert.Equal(QuestData.QuestState.PendingComplete, quest.State);
 
+			// a fight lost meanwhile leaves it finished
+			game.StartFight();
+			TestGame.Player.PlayerConfig.Stats.CurrentHp = 100f;
+			game.Until(() => game.Screen().Contains("SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp\n"), 55f);
+			game.Run("tap SecondChanceWindow(Clone)/LeftAnchor/ButtonGiveUp");
+			game.Until(() => game.Screen().Contains("ResultDefeatWindow(Clone)/AnchoRight/buttonQuitTournament\n"), 15f);
+			game.Run("tap ResultDefeatWindow(Clone)/AnchoRight/buttonQuitTournament", "wait 1", "touch", "wait 1");
+			Assert.Equal(QuestData.QuestState.PendingComplete, quest.State);
+
 			// finished outside a fight, it is paid with the next victory
 			Assert.Single(WinFight(game), q => q == quest);
 		}
