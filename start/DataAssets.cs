@@ -21,13 +21,6 @@ public static class DataAssets
 
 	static readonly List<KeyValuePair<Object, JObject>> _pending = new List<KeyValuePair<Object, JObject>>();
 
-	// Create, then Fill: the whole load when no prefab stands between them.
-	public static void Load(string folder)
-	{
-		Create(folder);
-		Fill();
-	}
-
 	// Every *.json under the folder (but Server/) holds one asset or an array of them: {"$type": class, "name": ..., fields...}.
 	// Every other file is a TextAsset named after the file. The assets are created and registered here, unfilled, so that
 	// prefabs built next may hold them; Fill then fills them, when the prefabs they name are registered too.

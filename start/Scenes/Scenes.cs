@@ -18,16 +18,8 @@ public static partial class Scenes
 		EngineHost.RegisterScene(GameManager.SCENE_WORLD_MAP, WorldMap);
 		EngineHost.RegisterScene(GameManager.SCENE_COMIC, Comic);
 		EngineHost.RegisterScene(GameManager.SCENE_COMBAT, Combat);
-		// screens whose own file is still to come: the cameras and the UI manager only
 		EngineHost.RegisterScene(GameManager.SCENE_STORE, Store);
 		EngineHost.RegisterScene(GameManager.SCENE_PLAYER_STATS, PlayerStats);
-	}
-
-	static void Plain()
-	{
-		MainCamera();
-		UICamera();
-		UIManager();
 	}
 
 	// The 3D camera (Camera.main), tagged "MainCamera".

@@ -9,7 +9,7 @@ public static partial class Scenes
 	static void Store()
 	{
 		MainCamera();
-		Camera ui = UICamera();
+		UICamera();
 		UIManager();
 
 		StoreController store = new GameObject("StoreController").AddComponent<StoreController>();
