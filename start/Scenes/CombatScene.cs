@@ -21,7 +21,7 @@ public static partial class Scenes
 
 		GameObject combatPosition = new GameObject("CombatPosition");
 
-		GameObject uiCamera = UiCamera();
+		GameObject uiCamera = FightUICamera();
 		UIManager();
 
 		// the effects the fight spawns, found by name
@@ -67,8 +67,8 @@ public static partial class Scenes
 		perks._perksOverlayPrefab = Asset<GameObject>(Prefabs.PerksOverlay);
 		perks._perkCombatSlotFrame = _perkSlotFramePrefab;
 		GameObject prepareSlots = FightChild(combat._combatPrepareController.gameObject, "PerkSlots");
-		perks._perkCombatPrepareSlots = new PerkFrameController[3];
-		for (int i = 0; i < 3; i++)
+		perks._perkCombatPrepareSlots = new PerkFrameController[Prefabs.PerkSlots];
+		for (int i = 0; i < Prefabs.PerkSlots; i++)
 			perks._perkCombatPrepareSlots[i] = Prefabs.PerkFrame(prepareSlots.transform, "Slot" + i, new Vector3((-2f + 2f * i) * Unit, -2f * Unit, 0f), false);
 
 		ResultWindows(uiCamera);
@@ -88,7 +88,7 @@ public static partial class Scenes
 
 	#region The UI camera and its feedback
 
-	static GameObject UiCamera()
+	static GameObject FightUICamera()
 	{
 		GameObject go = UICamera().gameObject;
 
