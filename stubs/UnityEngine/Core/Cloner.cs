@@ -143,9 +143,8 @@ namespace UnityEngine
 			{
 				if (t.Assembly == typeof(Object).Assembly || !t.IsDefined(typeof(SerializableAttribute), false))
 					return value;
-				object boxed = value;
 				object copy = RuntimeHelpers.GetUninitializedObject(t);
-				CopyFields(boxed, copy, map, depth + 1);
+				CopyFields(value, copy, map, depth + 1);
 				return copy;
 			}
 			if (!IsSerializableClass(t))

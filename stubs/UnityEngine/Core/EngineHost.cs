@@ -15,7 +15,7 @@ namespace UnityEngine
 			public float Rate;
 		}
 
-		class Pending
+		class PendingDestroy
 		{
 			public Object Target;
 			public float Time;
@@ -29,7 +29,7 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> _invokers = new List<MonoBehaviour>();
 		static readonly List<Component> _pendingAwake = new List<Component>();
-		static readonly List<Pending> _destroyQueue = new List<Pending>();
+		static readonly List<PendingDestroy> _destroyQueue = new List<PendingDestroy>();
 		static readonly List<string> _sceneNames = new List<string>();
 		static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
@@ -357,12 +357,12 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object obj, float t)
 		{
-			_destroyQueue.Add(new Pending { Target = obj, Time = Time.time + t });
+			_destroyQueue.Add(new PendingDestroy { Target = obj, Time = Time.time + t });
 		}
 
 		static void ProcessDestroyQueue()
 		{
-			foreach (Pending p in _destroyQueue.ToArray())
+			foreach (PendingDestroy p in _destroyQueue.ToArray())
 				if (p.Time <= Time.time)
 				{
 					_destroyQueue.Remove(p);

@@ -48,12 +48,12 @@ namespace UnityEngine
 		{
 			if (_activeSelf == value)
 				return;
-			SetFlags(value, false);
+			SetActiveState(value, false);
 		}
 
-		public void SetActiveRecursively(bool state) { SetFlags(state, true); }
+		public void SetActiveRecursively(bool state) { SetActiveState(state, true); }
 
-		void SetFlags(bool state, bool recursive)
+		void SetActiveState(bool state, bool recursive)
 		{
 			List<GameObject> all = new List<GameObject>();
 			Collect(_transform, all);

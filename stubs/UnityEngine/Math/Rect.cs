@@ -11,10 +11,10 @@ namespace UnityEngine
 		private float _width;
 		private float _height;
 
-		public Rect(float left, float top, float width, float height)
+		public Rect(float x, float y, float width, float height)
 		{
-			_x = left;
-			_y = top;
+			_x = x;
+			_y = y;
 			_width = width;
 			_height = height;
 		}
