@@ -229,7 +229,7 @@ public class CombatPrepareController : MonoBehaviour
 		int potions = 0;
 		foreach (ItemInventory item in _playerProfile.PlayerInventory)
 		{
-			if (item.ItemData as ItemPotion != null)
+			if (item.ItemData is ItemPotion)
 			{
 				potions += item.Amount;
 			}

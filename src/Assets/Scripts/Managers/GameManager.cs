@@ -320,9 +320,8 @@ public class GameManager : MonoBehaviour
 		}
 		_dataBuilt = true;
 
-		ItemDatabase itemDatabase = new ItemDatabase(_itemDataLists != null ? _itemDataLists : new ItemDataList[0], _offerDataLists);
-		_itemDatabase = itemDatabase;
-		_storeDatabase = itemDatabase.StoreDatabase;
+		_itemDatabase = new ItemDatabase(_itemDataLists != null ? _itemDataLists : new ItemDataList[0], _offerDataLists);
+		_storeDatabase = _itemDatabase.StoreDatabase;
 
 		ItemDatabase subscriptions = new ItemDatabase(_subscriptionDataLists != null ? _subscriptionDataLists : new ItemDataList[0]);
 		_subscriptionDatabase = subscriptions.StoreDatabase;
@@ -1120,9 +1119,8 @@ public class GameManager : MonoBehaviour
 	/// <summary>Sets the player's life at the start of a fight as the player's life-loss profile says.</summary>
 	public void SetUpLifeAsProfileSelected()
 	{
-		PlayerProfile profile = _playerProfile;
-		PlayerConfig.PlayerStats stats = profile.PlayerConfig.Stats;
-		PlayerLifeLossBehaviourConfig lifeLoss = profile.LifeLossProfile;
+		PlayerConfig.PlayerStats stats = _playerProfile.PlayerConfig.Stats;
+		PlayerLifeLossBehaviourConfig lifeLoss = _playerProfile.LifeLossProfile;
 
 		// the potion tutorial starts full and gives the life back itself; other profiles keep the life
 		// the last fight's end kept (restored by the profile after a death)
