@@ -253,7 +253,7 @@ public class FightTests
 			profile.AddRewardItem(Resources.Load<ItemPotion>("PotionStamina"));
 		}))
 		{
-			Assert.Equal(1, profile().PlayerInventory[potion.Id].Amount);
+			Assert.Equal(1, Profile.PlayerInventory[potion.Id].Amount);
 			UntilEnemyPrepares(game);
 			game.Run("wait 2");
 			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
@@ -262,7 +262,7 @@ public class FightTests
 			Assert.Contains("UICamera/HUD/PotionMenu/PotionHealth/Amount: \"1\"", game.Screen());
 			game.Run("tap UICamera/HUD/PotionMenu/PotionHealth");
 			Assert.Equal(stats.TotalHp * potion.Benefit, stats.CurrentHp);
-			Assert.Null(profile().PlayerInventory[potion.Id]);
+			Assert.Null(Profile.PlayerInventory[potion.Id]);
 			Assert.Contains("UICamera/Feedback/HealthPotion: \"Health potion\"", game.Screen());
 			// the rage potion strengthens the hits, the stamina potion makes the blocks cost less
 			game.Run("wait 1", "tap UICamera/HUD/ButtonPotions", "wait 0.5", "tap UICamera/HUD/PotionMenu/PotionAttack");
@@ -272,10 +272,7 @@ public class FightTests
 		}
 	}
 
-	static PlayerProfile profile()
-	{
-		return GameManager.Instance.PlayerProfile;
-	}
+	static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
 
 	[Fact]
 	public void LeechPerkHealsThePlayerOnEachHit()
