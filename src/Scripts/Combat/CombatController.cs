@@ -1542,16 +1542,16 @@ public class CombatController : MonoBehaviour {
 		}
 		if(EventPlayerVictoryFeedback != null)
 		{
-            bool blineMasteryLevelThree;
+            bool isMasteryLevelThree;
             if (rewardInfo.MasteryLevel == WorldMapActData.CombatData.EventMasteryLevel.LevelThree)
             {
-                blineMasteryLevelThree = true;
+                isMasteryLevelThree = true;
             }
             else
             {
-                blineMasteryLevelThree = false;
+                isMasteryLevelThree = false;
             }
-			EventPlayerVictoryFeedback(enemyId, blineMasteryLevelThree, _perkController);
+			EventPlayerVictoryFeedback(enemyId, isMasteryLevelThree, _perkController);
 		}
         RewardCardData[] rewardCardData = QuestsManager.Instance.GetQuestsReward();
 

@@ -176,13 +176,13 @@ public static class ItemSugestionController
     static float GetPlayerEquipAvarage(PlayerProfile playerProfile)
     {
         float average = 0;
-        float amountThrees = 4f;
+        float equipTypeCount = 4f;
         for (int i =0; i < 4; ++i )
         {
             average += playerProfile.GetItemEquipped((ItemEquippable.EquipType)i).GetScore();
         }
 
-		return (average/amountThrees);
+		return (average/equipTypeCount);
     }
 
 	public static void GetAllSuggestedItens(ref ArrayList result, PlayerProfile playerProfile, float enemyScore, bool fullStore, ThreatLevelData threat = null)

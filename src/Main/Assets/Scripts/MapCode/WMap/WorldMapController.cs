@@ -192,25 +192,25 @@ public class WorldMapController : MonoBehaviour
     private ArrayList SortByDistance(ArrayList listOfPositions)
     {
         ArrayList tempList = new ArrayList();
-        Vector3 xzero = Vector3.zero;
-        float NdistX;
+        Vector3 leftmost = Vector3.zero;
+        float sqrDistance;
         
         foreach (WorldMapEvent pos in listOfPositions)
         {
             Vector3 pos1 = pos.EventData.WorldPosition;
             
-            if (pos1.x < xzero.x)
+            if (pos1.x < leftmost.x)
             {
-                xzero = pos.EventData.WorldPosition;
+                leftmost = pos.EventData.WorldPosition;
             }
         }
         
         foreach (WorldMapEvent pos in listOfPositions)
         {
-            Vector3 secondPos = pos.EventData.WorldPosition - xzero;
-            NdistX = (secondPos).sqrMagnitude;
+            Vector3 secondPos = pos.EventData.WorldPosition - leftmost;
+            sqrDistance = (secondPos).sqrMagnitude;
 
-            tempList.Add(NdistX);
+            tempList.Add(sqrDistance);
         }
         
         WorldMapEvent[] positionsArray = new WorldMapEvent[listOfPositions.Count];
