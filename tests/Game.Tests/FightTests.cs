@@ -75,10 +75,10 @@ public class FightTests
 	}
 
 	// A 3-hit combo's swipes, the first not the QTE's slash (that one would perfectly break instead and close the combo).
-	string[] ThreeHitCombo()
+	string[] ThreeHitCombo(string gap = "0.2")
 	{
 		string a = _qteSlash == CombatEnums.Direction.Right ? "left" : "right", b = a == "right" ? "left" : "right";
-		return new string[] { "swipe " + a, "wait 0.2", "swipe " + b, "wait 0.2", "swipe " + a };
+		return new string[] { "swipe " + a, "wait " + gap, "swipe " + b, "wait " + gap, "swipe " + a };
 	}
 
 	static Fsm<EnemyController> EnemyFsm()
@@ -170,8 +170,11 @@ public class FightTests
 		}
 	}
 
-	[Fact]
-	public void ThreeSwipesInASequenceMakeALastAttack()
+	[Theory]
+	[InlineData("0.2")]
+	// a pause between the blows, shorter than the link time after each, keeps the combo going
+	[InlineData("1")]
+	public void ThreeSwipesInASequenceMakeALastAttack(string gap)
 	{
 		using (TestGame game = StartFight())
 		{
@@ -179,7 +182,7 @@ public class FightTests
 			Player.EventLastAttack += delegate (int size, int count, bool alive, bool critical) { lastAttack = size; };
 			DodgeALastAttack(game);
 			float hp = Enemy.CurrentHitPoints;
-			game.Run(ThreeHitCombo());
+			game.Run(ThreeHitCombo(gap));
 			game.Run("wait 0.3");
 			Assert.Same(Enemy.StateVulnerable, EnemyState());
 			Assert.Equal(3, lastAttack);
@@ -250,7 +253,7 @@ public class FightTests
 			profile.AddRewardItem(Resources.Load<ItemPotion>("PotionStamina"));
 		}))
 		{
-			Assert.Equal(1, profile().PlayerInventory[potion.Id].Amount);
+			Assert.Equal(1, Profile.PlayerInventory[potion.Id].Amount);
 			UntilEnemyPrepares(game);
 			game.Run("wait 2");
 			PlayerConfig.PlayerStats stats = Player.PlayerConfig.Stats;
@@ -259,7 +262,7 @@ public class FightTests
 			Assert.Contains("UICamera/HUD/PotionMenu/PotionHealth/Amount: \"1\"", game.Screen());
 			game.Run("tap UICamera/HUD/PotionMenu/PotionHealth");
 			Assert.Equal(stats.TotalHp * potion.Benefit, stats.CurrentHp);
-			Assert.Null(profile().PlayerInventory[potion.Id]);
+			Assert.Null(Profile.PlayerInventory[potion.Id]);
 			Assert.Contains("UICamera/Feedback/HealthPotion: \"Health potion\"", game.Screen());
 			// the rage potion strengthens the hits, the stamina potion makes the blocks cost less
 			game.Run("wait 1", "tap UICamera/HUD/ButtonPotions", "wait 0.5", "tap UICamera/HUD/PotionMenu/PotionAttack");
@@ -269,10 +272,7 @@ public class FightTests
 		}
 	}
 
-	static PlayerProfile profile()
-	{
-		return GameManager.Instance.PlayerProfile;
-	}
+	static PlayerProfile Profile { get { return GameManager.Instance.PlayerProfile; } }
 
 	[Fact]
 	public void LeechPerkHealsThePlayerOnEachHit()
