@@ -27,10 +27,8 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			Coroutine c = new Coroutine(this, (IEnumerator)method.Invoke(this, new object[] { value }));
+			Coroutine c = StartCoroutine((IEnumerator)method.Invoke(this, new object[] { value }));
 			c._methodName = methodName;
-			_coroutines.Add(c);
-			c.Advance();
 			return c;
 		}
 
