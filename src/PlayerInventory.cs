@@ -166,6 +166,7 @@ public class PlayerInventory : IEnumerable<ItemInventory>
         {
             itemInventory.Amount++;
             _inventory[id] = itemInventory;
+            Object.Destroy(itemData);
         }
         else
         {
@@ -176,7 +177,6 @@ public class PlayerInventory : IEnumerable<ItemInventory>
         }
 
         _oneTimeConsumables.Add(id);
-        Object.Destroy(itemData);
     }
     
     public bool RemoveItem(ItemData itemData)

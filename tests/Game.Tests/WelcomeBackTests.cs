@@ -190,6 +190,11 @@ public class WelcomeBackTests
 			string screen = game.Screen();
 			Assert.Contains("StoreMain/Filter/LblCategory: \"Gifts\"", screen);
 			Assert.Contains("StoreMain/List/Item0/LblName: \"Gift: 5 Health Potions\"", screen);
+			// taking the gift (the first tap folds the filter's tabs) stores it with its item
+			game.Run("tap StoreMain/List/Item0/ButtonBuy", "wait 1", "tap StoreMain/List/Item0/ButtonBuy", "wait 1");
+			Assert.Contains("StoreMain/List/Item0/ButtonOwned", game.Screen());
+			foreach (ItemInventory item in GameManager.Instance.PlayerProfile.PlayerInventory)
+				Assert.True(item.ItemData, item.Amount + " " + item.ItemData.Id);
 		}
 	}
 
